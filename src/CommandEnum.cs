@@ -1,11 +1,20 @@
 using System;
 using System.Collections.Generic;
 
+namespace PipeServer
+{
 /// <summary>
 /// Maps command words received on the pipe to Command values.
 /// </summary>
 internal static class CommandEnum
 {
+    public enum Command
+    {
+        cmdError, cmdList, cmdPCToS3, cmdS3ToPC, cmdS3ToS3, cmdMkDir, cmdDelete, cmdReadAcl, cmdSetAcl,
+        cmdExternalBuckets, cmdSynch, cmdCloudFront, cmdDisplay, cmdRemoteTreeFolderName,
+        cmdDlgNewFolderName, cmdLast
+    }
+
     /// <summary>
     /// Keys are case-sensitive. Add throws on a duplicate key, which would fail the type
     /// initializer.
@@ -47,4 +56,5 @@ internal static class CommandEnum
         }
     }
 
+}
 }

@@ -1,5 +1,4 @@
 using BaseFileSystem;
-using AmazonS3Net.Data;
 using AmazonFileSystem;
 
 namespace Cache

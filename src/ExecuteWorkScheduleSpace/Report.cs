@@ -1,6 +1,3 @@
-using ExecResultSectionSpace;
-using IxdaTec;
-using WsNodeSpace;
 
 namespace ExecuteWorkScheduleSpace {
     public class Report {

@@ -23,7 +23,6 @@ using Cache;
 using WindowForms;
 
 using S3Transfer.Forms;
-using S3Transfer.PropertyForms;
 
 using ThreadMessagesSpace;
 using OptionsSpace;
@@ -180,13 +179,13 @@ public class Client
         while (running)
         {
             clientHandle = CreateNamedPipe(pipeName, (uint) (FILE_FLAG_OVERLAPPED | DUPLEX), PIPE_TYPE_MESSAGE, (uint)255, (uint)BUFFER_SIZE, (uint)BUFFER_SIZE, (uint)PIPE_WAIT, IntPtr.Zero);
-            dbg.bugBool(new StackTrace(true).GetFrame(0).GetFileLineNumber(), 3434, MAX_CHARS, 7, "ListenForClients pipe: IsClosed: ",  clientHandle.IsClosed);
-            dbg.bugBool(new StackTrace(true).GetFrame(0).GetFileLineNumber(), 3434, MAX_CHARS, 7, "ListenForClients pipe: IsInvalid: ",  clientHandle.IsInvalid);
+            dbg.bugBool(new StackTrace(true).GetFrame(0).GetFileLineNumber(), 3434, (int)MAX_CHARS, 7, "ListenForClients pipe: IsClosed: ",  clientHandle.IsClosed);
+            dbg.bugBool(new StackTrace(true).GetFrame(0).GetFileLineNumber(), 3434, (int)MAX_CHARS, 7, "ListenForClients pipe: IsInvalid: ",  clientHandle.IsInvalid);
             if (clientHandle.IsInvalid) return;
             if (clientHandle.IsClosed)
             {
-                dbg.bugBool(new StackTrace(true).GetFrame(0).GetFileLineNumber(), 3435, MAX_CHARS, 7, "ListenForClients pipe already closed: IsClosed: ",  clientHandle.IsClosed);
-                dbg.bugBool(new StackTrace(true).GetFrame(0).GetFileLineNumber(), 3435, MAX_CHARS, 7, "ListenForClients pipe already closed: IsInvalid: ",  clientHandle.IsInvalid);
+                dbg.bugBool(new StackTrace(true).GetFrame(0).GetFileLineNumber(), 3435, (int)MAX_CHARS, 7, "ListenForClients pipe already closed: IsClosed: ",  clientHandle.IsClosed);
+                dbg.bugBool(new StackTrace(true).GetFrame(0).GetFileLineNumber(), 3435, (int)MAX_CHARS, 7, "ListenForClients pipe already closed: IsInvalid: ",  clientHandle.IsInvalid);
                 return;
             }
     int i = ConnectNamedPipe(clientHandle, IntPtr.Zero);
@@ -218,8 +217,8 @@ return;
         Client client = (Client)clientObj;
         if (client.handle.IsClosed)
         {
-            dbg.bugBool(new StackTrace(true).GetFrame(0).GetFileLineNumber(), 3435, MAX_CHARS, 7, "ListenForClients pipe already closed: IsClosed: ",  clientHandle.IsClosed);
-            dbg.bugBool(new StackTrace(true).GetFrame(0).GetFileLineNumber(), 3435, MAX_CHARS, 7, "ListenForClients pipe already closed: IsInvalid: ",  clientHandle.IsInvalid);
+            dbg.bugBool(new StackTrace(true).GetFrame(0).GetFileLineNumber(), 3435, (int)MAX_CHARS, 7, "ListenForClients pipe already closed: IsClosed: ",  clientHandle.IsClosed);
+            dbg.bugBool(new StackTrace(true).GetFrame(0).GetFileLineNumber(), 3435, (int)MAX_CHARS, 7, "ListenForClients pipe already closed: IsInvalid: ",  clientHandle.IsInvalid);
             return;
         }
         // Now the filestream            
@@ -279,8 +278,8 @@ return;
             }
             MessageReceivedVect(client, messageStr);
 
-        dbg.bugBool(new StackTrace(true).GetFrame(0).GetFileLineNumber(), 3434, MAX_CHARS, 7, "Read Colsing pipe: IsClosed: ",  clientHandle.IsClosed);
-        dbg.bugBool(new StackTrace(true).GetFrame(0).GetFileLineNumber(), 3434, MAX_CHARS, 7, "Read Colsing pipe: IsInvalid: ",  clientHandle.IsInvalid);
+        dbg.bugBool(new StackTrace(true).GetFrame(0).GetFileLineNumber(), 3434, (int)MAX_CHARS, 7, "Read Colsing pipe: IsClosed: ",  clientHandle.IsClosed);
+        dbg.bugBool(new StackTrace(true).GetFrame(0).GetFileLineNumber(), 3434, (int)MAX_CHARS, 7, "Read Colsing pipe: IsInvalid: ",  clientHandle.IsInvalid);
 
 // Destroy just the filestream lest closing or associating stream with subsequent handles get confused
         client.stream.Close();

@@ -9,10 +9,8 @@ using System.Xml.Serialization;
 using System.Web.Security;
 using System.Threading;
 
-using ActiveLock;
 
 using AmazonFileSystem;
-using AmazonFileSystemExtended;
 
 namespace S3Transfer.Forms
 {

@@ -9,11 +9,7 @@ using System.Xml;
 using System.Security.Cryptography;
 using dbg = System.Diagnostics.Debug;
 using System.Reflection;
-using S3Transfer.S3Service.Cache;
-using S3Transfer.FileSplitter;
-using S3Transfer.S3Service;
 using ActiveLock3_6NET;
-using Rsa;
 
 namespace S3Transfer.Forms
 {
@@ -301,10 +297,10 @@ namespace S3Transfer.Forms
             else
             {
                 remoteFolderTextBox.Text = path;
-                // With DBForDisplay set, the remote list comes from the local file helper instead
+                // With DBForDisplay set, the remote list comes from the local database instead
                 // of querying S3 directly.
                 WindowForms.FileSystemListView.FileSystem fs = (OptionsSpace.Options.DBForDisplay) 
-                                                                ? WindowForms.FileSystemListView.FileSystem.FileHelper 
+                                                                ? WindowForms.FileSystemListView.FileSystem.DB 
                                                                 : WindowForms.FileSystemListView.FileSystem.S3;
                 s3RemoteFileSystem.NewFolderView(path, fs);
             }

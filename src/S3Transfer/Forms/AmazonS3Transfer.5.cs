@@ -10,9 +10,7 @@ using System.Windows.Forms;
 using WindowForms;
 using Shell32FileSystem;
 using AmazonFileSystem;
-using CacheMgrS;
 using ThreadMessagesSpace;
-using S3ServiceS;
 using Util;
 using OptionsSpace;
 using ThreadCentralSpace;
@@ -29,7 +27,7 @@ namespace S3Transfer.Forms
 	/// on 2 different remote providers, such as S3 and Rackspace.
 	/// But that is also for a later version
 	/// </summary>
-	public partial class AmazonS3Transfer : System.Windows.Forms.Form, WindowForms.IAST
+	public partial class AmazonS3Transfer : System.Windows.Forms.Form, IAST
 	{
 		// Source / destination dialog types
 
@@ -663,7 +661,7 @@ namespace S3Transfer.Forms
 			}
 			else
 			{
-				if (!WritingToSissleBucket(sz))
+				if (!WritingToCalvotecBucket(sz))
 				{
 					Info("Trying to convert a non Sissle bucket");
 					return ;

@@ -82,7 +82,7 @@ namespace S3Transfer.Forms
 
 		public byte [] UpdateBuffer()
 		{
-			S3Transfer.com.amazon.s3.AWSAuthConnection conn = new S3Transfer.com.amazon.s3.AWSAuthConnection(Util.Ut.Tc.AEWS[0]);
+			com.amazon.s3.AWSAuthConnection conn = new com.amazon.s3.AWSAuthConnection(Util.Ut.Tc.AEWS[0]);
 			conn.Init();
 			byte [] bytes = conn.UpdateBuffer();
 			return bytes;
@@ -346,8 +346,8 @@ namespace S3Transfer.Forms
                     
 					// A fresh signed URL is built per file, using the stored keys and the useSSL
 					// choice last made in the web link dialog.
-					S3Transfer.com.amazon.s3.QueryStringAuthGenerator gen =
-						new S3Transfer.com.amazon.s3.QueryStringAuthGenerator(
+					com.amazon.s3.QueryStringAuthGenerator gen =
+						new com.amazon.s3.QueryStringAuthGenerator(
 						OptionsSpace.Options.AwsAccessKeyId,
 						OptionsSpace.Options.AwsSecretAccessKey,
 						useSSL);
@@ -882,16 +882,11 @@ namespace S3Transfer.Forms
 
 		#region "Delegates"
 
-		private delegate void ExternalBucketsDelegate();
 		private delegate void LocalNewFolderViewDelegate(string path);
 		private delegate void LocalNewFolderViewTextDelegate(string path);
-		private delegate void LockControlsDelegate(bool locks);
-		private delegate void LockControlsExceptFileListViewDelegate(bool locks);
 		private delegate void ReadACLDelegate(string itemPath);
 		private delegate void RemoteNewFolderViewDelegate(string path);
 		private delegate string RemoteTreeFolderDialogDelegate();
-		private delegate void TransferStatus_CloseDelegate();
-		private delegate void TransferStatus_LoadDelegate(Operations op);
 
 		#endregion
 
