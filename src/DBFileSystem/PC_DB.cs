@@ -6,7 +6,7 @@ using System.Text;
 using System.Threading;
 using ThreadMessagesSpace;
 using BaseFileSystem;
-using SQLiteWrap.NET;
+using SQLiteException = Mono.Data.Sqlite.SqliteException;
 using AmazonFileSystem;
 
 namespace DBFileSystem

@@ -477,7 +477,7 @@ namespace ExecuteWorkScheduleSpace
                         httpHeaders.Add("x-amz-acl", S3p.Canned);
                     }
 
-                    if (S3p.Mode == AmazonFileSystem.S3Mode.XS)
+                    if (S3p.Mode == AmazonFileSystem.S3Type.XS)
                     {
                         // generate a UniqueName per account for XS buckets
                         Bucket = Ut.Md5Hash(OptionsSpace.Options.AwsAccessKeyId) + "-" + Bucket;
@@ -595,7 +595,7 @@ namespace ExecuteWorkScheduleSpace
             {
                 conn = new AWSAuthConnection(EWS);
                 conn.Init();
-                conn.delete(Ut.EncodeBucketName(buck.BucketName), Ut.EncodeName(buck.KeyName), null);
+                conn.delete(Ut.EncodeBucketName(buck.BucketName), Ut.EncodeName(buck.KeyName), null).RespConnectionClose();
             }
             catch (WebException eWeb)
             {
@@ -1373,7 +1373,7 @@ namespace ExecuteWorkScheduleSpace
                 {
                     conn = new AWSAuthConnection(EWS);
                     conn.Init();
-                    conn.deleteBucket(Ut.EncodeBucketName(order.Buck.BucketName), null);
+                    conn.deleteBucket(Ut.EncodeBucketName(order.Buck.BucketName), null).RespConnectionClose();
 
                     Ut.ClearLocationCache();
                     CommWithExecOk();

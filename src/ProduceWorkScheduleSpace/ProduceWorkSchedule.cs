@@ -1273,7 +1273,9 @@ namespace ProduceWorkScheduleSpace
                 // NewSynchhroniseOp. It must equal the length of the item path prefix up to and
                 // including the sync folder name.
                 remLenCurrDir = remCurrDir.Length + remSynchDir.Length;
-                locCurrDir = ctx.LocalFileSystem.CurrentDir;
+                // The keys below are cut after the separator that ends the current folder, which
+                // a local folder's path does not carry.
+                locCurrDir = PathBuilder.FormFolder(ctx.LocalFileSystem.CurrentDir, "");
                 // A current directory starting with "::" is a shell namespace rather than a disk
                 // path. In that case the base becomes the part of the item path before its first
                 // backslash and the sync folder name is dropped, so locLenCurrDir only counts that
@@ -1516,10 +1518,8 @@ namespace ProduceWorkScheduleSpace
                     NewRemoteMasterOp();
                     break;
             }
-            // This already replies to the central thread, and Synchronisation and
-            // NewSynchronisation reply again after it returns.
-            CommWithCentral(true);
-
+            // Synchronisation and NewSynchronisation reply to the central thread after this
+            // returns.
         }
 
 

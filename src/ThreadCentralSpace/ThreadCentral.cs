@@ -145,8 +145,9 @@ namespace ThreadCentralSpace
                         case CMType.CMTInvoke:
                             switch (commMsg.invokeCommand)
                             {
-                                // procAre is only signalled when the form and its transfer window
-                                // exist. Otherwise a caller waiting on it is not released here.
+                                // The transfer window is only told when it exists (not in
+                                // JustDoIt mode), but procAre is always signalled so the waiting
+                                // producer goes on.
                                 case InvType.InvTrannyAddTreeNode:
 
                                     if (aST != null)
@@ -155,14 +156,15 @@ namespace ThreadCentralSpace
                                             ThreeStateTreeNode tsNode = (ThreeStateTreeNode)commMsg.Input;
                                             List<string> ss = (List<string>)commMsg.output;
                                             aST.Tranny.AddTreeNode(tsNode, ss);
-                                            commMsg.procAre.Set();
                                         }
+                                    commMsg.procAre.Set();
                                     break;
 
                                 case InvType.InvMidway:
 
                                     string newLocal = (string)commMsg.Input;
-                                    aST.Tranny.Midway(newLocal);
+                                    if (aST != null && aST.Tranny != null)
+                                        aST.Tranny.Midway(newLocal);
                                     commMsg.procAre.Set();
                                     break;
                                 default:

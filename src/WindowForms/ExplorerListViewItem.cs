@@ -54,10 +54,13 @@ namespace WindowForms
 			{
 				_itemType = ShellItemType.SpecialFolder;
 			}
-			else if (folderItem.IsFolder && folderItem.IsFileSystem && cvDate.Year != 1899)
+			else if (folderItem.IsFolder && folderItem.IsFileSystem)
 			{
                 ///need this for control path which don't actually touch actual item
-                SubItemModifiedDate = cvDate.ToShortDateString() + " " + cvDate.ToLongTimeString();
+                if (cvDate.Year != 1899)
+                {
+                    SubItemModifiedDate = cvDate.ToShortDateString() + " " + cvDate.ToLongTimeString();
+                }
 
 				_itemType = ShellItemType.FileSystemFolder;
 			}

@@ -441,7 +441,7 @@ namespace WindowForms
             AST.LockControlsExceptFileListView(false);
 
 
-            Items.Clear();
+            ClearItems();
             arrCacheItems.Clear();
             // optionally add parent folder item to our collection
             if (AllowParentFolderSelection)
@@ -462,7 +462,7 @@ namespace WindowForms
                         {
                             VirtualListSize = 0;
                             folderItems = (BaseFileSystem.IBaseFolderItems)_items;
-                            Items.Clear();
+                            ClearItems();
                             arrCacheItems.Clear();
                         }
                         catch (Exception ex)
@@ -543,7 +543,7 @@ namespace WindowForms
                 ColumnHeaderDateModified.Text = "Date Modified";
             }
 
-            Items.Clear();
+            ClearItems();
             arrCacheItems.Clear();
             //*** those serve S3/DB/Shell
             // optionally add parent folder item to our collection
@@ -564,7 +564,7 @@ namespace WindowForms
                         {
                             VirtualListSize = 0;
                             folderItems = folder.Items();
-                            Items.Clear();
+                            ClearItems();
                             arrCacheItems.Clear();
                         }
                         catch (Exception ex)
@@ -690,7 +690,7 @@ namespace WindowForms
                 // VirtualListSize is zeroed before the data is swapped, so no retrieval can index
                 // the old list part-way.
                 VirtualListSize = 0;
-                Items.Clear();
+                ClearItems();
                 arrCacheItems.Clear();
                 // A null folderItems gives an empty view.
                 arrFolderItems = new ArrayList(folderItems != null ? folderItems.Count : 0);

@@ -37,11 +37,11 @@ namespace S3Transfer.Forms
             Assembly assembly = Assembly.GetExecutingAssembly();
             Version version = assembly.GetName().Version;
 
-            OptionsSpace.Options.CalvotecRevisionNumber = version.Revision.ToString();
+            OptionsSpace.Options.SissleRevisionNumber = version.Revision.ToString();
             // Each version part must parse as an integer, or Int32.Parse throws while the form is
             // loading. The revision comes from the assembly version, and the other three parts
             // come from the options.
-            int[] iV = new int[] { Int32.Parse(OptionsSpace.Options.CalvotecVersionMajor), Int32.Parse(OptionsSpace.Options.CalvotecVersionMinor), Int32.Parse(OptionsSpace.Options.CalvotecVersionBuild), Int32.Parse(OptionsSpace.Options.CalvotecRevisionNumber) };
+            int[] iV = new int[] { Int32.Parse(OptionsSpace.Options.SissleVersionMajor), Int32.Parse(OptionsSpace.Options.SissleVersionMinor), Int32.Parse(OptionsSpace.Options.SissleVersionBuild), Int32.Parse(OptionsSpace.Options.SissleRevisionNumber) };
 
             Text = "File Transfer for the Amazon S3  -  IxdaTec  v " + Util.Ut.Version(iV);
 

@@ -4,7 +4,6 @@ using System.Collections;
 using System.IO;
 using System.Security.Cryptography;
 using System.Drawing;
-using Shell32;
 using S3Transfer;
 using AmazonFileSystem;
 using com.amazon.s3;

@@ -2261,7 +2261,9 @@ namespace S3Transfer.Forms
     }
     private void TransferStatus_Resize(object sender, EventArgs e)
     {
-      NumberScrollLines();
+      // The form can be scaled inside InitializeComponent, before lv exists.
+      if (lv != null)
+        NumberScrollLines();
     }
 
     /// <summary>

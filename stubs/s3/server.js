@@ -1,0 +1,113 @@
+// S3 stand-in for runs and tests: s3rver 3.7.1 on 127.0.0.1 with a data folder, plus what the
+// client calls and s3rver lacks: bucket and object ACLs (GET/PUT ?acl, and the canned ACL an
+// x-amz-acl header writes). The ACL a request writes is kept per bucket and key and answered back.
+// Usage: node server.js PORT DATADIR        Key pair: S3RVER / S3RVER (s3rver's default).
+'use strict';
+
+const S3rver = require('s3rver');
+const Router = require('@koa/router');
+const crypto = require('crypto');
+const S3Error = require('s3rver/lib/models/error');
+const { DUMMY_ACCOUNT } = require('s3rver/lib/models/account');
+
+const [port, directory] = process.argv.slice(2);
+const acls = new Map(); // "bucket/key" (key "" for the bucket) -> AccessControlPolicy XML
+
+const owner = `<ID>${DUMMY_ACCOUNT.id}</ID><DisplayName>${DUMMY_ACCOUNT.displayName}</DisplayName>`;
+const xsi = 'xmlns:xsi="http://www.w3.org/2001/XMLSchema-instance"';
+const grant = (grantee, permission) => `<Grant>${grantee}<Permission>${permission}</Permission></Grant>`;
+const user = `<Grantee ${xsi} xsi:type="CanonicalUser">${owner}</Grantee>`;
+const group = uri => `<Grantee ${xsi} xsi:type="Group"><URI>http://acs.amazonaws.com/groups/global/${uri}</URI></Grantee>`;
+const CANNED = {
+  private: [],
+  'public-read': [grant(group('AllUsers'), 'READ')],
+  'public-read-write': [grant(group('AllUsers'), 'READ'), grant(group('AllUsers'), 'WRITE')],
+  'authenticated-read': [grant(group('AuthenticatedUsers'), 'READ')],
+};
+
+function policy(canned) {
+  const grants = [grant(user, 'FULL_CONTROL')].concat(CANNED[canned] || []);
+  return '<?xml version="1.0" encoding="UTF-8"?>\n<AccessControlPolicy xmlns="http://s3.amazonaws.com/doc/2006-03-01/">' +
+    `<Owner>${owner}</Owner><AccessControlList>${grants.join('')}</AccessControlList></AccessControlPolicy>`;
+}
+
+async function target(ctx) {
+  const { bucket, key = '' } = ctx.params;
+  if (!(await ctx.store.getBucket(bucket))) throw new S3Error('NoSuchBucket', 'The specified bucket does not exist', { BucketName: bucket });
+  if (key && !(await ctx.store.existsObject(bucket, key))) throw new S3Error('NoSuchKey', 'The specified key does not exist.', { Key: key });
+  return `${bucket}/${key}`;
+}
+
+function readBody(ctx) {
+  return new Promise((resolve, reject) => {
+    let body = '';
+    ctx.req.setEncoding('utf8');
+    ctx.req.on('data', chunk => { body += chunk; });
+    ctx.req.on('end', () => resolve(body));
+    ctx.req.on('error', reject);
+  });
+}
+
+// s3rver signs the decoded key; S3 signs the path as it was sent. So the signature (header or
+// query string, V2) is checked here on the raw path, and s3rver's own check is told to let it by.
+const SUBRESOURCES = ['acl', 'location', 'logging', 'torrent', 'uploadId', 'uploads', 'partNumber', 'versionId', 'versioning', 'website', 'cors', 'tagging', 'delete'];
+function verify(ctx, next) {
+  const q = ctx.query;
+  let id, sig, date;
+  const auth = /^AWS ([^:]+):(.+)$/.exec(ctx.get('Authorization'));
+  if (auth) [, id, sig] = auth;
+  else if (q.Signature) {
+    [id, sig, date] = [q.AWSAccessKeyId, q.Signature, q.Expires];
+    if (Number(date) * 1000 < Date.now()) throw new S3Error('AccessDenied', 'Request has expired');
+  } else return next();
+  const secret = DUMMY_ACCOUNT.accessKeys.get(id);
+  if (!secret) throw new S3Error('InvalidAccessKeyId', 'The AWS Access Key Id you provided does not exist in our records.', { AWSAccessKeyId: id });
+  const amz = Object.keys(ctx.headers).filter(h => h.startsWith('x-amz-')).sort();
+  if (date === undefined) date = amz.includes('x-amz-date') ? '' : ctx.get('Date');
+  const sub = SUBRESOURCES.filter(n => n in q).sort().map(n => (q[n] ? `${n}=${q[n]}` : n));
+  const resource = ctx.originalUrl.split('?')[0] + (sub.length ? '?' + sub.join('&') : '');
+  const toSign = [ctx.method, ctx.get('Content-MD5'), ctx.get('Content-Type'), date]
+    .concat(amz.map(h => `${h}:${ctx.get(h).trim()}`), resource).join('\n');
+  if (crypto.createHmac('sha1', secret).update(toSign).digest('base64') !== sig)
+    throw new S3Error('SignatureDoesNotMatch', 'The request signature we calculated does not match the signature you provided. Check your key and signing method.', { StringToSign: toSign });
+  return next();
+}
+
+const aclRouter = new Router();
+aclRouter.get('/:bucket/:key*', async ctx => {
+  const id = await target(ctx);
+  ctx.type = 'application/xml';
+  ctx.body = acls.get(id) || policy('private');
+});
+aclRouter.put('/:bucket/:key*', async ctx => {
+  const id = await target(ctx);
+  const body = await readBody(ctx);
+  if (body.trim()) {
+    if (!/<AccessControlPolicy[\s>]/.test(body)) throw new S3Error('MalformedACLError', 'The XML you provided was not well-formed or did not validate against our published schema');
+    acls.set(id, body);
+  } else {
+    acls.set(id, policy(ctx.get('x-amz-acl') || 'private'));
+  }
+  ctx.status = 200;
+  ctx.body = '';
+});
+const aclRoutes = aclRouter.routes();
+
+// A PUT or copy of an object writes its ACL as S3 does (x-amz-acl, else private); a delete drops it.
+async function acl(ctx, next) {
+  if ('acl' in ctx.query) return aclRoutes(ctx, next);
+  await next();
+  const m = /^\/([^/]+)\/(.+)$/.exec(ctx.path);
+  if (!m || ctx.status >= 300) return;
+  const id = `${decodeURIComponent(m[1])}/${decodeURIComponent(m[2])}`;
+  if (ctx.method === 'DELETE') acls.delete(id);
+  else if (ctx.method === 'PUT') {
+    if (ctx.get('x-amz-acl')) acls.set(id, policy(ctx.get('x-amz-acl')));
+    else acls.delete(id);
+  }
+}
+
+const server = new S3rver({ address: '127.0.0.1', port: Number(port), directory, silent: true, allowMismatchedSignatures: true });
+// Before s3rver's router (the last middleware), so ?acl never reaches its 501 answers.
+server.middleware.splice(server.middleware.length - 1, 0, verify, acl);
+server.run().then(({ port: p }) => console.log(`S3 stand-in on 127.0.0.1:${p}, data in ${directory}`));

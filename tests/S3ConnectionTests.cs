@@ -1,0 +1,251 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using com.amazon.s3;
+using ExecuteWorkScheduleSpace;
+using OptionsSpace;
+using Util;
+using Xunit;
+
+namespace S3Transfer.Tests
+{
+    /// <summary>
+    /// The S3 connection against the stand-in (S3_STANDIN_PORT, key pair S3RVER/S3RVER), called
+    /// the way FileHandling calls it: names through Ut.EncodeBucketName / Ut.EncodeName.
+    /// </summary>
+    public class S3ConnectionTests
+    {
+        static readonly DateTime Stamp = new DateTime(2021, 6, 7, 8, 9, 10, DateTimeKind.Utc);
+        static readonly string Bucket = "conn" + DateTime.UtcNow.Ticks;
+        static bool made;
+
+        public S3ConnectionTests()
+        {
+            Properties.Settings.Default.S3Host = "127.0.0.1";
+            Properties.Settings.Default.S3Port = int.Parse(Environment.GetEnvironmentVariable("S3_STANDIN_PORT"));
+            Options.SSL = false;
+            Options.AwsAccessKeyId = "S3RVER";
+            Options.AwsSecretAccessKey = "S3RVER";
+            // as SpreadSecrets does
+            AWSAuthConnection.AwsAccessKeyId = Options.AwsAccessKeyId;
+            AWSAuthConnection.AwsSecretAccessKey = Options.AwsSecretAccessKey;
+            if (!made)
+            {
+                Conn().createBucket(Ut.EncodeBucketName(Bucket), "US", null).RespConnectionClose();
+                made = true;
+            }
+        }
+
+        static AWSAuthConnection Conn()
+        {
+            AWSAuthConnection conn = new AWSAuthConnection((ExecuteWorkSchedule)null);
+            conn.Init();
+            return conn;
+        }
+
+        static string LocalFile(byte[] data)
+        {
+            string path = Path.GetTempFileName();
+            File.WriteAllBytes(path, data);
+            return path;
+        }
+
+        static byte[] Data(int n)
+        {
+            byte[] data = new byte[n];
+            new Random(n).NextBytes(data);
+            return data;
+        }
+
+        static void Upload(string key, byte[] data)
+        {
+            Conn().UploadFile(Ut.EncodeBucketName(Bucket), Ut.EncodeName(key), LocalFile(data), Stamp, null);
+        }
+
+        [Fact]
+        public void UploadThenDownload_BringsBackBytesAndModifyDate()
+        {
+            byte[] data = Data(70000);
+            string key = "up/ä b+c.bin";
+            Options.Md5HashFileCheck = true;
+            Upload(key, data);
+
+            string local = Path.GetTempFileName();
+            DateTime modDate = DateTime.Now;
+            Conn().DownloadFile(Ut.EncodeBucketName(Bucket), Ut.EncodeName(key), local, ref modDate);
+
+            Assert.Equal(data, File.ReadAllBytes(local));
+            Assert.Equal(Stamp, modDate);
+            Assert.Equal(Stamp, Conn().GetMetadataDate(Bucket, key));
+        }
+
+        [Fact]
+        public void Listing_GivesKeysAndCommonPrefixes()
+        {
+            foreach (string k in new[] { "l/a.txt", "l/sub/b.txt", "l/sub/c.txt", "l/tub/d.txt", "m.txt" })
+                Upload(k, Data(10));
+
+            ListBucketResponse resp = Conn().listBucket(Ut.EncodeBucketName(Bucket), Ut.EncodeName("l/"), "", 0, Ut.EncodeName("/"), null);
+            Assert.Equal(new[] { "l/a.txt" }, resp.Entries.Cast<ListEntry>().Select(e => e.Key));
+            Assert.Equal(new[] { "l/sub/", "l/tub/" }, resp.CommonPrefixEntries.Cast<CommonPrefixEntry>().Select(p => p.Prefix));
+            Assert.False(resp.IsTruncated);
+            resp.RespConnectionClose();
+
+            resp = Conn().listBucket(Ut.EncodeBucketName(Bucket), Ut.EncodeName("l/sub/"), Ut.EncodeName("l/sub/b.txt"), 1, "", null);
+            Assert.Equal(new[] { "l/sub/c.txt" }, resp.Entries.Cast<ListEntry>().Select(e => e.Key));
+        }
+
+        [Fact]
+        public void CopyKeepsObjectAndMoveRemovesSource()
+        {
+            byte[] data = Data(300);
+            Upload("cp/src.txt", data);
+            string b = Ut.EncodeBucketName(Bucket);
+
+            Conn().Copy(b, Ut.EncodeName("cp/src.txt"), b, Ut.EncodeName("cp/copy.txt"), null, null);
+            Assert.Equal(Stamp, Conn().GetMetadataDate(Bucket, "cp/copy.txt"));
+
+            bool[] done = new bool[4];
+            Conn().Move(b, Ut.EncodeName("cp/copy.txt"), b, Ut.EncodeName("cp/moved.txt"), null, ref done, null);
+            Assert.True(done[0] && done[1]);
+            string local = Path.GetTempFileName();
+            DateTime modDate = DateTime.Now;
+            Conn().DownloadFile(b, Ut.EncodeName("cp/moved.txt"), local, ref modDate);
+            Assert.Equal(data, File.ReadAllBytes(local));
+            WebException gone = Assert.Throws<WebException>(() => Conn().GetMetadata(b, Ut.EncodeName("cp/copy.txt")));
+            Assert.Equal(HttpStatusCode.NotFound, ((HttpWebResponse)gone.Response).StatusCode);
+        }
+
+        [Fact]
+        public void ChangedMetadataIsReadBackAndKeepsTheDate()
+        {
+            Upload("meta.txt", Data(20));
+            // as ChangeMetadataFH does: the current set, with the user's additions
+            SortedList<string, string> meta = new SortedList<string, string>();
+            foreach (DictionaryEntry e in Conn().GetMetadata(Ut.EncodeBucketName(Bucket), Ut.EncodeName("meta.txt")))
+                meta.Add((string)e.Key, (string)e.Value);
+            meta.Add("colour", "blue");
+            meta.Add("x-amz-meta-size", "large");
+            Conn().ChangeMetaData(Ut.EncodeBucketName(Bucket), Ut.EncodeName("meta.txt"), meta, null);
+
+            SortedList read = Conn().GetMetadata(Ut.EncodeBucketName(Bucket), Ut.EncodeName("meta.txt"));
+            Assert.Equal("blue", read["x-amz-meta-colour"]);
+            Assert.Equal("large", read["x-amz-meta-size"]);
+            Assert.Equal(Stamp, Conn().GetMetadataDate(Bucket, "meta.txt"));
+        }
+
+        [Fact]
+        public void WrittenAclIsReadBack()
+        {
+            Upload("acl.txt", Data(5));
+            FileHandling fh = new FileHandling(null);
+            AccessControlList list = new AccessControlList { Owner = new Owner("123456789000", "S3rver") };
+            list.ACLs.Add("0", new ACL { GranteeType = ACL.TypeGrantee.Group, Uri = "http://acs.amazonaws.com/groups/global/AllUsers", Permission = "READ" });
+            list.ACLs.Add("1", new ACL { GranteeType = ACL.TypeGrantee.FullID, Owner = new Owner("123456789000", "S3rver"), Permission = "FULL_CONTROL" });
+            string xml;
+            fh.WriteAcls(Bucket, "acl.txt", list, out xml);
+
+            AccessControlList read = Conn().getACL(Ut.EncodeBucketName(Bucket), Ut.EncodeName("acl.txt"), null);
+            Assert.Equal("123456789000", read.Owner.Id);
+            ACL group = read.ACLs.Values.Single(a => a.GranteeType == ACL.TypeGrantee.Group);
+            Assert.Equal("READ", group.Permission);
+            Assert.Equal("http://acs.amazonaws.com/groups/global/AllUsers", group.Uri);
+            Assert.Equal("S3rver", read.ACLs.Values.Single(a => a.GranteeType == ACL.TypeGrantee.FullID).DisplayName);
+
+            fh.WriteAcls(Bucket, "", new AccessControlList { CanBtn = true, Canned = "public-read-write" }, out xml);
+            read = Conn().getACL(Ut.EncodeBucketName(Bucket), "", null);
+            Assert.Equal(new[] { "FULL_CONTROL", "READ", "WRITE" }, read.ACLs.Values.Select(a => a.Permission));
+        }
+
+        [Fact]
+        public void DownloadInSegmentsRebuildsTheFileAndResumesAfterABreak()
+        {
+            byte[] data = Data(3500);
+            string key = "big/seg file.bin";
+            Upload(key, data);
+            Options.SplitSize = 1000;
+
+            string local = Path.GetTempFileName();
+            Conn().DownloadFileInBits(Ut.EncodeBucketName(Bucket), key, local, data.Length, false);
+            Assert.Equal(data, File.ReadAllBytes(local));
+            Assert.Equal(Stamp, File.GetLastWriteTimeUtc(local));
+
+            // A download broken after its first segment, as the split folder records it.
+            string folder = Directory.GetCurrentDirectory() + "\\temp\\broken" + DateTime.UtcNow.Ticks;
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(folder + "\\manager.txt", Ut.EncodeBucketName(Bucket) + "\n" + key + "\n" + local + "\nprogress.txt\n");
+            File.WriteAllText(folder + "\\progress.txt", "0 1000 1\n1000 2000 0\n2000 3000 0\n3000 3500 0\n");
+            File.WriteAllBytes(folder + "\\seg file.bin", data.Take(1000).ToArray());
+            File.Delete(local);
+            Options.SplitsFolder = folder;
+            Conn().DownloadFileInBits("", "", "", 0, true);
+            Assert.Equal(data, File.ReadAllBytes(local));
+            Assert.False(Directory.Exists(folder));
+        }
+
+        [Fact]
+        public void CompressedEncryptedUploadComesBackPlain()
+        {
+            byte[] data = System.Text.Encoding.ASCII.GetBytes(string.Concat(Enumerable.Repeat("line of text ", 300)));
+            Options.CryptoStreamEncryptionType = Options.intRij;
+            Options.CryptoPassIV[Options.intRij].CryptoStreamInitialVector = "0123456789abcdef";
+            Options.CryptoPassIV[Options.intRij].CryptoStreamKeyPassword = "pass phrase";
+            Options.UseEncryption = true;
+            Options.AllowCompression = true;
+            try
+            {
+                Upload("enc.txt", data);
+            }
+            finally
+            {
+                Options.UseEncryption = false;
+                Options.AllowCompression = false;
+            }
+            QueryStringAuthGenerator gen = new QueryStringAuthGenerator(Options.AwsAccessKeyId, Options.AwsSecretAccessKey, false);
+            byte[] stored = new WebClient().DownloadData(gen.get(Bucket, "enc.txt", null));
+            Assert.True(stored.Length < data.Length / 4, "not compressed");
+            Assert.Equal(0, stored.Length % 16);
+            Assert.DoesNotContain("line of", System.Text.Encoding.ASCII.GetString(stored));
+
+            string local = Path.GetTempFileName();
+            DateTime modDate = DateTime.Now;
+            Conn().DownloadFile(Ut.EncodeBucketName(Bucket), "enc.txt", local, ref modDate);
+            Assert.Equal(data, File.ReadAllBytes(local));
+            Options.SplitSize = 50;
+            Conn().DownloadFileInBits(Ut.EncodeBucketName(Bucket), "enc.txt", local, stored.Length, false);
+            Assert.Equal(data, File.ReadAllBytes(local));
+        }
+
+        [Fact]
+        public void WrongSecretReachesTheErrorPath()
+        {
+            AWSAuthConnection.AwsSecretAccessKey = "not-the-secret";
+            AWSAuthConnection conn = Conn();
+            WebException ex = Assert.Throws<WebException>(() => conn.UploadFile(Ut.EncodeBucketName(Bucket), "denied.txt", LocalFile(Data(3)), Stamp, null));
+            Assert.Equal(HttpStatusCode.Forbidden, ((HttpWebResponse)ex.Response).StatusCode);
+            string msg = S3ExcLog.LogHandleWebException(ex, conn.LogRequest);
+            Assert.Contains("SignatureDoesNotMatch", msg);
+            Assert.Contains("PUT ", msg);
+            // a refused signature is not retried
+            int repeats = 3;
+            Assert.Throws<WebException>(() => S3ExcLog.HandleRepeatExceptions(ex, ref repeats));
+        }
+
+        [Fact]
+        public void SignedUrlFetchesTheObjectUntilItIsAltered()
+        {
+            byte[] data = Data(64);
+            Upload("link/ä.txt", data);
+            QueryStringAuthGenerator gen = new QueryStringAuthGenerator(Options.AwsAccessKeyId, Options.AwsSecretAccessKey, false);
+            gen.ExpiresIn = 120000;
+            string url = gen.get(Bucket, "link/ä.txt", null);
+
+            Assert.Equal(data, new WebClient().DownloadData(url));
+            WebException ex = Assert.Throws<WebException>(() => new WebClient().DownloadData(url.Replace("Expires=", "Expires=1")));
+            Assert.Equal(HttpStatusCode.Forbidden, ((HttpWebResponse)ex.Response).StatusCode);
+        }
+    }
+}
