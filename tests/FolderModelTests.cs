@@ -111,6 +111,8 @@ namespace S3Transfer.Tests
                 foreach (string key in new[] { "docs/", "docs/a.txt", "docs/sub/b.txt", "docs/" + Util.Ut.OldFileAsDirectory, "docs/old_$folder$", "top.txt" })
                     conn.UploadFile(bucket, key, key.EndsWith("/") ? null : file, when, null);
 
+                // A bucket list cached by an earlier test does not know the new bucket.
+                Cache.CacheItems.TrimCacheByOp(ThreadMessagesSpace.FHOperations.FHListFolder, "/$/");
                 Assert.Contains(new S3Folder("/$/").Items().Cast<IBaseFolderItem>(), i => i.Name == bucket && i.IsFolder && i.Path == "/$/" + bucket + "/");
                 Assert.True(Util.Ut.BucketInfo.ContainsKey(bucket));
 

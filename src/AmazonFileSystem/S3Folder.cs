@@ -156,7 +156,7 @@ namespace AmazonFileSystem
         }
 
         /// <summary>
-        /// The account's buckets; each gets a BucketClass in Ut.BucketInfo if it has none yet.
+        /// The account's buckets, each with a BucketClass in Ut.BucketInfo, then the external ones.
         /// </summary>
         static BaseFolderItems ListBuckets(AWSAuthConnection conn)
         {
@@ -180,6 +180,9 @@ namespace AmazonFileSystem
                     }
                 }
             }
+            // Buckets of other owners that the user added are listed after the account's own.
+            foreach (string name in Ut.ExternalBuckets)
+                items.FolderItemsAdd(new S3FolderItem(new BucketAndKeyName(Root + name + "/"), Ut.MyMinValue(), true, 0, ""));
             return items;
         }
 

@@ -91,7 +91,6 @@ namespace ExecuteWorkScheduleSpace
         {
             try
             {
-                Thread.CurrentThread.Name = "ThreadPool";
 
                 order = (Order)stateInfo;
 
@@ -457,7 +456,7 @@ namespace ExecuteWorkScheduleSpace
                             CommWithExecError(pAct);
                             return;
                         }
-                        if (Ut.IsExternalBucket(it.Name) == true)
+                        if (Ut.IsExternalBucket(Bucket) == true)
                         {
                             MessageBox.Show("The Bucket Name Same As An External Bucket", "Fail To Create Bucket", MessageBoxButtons.OK);
 

@@ -141,8 +141,12 @@ public class Client
 
     public void Stop()
     {
-        DisconnectNamedPipe(ClientHandle);
-        ClientHandle.Close();
+        // No handle yet when the server is stopped before it began listening.
+        if (ClientHandle != null)
+        {
+            DisconnectNamedPipe(ClientHandle);
+            ClientHandle.Close();
+        }
 
         running = false;
     }

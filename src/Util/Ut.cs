@@ -71,11 +71,12 @@ namespace Util
         }
 
         /// <summary>
-        /// The date of items that have none.
+        /// The date of items that have none: the OLE zero date (30 Dec 1899), whose year the panes
+        /// show as no date.
         /// </summary>
         public static DateTime MyMinValue()
         {
-            return DateTime.MinValue;
+            return DateTime.FromOADate(0);
         }
 
         /// <summary>

@@ -25,6 +25,8 @@ extern MonoObject *mono_runtime_invoke(void *method, void *obj, void **params, M
 extern void *mono_string_new(void *domain, const char *text);
 extern uint32_t mono_gchandle_new(MonoObject *obj, int pinned);
 extern void *mono_object_unbox(MonoObject *obj);
+extern void *mono_threads_enter_gc_unsafe_region(void **stackdata);
+extern void mono_threads_exit_gc_unsafe_region(void *cookie, void **stackdata);
 
 static int last_error;
 static int listener = -1;
@@ -39,21 +41,22 @@ static const char *pipe_path(const char *name, char *out, size_t size)
 
 /* A descriptor opened by Mono on /dev/null. Its stream and handle are kept alive and never
    finalized, so that nothing but the server closes the descriptor. */
-static intptr_t mono_opened_descriptor(void)
+static intptr_t runtime_opened_descriptor(void)
 {
     void *domain = mono_get_root_domain();
     mono_thread_attach(domain);
     void *corlib = mono_get_corlib();
     void *open = mono_method_desc_search_in_image(mono_method_desc_new(
-        "System.IO.File:Open(string,System.IO.FileMode,System.IO.FileAccess)", 1), corlib);
+        "System.IO.File:Open(string,System.IO.FileMode,System.IO.FileAccess,System.IO.FileShare)", 1), corlib);
     void *handle = mono_method_desc_search_in_image(mono_method_desc_new(
         "System.IO.FileStream:get_Handle()", 1), corlib);
     void *safeHandle = mono_method_desc_search_in_image(mono_method_desc_new(
         "System.IO.FileStream:get_SafeFileHandle()", 1), corlib);
     void *keep = mono_method_desc_search_in_image(mono_method_desc_new(
         "System.GC:SuppressFinalize(object)", 1), corlib);
-    int mode = 3 /* FileMode.Open */, access = 3 /* FileAccess.ReadWrite */;
-    void *args[3] = { mono_string_new(domain, "/dev/null"), &mode, &access };
+    /* Shared, so that the next instance's open is not refused while this one is in use. */
+    int mode = 3 /* FileMode.Open */, access = 3 /* FileAccess.ReadWrite */, share = 3 /* ReadWrite */;
+    void *args[4] = { mono_string_new(domain, "/dev/null"), &mode, &access, &share };
     MonoObject *exc = NULL;
     MonoObject *stream = mono_runtime_invoke(open, NULL, args, &exc);
     if (exc || !stream)
@@ -65,6 +68,16 @@ static intptr_t mono_opened_descriptor(void)
     mono_gchandle_new(stream, 0);
     MonoObject *boxed = mono_runtime_invoke(handle, stream, NULL, &exc);
     return exc ? -1 : *(intptr_t *)mono_object_unbox(boxed);
+}
+
+/* The server's call arrives in GC-safe mode: the runtime is entered in GC-unsafe mode. */
+static intptr_t mono_opened_descriptor(void)
+{
+    void *stackdata;
+    void *cookie = mono_threads_enter_gc_unsafe_region(&stackdata);
+    intptr_t fd = runtime_opened_descriptor();
+    mono_threads_exit_gc_unsafe_region(cookie, &stackdata);
+    return fd;
 }
 
 intptr_t CreateNamedPipe(const char *name, uint32_t openMode, uint32_t pipeMode, uint32_t maxInstances,

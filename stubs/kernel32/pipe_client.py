@@ -3,10 +3,11 @@
 
 Connects to the server's pipe (\\\\.\\pipe\\NAME, a Unix-domain socket at /tmp/NAME under the
 kernel32 stand-in), sends one command in the XML that VectorCommands.ProcessXML reads, in UTF-16
-as the server decodes it, and prints the answer.
+as the server decodes it, and prints the answer. Each item is a Details entry: its location (S3 or
+PC), its name and the current folder.
 
-    python3 pipe_client.py SOCKET COMMAND S3|PC NAME [CURRENTDIR]
-    e.g. python3 pipe_client.py /tmp/NAME List S3 /$/mybucket/
+    python3 pipe_client.py SOCKET COMMAND LOC NAME CURRENTDIR [LOC NAME CURRENTDIR ...]
+    e.g. python3 pipe_client.py /tmp/NAME List S3 /$/mybucket/ /$/
 where NAME is the last part of the server's pipe name (PipeServer.Server.PipeName).
 """
 import argparse
@@ -16,15 +17,14 @@ from xml.sax.saxutils import escape
 parser = argparse.ArgumentParser()
 parser.add_argument('socket')
 parser.add_argument('command')
-parser.add_argument('loc')
-parser.add_argument('name')
-parser.add_argument('currentdir', nargs='?', default='')
+parser.add_argument('items', nargs='+', help='LOC NAME CURRENTDIR, repeated')
 args = parser.parse_args()
+items = [args.items[i:i + 3] for i in range(0, len(args.items), 3)]
 
 root = 'IxdaTec'  # the root element the server's ProcessXML looks for
-xml = ('<%s><Command>%s</Command><Details><Loc>%s</Loc><CurrentDir>%s</CurrentDir><Name>%s</Name>'
-       '</Details><More>-1</More></%s>' % (root, escape(args.command), escape(args.loc),
-                                          escape(args.currentdir), escape(args.name), root))
+details = ''.join('<Details><Loc>%s</Loc><Name>%s</Name><CurrentDir>%s</CurrentDir></Details>'
+                  % tuple(escape(v) for v in item) for item in items)
+xml = '<%s><Command>%s</Command>%s<More>-1</More></%s>' % (root, escape(args.command), details, root)
 with socket.socket(socket.AF_UNIX) as s:
     s.connect(args.socket)
     s.sendall(xml.encode('utf-16-le'))

@@ -230,7 +230,7 @@ namespace S3Transfer.Forms
             // The parent of the system directory is treated as the Windows folder. Synchronising
             // anywhere under it is allowed only when the local side is master, so local files
             // there are never overwritten.
-            if (OptionsSpace.Options.SynchType != Syncher.SynchTypes.LocalMaster && curDir.StartsWith(parentOfFile))
+            if (OptionsSpace.Options.SynchType != Syncher.SynchTypes.LocalMaster && parentOfFile != "" && curDir.StartsWith(parentOfFile))
             {
                 MessageBox.Show("Synchronising to the Windows folder is only allowed in Synchronise Local is Master mode.", "Operation not allowed", MessageBoxButtons.OK);
                 return;
@@ -460,7 +460,7 @@ namespace S3Transfer.Forms
             // Downloads into anything under the parent of the system directory are always refused.
             // The parent of that parent is taken as the root folder, which needs only a
             // confirmation.
-            if (curDir.StartsWith(parentOfFolder))
+            if (parentOfFolder != "" && curDir.StartsWith(parentOfFolder))
             {
                 MessageBox.Show(
                     "Copying directly to the Windows folder is not allowed. \n"

@@ -58,6 +58,8 @@ namespace S3Transfer.Forms
             // dialog, so that it locks to the credentials just entered.
             ActiveLockAccess();
 
+            localFileSystem.AST = this;
+            s3RemoteFileSystem.AST = this;
             _lvwItemComparer = new FolderItemComparer();
             folderViewer = new FolderViewerDialog();
 

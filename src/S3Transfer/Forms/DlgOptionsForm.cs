@@ -29,6 +29,7 @@ namespace S3Transfer.Forms
         ComboBox synchType, canned, mode, cipher;
         CryptoPassIVEntry[] cryptoPassIV;
         int shownCipher = -1;
+        int column;
 
         // Cipher names against the CryptoPassIV indexes of Options.
         static readonly string[] cipherNames = { "DES", "RC2", "Rijndael", "TripleDES" };
@@ -37,7 +38,6 @@ namespace S3Transfer.Forms
         public DlgOptionsForm()
         {
             Text = "Options";
-            AutoScroll = true;
 
             accessID = AddText("Access Key ID");
             secretKey = AddText("Secret Access Key");
@@ -93,11 +93,24 @@ namespace S3Transfer.Forms
             Button test = AddRow("Access codes", new Button());
             test.Text = "Test Access";
             test.Click += delegate { TestAccess(); };
-            DlgLayout.Buttons(this, y, "OK", true).DialogResult = DialogResult.Yes;
-            ClientSize = new Size(ClientSize.Width, 600);
+            DlgLayout.Buttons(this, RowsPerColumn * 28 + 12, "OK", true).DialogResult = DialogResult.Yes;
         }
 
-        T AddRow<T>(string label, T c) where T : Control { return DlgLayout.Row(this, label, c, ref y); }
+        // The rows stand in two columns, so that the dialog fits on the screen without scrolling.
+        const int RowsPerColumn = 26;
+
+        T AddRow<T>(string label, T c) where T : Control
+        {
+            if (y >= RowsPerColumn * 28 + 12)
+            {
+                y = 12;
+                column = 470;
+            }
+            DlgLayout.Row(this, label, c, ref y);
+            Controls[Controls.Count - 2].Left += column;
+            c.Left += column;
+            return c;
+        }
         TextBox AddText(string label) { return AddRow(label, new TextBox()); }
         CheckBox AddCheck(string label) { return AddRow(label, new CheckBox()); }
 

@@ -1,0 +1,87 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using com.amazon.s3;
+using Xunit;
+
+namespace S3Transfer.Tests
+{
+    /// <summary>
+    /// The pipe command server as the program starts it (PipeToNSE on), spoken to by the example
+    /// client of stubs/kernel32 over the kernel32 stand-in's socket.
+    /// </summary>
+    [Collection("MainWindow")]
+    public class PipeServerTests
+    {
+        private readonly MainWindowFixture w;
+        private readonly string bucket = "pipe-" + DateTime.Now.Ticks;
+
+        public PipeServerTests(MainWindowFixture fixture)
+        {
+            w = fixture;
+            w.Put(bucket, "");
+        }
+
+        private string Send(string command, params string[] items)
+        {
+            string root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../.."));
+            string pipe = w.Form.Tc.Pipe.PipeName;
+            string socket = "/tmp/" + pipe.Substring(pipe.LastIndexOf('\\') + 1);
+            string answer = "";
+            // The server begins listening a moment after the window starts.
+            for (int i = 0; i < 50 && answer == ""; i++)
+            {
+                if (i > 0)
+                    Thread.Sleep(200);
+                answer = Client(root, socket, command, items);
+            }
+            return answer;
+        }
+
+        private static string Client(string root, string socket, string command, string[] items)
+        {
+            ProcessStartInfo psi = new ProcessStartInfo("python3", string.Join(" ",
+                new[] { Path.Combine(root, "stubs/kernel32/pipe_client.py"), socket, command }.Concat(items).Select(a => "'" + a + "'")))
+            { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
+            using (Process p = Process.Start(psi))
+            {
+                string answer = p.StandardOutput.ReadToEnd();
+                Assert.True(p.WaitForExit(60000));
+                return answer;
+            }
+        }
+
+        private string[] Keys()
+        {
+            return new AWSAuthConnection(null).listBucket(bucket, "", null, 1000, null, null).Entries
+                .Cast<ListEntry>().Select(e => e.Key).ToArray();
+        }
+
+        [Fact]
+        public void ListAnswersWithTheKeysOfABucket()
+        {
+            w.Put(bucket + "/a.txt", "a");
+            w.Put(bucket + "/b.txt", "bb");
+            string answer = Send("List", "S3", "/$/" + bucket + "/", "/$/");
+            Assert.Contains("<Name>a.txt</Name>", answer);
+            Assert.Contains("<Name>b.txt</Name><Size>2</Size>", answer);
+        }
+
+        [Fact]
+        public void MkDirMakesTheFolderOnTheStandIn()
+        {
+            Assert.Contains("<Summary>ok</Summary>", Send("S3MkDir", "S3", "newdir", "/$/" + bucket + "/"));
+            Assert.Contains("newdir/", Keys());
+        }
+
+        [Fact]
+        public void UnknownCommandWordIsAnsweredThroughTheErrorCommand()
+        {
+            string answer = Send("NoSuchCommand", "S3", "/$/", "/$/");
+            Assert.Contains("<Results><Summary>", answer);
+            Assert.DoesNotContain("<Value>", answer);
+        }
+    }
+}

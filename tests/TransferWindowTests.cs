@@ -1,0 +1,189 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Windows.Forms;
+using ExecuteWorkScheduleSpace;
+using S3Transfer.Forms;
+using WindowForms;
+using Xunit;
+
+namespace S3Transfer.Tests
+{
+    /// <summary>
+    /// The transfer-status window of an upload: what it lists, what its ticks leave out of the
+    /// run, its counters, its retry list, and the recovery of a segmented download.
+    /// </summary>
+    [Collection("MainWindow")]
+    public class TransferWindowTests
+    {
+        private readonly MainWindowFixture w;
+
+        public TransferWindowTests(MainWindowFixture fixture)
+        {
+            w = fixture;
+        }
+
+        /// <summary>Opens the upload of folder dir (selected in its parent) into bucket.</summary>
+        TransferStatus Upload(string bucket, string dir)
+        {
+            Driver.Remote(w, bucket + "/");
+            FileSystemListView local = w.Pane("localFileSystem");
+            w.On(() => local.NewFolderView(Path.GetDirectoryName(dir), FileSystemListView.FileSystem.Shell));
+            w.WaitIdle(local);
+            Driver.Select(w, local, Path.GetFileName(dir));
+            ITransferStatus before = w.On(() => w.Form.Tranny);
+            Driver.Handler(w, "LocalToRemote_Click", Driver.Ok);
+            return Driver.Window(w, before);
+        }
+
+        static string Folder(string prefix, params string[] files)
+        {
+            string dir = Path.Combine(Path.GetTempPath(), prefix + Guid.NewGuid().ToString("N").Substring(0, 8));
+            foreach (string f in files)
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(dir, f)));
+                File.WriteAllText(Path.Combine(dir, f), f);
+            }
+            return dir;
+        }
+
+        static ThreeStateTreeNode Node(TreeNodeCollection nodes, string tag)
+        {
+            foreach (ThreeStateTreeNode n in nodes)
+            {
+                if ((string)n.Tag == tag)
+                    return n;
+                ThreeStateTreeNode found = Node(n.Nodes, tag);
+                if (found != null)
+                    return found;
+            }
+            return null;
+        }
+
+        [Fact]
+        public void TicksChooseWhatRunsAndTheCountersReachTheTotals()
+        {
+            string bucket = Driver.Bucket(w, "tw");
+            string dir = Folder("up", "a.txt", "bb.txt", Path.Combine("sub", "ccc.txt"));
+            TransferStatus ts = Upload(bucket, dir);
+            ThreeStateThreeView tree = w.On(() => (ThreeStateThreeView)ts.Controls.Find("transferTreeView", true)[0]);
+            string[] keys = w.On(() => ts.OriginalSortExtrasItems.Keys.ToArray());
+            string Key(string end) => keys.Single(k => k.Replace('\\', '/').EndsWith(end));
+
+            // The list holds the folder and its files, the tree the folder and its sub-folder.
+            Assert.Equal(5, keys.Length);
+            string a = Key("/a.txt"), b = Key("/bb.txt"), c = Key("/sub/ccc.txt");
+            ThreeStateTreeNode folderNode = w.On(() => Node(tree.Nodes, Key(Path.GetFileName(dir))));
+            Assert.NotNull(folderNode);
+            Assert.NotNull(w.On(() => Node(folderNode.Nodes, Key("/sub"))));
+
+            // Unticking the folder in the tree unticks all it holds; ticking one file again ticks
+            // its folder, whose tree node becomes indeterminate.
+            w.On(() => folderNode.Checked = false);
+            Assert.False(w.On(() => ts.OriginalSortExtrasItems.Values.Any(x => x.check)));
+            w.On(() => ts.OriginalSortExtrasItems[a].item.Checked = true);
+            Assert.Equal(ThreeState.Indeterminate, w.On(() => folderNode.ThreeStateChecked));
+            Assert.True(w.On(() => ts.OriginalSortExtrasItems[a].check));
+            Assert.False(w.On(() => ts.OriginalSortExtrasItems[b].check || ts.OriginalSortExtrasItems[c].check));
+
+            // The counters are read as the window closes, before it clears them.
+            long[] counters = null;
+#pragma warning disable CS0618
+            w.On(() => ts.Closing += (s, e) => counters = new[] { TransferStatusInfo.CurrentTotalBytes, TransferStatusInfo.TotalSumBytes });
+#pragma warning restore CS0618
+            w.On(() => ts.continueButtonAction());
+            string remote = bucket + "/" + Path.GetFileName(dir) + "/";
+            Driver.WaitFor(() => Driver.Head(w, remote + "a.txt") == HttpStatusCode.OK, "ticked file not uploaded");
+            Driver.WaitFor(() => counters != null, "window not closed");
+            Assert.Equal(new long[] { 5, 5 }, counters);
+            Assert.Equal(HttpStatusCode.NotFound, Driver.Head(w, remote + "bb.txt"));
+            Assert.Equal(HttpStatusCode.NotFound, Driver.Head(w, remote + "sub/ccc.txt"));
+            Directory.Delete(dir, true);
+        }
+
+        [Fact]
+        public void FailedOrderComesBackInTheRetryList()
+        {
+            string bucket = Driver.Bucket(w, "rt");
+            string dir = Folder("rt", "ok.txt", "gone.txt");
+            int repeats = OptionsSpace.Options.Repeats;
+            OptionsSpace.Options.Repeats = 1;
+            try
+            {
+                TransferStatus ts = Upload(bucket, dir);
+                // Listed, then lost before the run: its upload fails.
+                File.Delete(Path.Combine(dir, "gone.txt"));
+                Action stop = Driver.Answer(w, Driver.Ok);
+                w.On(() => ts.continueButtonAction());
+                Button cont = w.On(() => (Button)ts.Controls.Find("continueButton", true)[0]);
+                // The failure is told in a message box, then offered for a retry.
+                Driver.WaitFor(() => w.On(() => cont.Text) == "Retry", "no retry offered");
+                stop();
+
+                string[] left = w.On(() => ts.OriginalSortExtrasItems.Keys.ToArray());
+                Assert.Single(left);
+                Assert.EndsWith("gone.txt", left[0]);
+                Assert.Equal(HttpStatusCode.OK, Driver.Head(w, bucket + "/" + Path.GetFileName(dir) + "/ok.txt"));
+                w.On(() => ((Button)ts.Controls.Find("stop", true)[0]).PerformClick());
+                Driver.WaitFor(() => w.On(() => w.Form.Tranny) == null || ts.IsDisposed, "window not closed");
+            }
+            finally
+            {
+                OptionsSpace.Options.Repeats = repeats;
+                Directory.Delete(dir, true);
+            }
+        }
+
+        [Fact]
+        public void RecoveryDialogListsTheSplitDownloadLeftUnderTemp()
+        {
+            string bucket = Driver.Bucket(w, "rg");
+            string key = "big" + Guid.NewGuid().ToString("N").Substring(0, 8) + ".bin";
+            w.Put(bucket + "/" + key, new string('x', 3000));
+            string target = Folder("rg");
+            Directory.CreateDirectory(target);
+            long split = OptionsSpace.Options.SplitSize;
+            int repeats = OptionsSpace.Options.Repeats;
+            OptionsSpace.Options.SplitSize = 1000;
+            OptionsSpace.Options.Repeats = 1;
+            try
+            {
+                FileSystemListView remote = Driver.Remote(w, bucket + "/");
+                FileSystemListView local = w.Pane("localFileSystem");
+                w.On(() => local.NewFolderView(target, FileSystemListView.FileSystem.Shell));
+                w.WaitIdle(local);
+                Driver.Select(w, remote, key);
+                ITransferStatus before = w.On(() => w.Form.Tranny);
+                Driver.Handler(w, "rangeButton_Click", Driver.Ok);
+                TransferStatus ts = Driver.Window(w, before);
+                // The key goes before its segments are fetched: the download stops with its
+                // state left under temp.
+                new WebClient().UploadString("http://127.0.0.1:" + w.Port + "/" + bucket + "/" + key, "DELETE", "");
+                Action stop = Driver.Answer(w, Driver.Ok);
+                w.On(() => ts.continueButtonAction());
+                Driver.WaitFor(() => w.On(() => ts.InfoBox).Contains("Retry Download"), "download did not stop");
+                w.On(() => ((Button)ts.Controls.Find("stop", true)[0]).PerformClick());
+                stop();
+
+                string[][] rows = null;
+                Driver.Handler(w, "retryDownloadToolStripMenuItem_Click", f =>
+                {
+                    rows = Driver.Find<ListView>(f, "chooseView").Items.Cast<ListViewItem>()
+                        .Select(i => new[] { i.Name, i.SubItems[1].Text, i.SubItems[2].Text }).ToArray();
+                    f.Close();
+                });
+                string[] row = rows.Single(r => File.ReadAllText(Path.Combine(r[0].Replace('\\', '/'), "manager.txt")).Contains(key));
+                Assert.Equal(new[] { "Ok", "Ok" }, row.Skip(1));
+                Directory.Delete(row[0].Replace('\\', '/'), true);
+            }
+            finally
+            {
+                OptionsSpace.Options.SplitSize = split;
+                OptionsSpace.Options.Repeats = repeats;
+                Directory.Delete(target, true);
+            }
+        }
+    }
+}
