@@ -77,6 +77,17 @@ namespace S3Transfer.Tests
         }
 
         [Fact]
+        public void PCToS3UploadsAFile()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "pipe" + DateTime.Now.Ticks);
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(Path.Combine(dir, "up.txt"), "uploaded");
+            Assert.Contains("<Summary>ok</Summary>", Send("PCToS3", "S3", "", "/$/" + bucket + "/", "PC", Path.Combine(dir, "up.txt"), dir));
+            Driver.WaitFor(() => Keys().Contains("up.txt"), "file not uploaded");
+            Directory.Delete(dir, true);
+        }
+
+        [Fact]
         public void UnknownCommandWordIsAnsweredThroughTheErrorCommand()
         {
             string answer = Send("NoSuchCommand", "S3", "/$/", "/$/");
