@@ -117,12 +117,18 @@ namespace S3Transfer.Tests
         public static FileSystemListView Remote(MainWindowFixture w, string path)
         {
             FileSystemListView pane = w.Pane("s3RemoteFileSystem");
-            w.On(() =>
+            string full = path == "/$/" ? path : "/$/" + path;
+            // The pane ignores a navigation while it is locked: open the folder until it is there.
+            WaitFor(() =>
             {
-                Cache.CacheItems.TrimCacheByOp(ThreadMessagesSpace.FHOperations.FHListFolder, path == "/$/" ? path : "/$/" + path);
-                pane.NewFolderView(path, FileSystemListView.FileSystem.S3);
-            });
-            w.WaitIdle(pane);
+                w.On(() =>
+                {
+                    Cache.CacheItems.TrimCacheByOp(ThreadMessagesSpace.FHOperations.FHListFolder, full);
+                    pane.NewFolderView(path, FileSystemListView.FileSystem.S3);
+                });
+                w.WaitIdle(pane);
+                return w.On(() => pane.CurrentDir) == full;
+            }, "folder not opened: " + full, 30);
             return pane;
         }
 
