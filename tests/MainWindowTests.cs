@@ -180,7 +180,7 @@ namespace S3Transfer.Tests
             FreshSettings();
             Properties.Settings set = Properties.Settings.Default;
             string bucket = "mainwindow" + DateTime.Now.Ticks;
-            PutBucket(set.S3Host + ":" + set.S3Port, bucket);
+            MainWindowFixture.SignedPut(bucket, "");
 
             OnUiThread(() =>
             {
@@ -217,20 +217,6 @@ namespace S3Transfer.Tests
                 form.Close();
                 Assert.True(central.Join(5000) && db.Join(5000), "closing left the threads running");
             });
-        }
-
-        /// <summary>Creates a bucket in the stand-in (signed PUT).</summary>
-        static void PutBucket(string host, string bucket)
-        {
-            string date = DateTime.UtcNow.ToString("r");
-            string toSign = "PUT\n\n\n\nx-amz-date:" + date + "\n/" + bucket;
-            string sig = Convert.ToBase64String(new HMACSHA1(Encoding.UTF8.GetBytes(Key)).ComputeHash(Encoding.UTF8.GetBytes(toSign)));
-            HttpWebRequest req = (HttpWebRequest)WebRequest.Create("http://" + host + "/" + bucket);
-            req.Method = "PUT";
-            req.Headers.Add("x-amz-date", date);
-            req.ContentLength = 0;
-            req.Headers.Add("Authorization", "AWS " + Key + ":" + sig);
-            req.GetResponse().Close();
         }
     }
 }

@@ -173,25 +173,10 @@ namespace S3Transfer.Tests
         }
 
         /// <summary>Stores body at path on the stand-in with a plain signed PUT.</summary>
-        static void Put(string path, string body)
-        {
-            HttpWebRequest req = (HttpWebRequest)WebRequest.Create("http://127.0.0.1:" + Environment.GetEnvironmentVariable("S3_STANDIN_PORT") + "/" + path);
-            req.Method = "PUT";
-            string date = DateTime.UtcNow.ToString("r");
-            req.Headers["x-amz-date"] = date;
-            string sig = Convert.ToBase64String(new HMACSHA1(Encoding.UTF8.GetBytes(Key)).ComputeHash(Encoding.UTF8.GetBytes("PUT\n\n\n\nx-amz-date:" + date + "\n/" + path)));
-            req.Headers["Authorization"] = "AWS " + Key + ":" + sig;
-            byte[] data = Encoding.UTF8.GetBytes(body);
-            req.ContentLength = data.Length;
-            using (Stream s = req.GetRequestStream())
-                s.Write(data, 0, data.Length);
-            req.GetResponse().Close();
-        }
-
         [Fact]
         public void CheckUpdates_FindsOnlyAHigherVersionNewer()
         {
-            try { Put("updates", ""); }
+            try { MainWindowFixture.SignedPut("updates", ""); }
             catch (WebException) { } // made by an earlier run
             WithWindow(form =>
             {
@@ -203,14 +188,14 @@ namespace S3Transfer.Tests
                 string[] mine = { Options.SissleVersionMajor, Options.SissleVersionMinor, Options.SissleVersionBuild, Options.SissleRevisionNumber };
                 int revision = int.Parse(mine[3]);
 
-                Put("updates/version.txt", string.Join("\n", mine) + "\nhttp://example.org/download\n");
+                MainWindowFixture.SignedPut("updates/version.txt", string.Join("\n", mine) + "\nhttp://example.org/download\n");
                 Assert.False(form.CheckUpdates(), "same version");
-                Put("updates/version.txt", mine[0] + "\n" + mine[1] + "\n" + mine[2] + "\n" + (revision - 1) + "\nhttp://example.org/download\n");
+                MainWindowFixture.SignedPut("updates/version.txt", mine[0] + "\n" + mine[1] + "\n" + mine[2] + "\n" + (revision - 1) + "\nhttp://example.org/download\n");
                 Options.LastUpdateDate = DateTime.MinValue;
                 Assert.False(form.CheckUpdates(), "older revision");
                 Assert.True(Options.LastUpdateDate > DateTime.Now.AddMinutes(-5), "the check was not stamped");
 
-                Put("updates/version.txt", mine[0] + "\n" + (int.Parse(mine[1]) + 1) + "\n0\n0\nhttp://example.org/download\n");
+                MainWindowFixture.SignedPut("updates/version.txt", mine[0] + "\n" + (int.Parse(mine[1]) + 1) + "\n0\n0\nhttp://example.org/download\n");
                 bool linkShown = false;
                 System.Windows.Forms.Timer closer = new System.Windows.Forms.Timer { Interval = 200 };
                 closer.Tick += delegate

@@ -108,7 +108,13 @@ namespace S3Transfer.Tests
         /// <summary>Stores an object on the stand-in with a plain signed PUT.</summary>
         public void Put(string path, string body)
         {
-            HttpWebRequest req = (HttpWebRequest)WebRequest.Create("http://127.0.0.1:" + Port + "/" + path);
+            SignedPut(path, body);
+        }
+
+        /// <summary>The same PUT, for tests that run without the shared window.</summary>
+        public static void SignedPut(string path, string body)
+        {
+            HttpWebRequest req = (HttpWebRequest)WebRequest.Create("http://127.0.0.1:" + Environment.GetEnvironmentVariable("S3_STANDIN_PORT") + "/" + path);
             req.Method = "PUT";
             string date = DateTime.UtcNow.ToString("r");
             req.Headers["x-amz-date"] = date;
