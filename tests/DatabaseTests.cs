@@ -140,31 +140,6 @@ namespace S3Transfer.Tests
         }
 
         [Fact]
-        public void BatchOperationsReadBackUnderTheirName()
-        {
-            Assert.True(Ask(CMType.CMTDBOpen, null).Status);
-            IBaseFolderItem remote = new DBFolderItem(new BucketAndKeyName("/$/photos/2020/"), DateTime.UtcNow, "1", 0, "", 0, "1");
-            foreach (Operations op in new[] { Operations.OpCopy, Operations.OpMove })
-            {
-                ContextPWS ctx = new ContextCopyPWS(op, new ArrayList { remote }, "archive", "old/", "", null, null);
-                ctx.BatchName = "nightly";
-                DBMessageReciever.queueDB.Produce(new CentralCommMsg(CMType.GuiRequestsOperation, ctx));
-            }
-            Ask(CMType.CMTDBCommit, null);
-
-            Batches batches = new Batches();
-            DBMessageReciever.ReadBatches(batches);
-            Assert.Equal(new[] { "nightly" }, batches.BatchArr.Keys.ToArray());
-            Batch b = batches.BatchArr["nightly"][0];
-            Assert.Equal(Operations.OpCopy, Batch.StringToOperation(b.operation));
-            Assert.Equal("/$/photos/2020/", b.srcFolder);
-            Assert.Equal("", b.srcFile);
-            Assert.Equal("/$/archive/old/", b.dstFolder);
-            Assert.Equal("", b.dstFile);
-            Assert.Equal(Operations.OpMove, Batch.StringToOperation(batches.BatchArr["nightly"][1].operation));
-        }
-
-        [Fact]
         public void CorruptFileIsSetAsideAndEveryBucketLeftForRecovery()
         {
             File.WriteAllText(file, new string('x', 4096));

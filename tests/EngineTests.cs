@@ -256,7 +256,7 @@ namespace S3Transfer.Tests
 
                 Assert.True(msg.abort);
                 int landed = Enumerable.Range(0, 40).Count(i => Exists(bucket, "in/many/f" + i + ".bin"));
-                Assert.InRange(landed, 0, 39);
+                Assert.True(landed < 40, landed + " of 40 files landed after the abort");
             }
             finally
             {

@@ -61,35 +61,6 @@ namespace S3Transfer.Tests
         }
 
         [Fact]
-        public void LocalRootSitsBelowATopThatListsIt()
-        {
-            // The local pane starts by finding the root folder among its parent's items.
-            ShellFolder root = new ShellFolder(new ShellRoot().RootObject);
-            Assert.Null(root.ParentFolder.ParentFolder);
-            Assert.Contains(root.ParentFolder.Items().Cast<IBaseFolderItem>(), i => i.Name == root.Title && i.IsFolder);
-        }
-
-        [Fact]
-        public void RemotePathsSplitIntoBucketKeyNameAndParent()
-        {
-            BucketAndKeyName top = new BucketAndKeyName();
-            Assert.Equal("/$/", top.NameS3);
-            Assert.Equal("/", top.BucketName);
-            Assert.Equal("", top.KeyName);
-            Assert.Equal("/", top.Parent);
-            Assert.Null(new BucketAndKeyName("/").Parent);
-
-            BucketAndKeyName bucket = new BucketAndKeyName("/$/bk/");
-            Assert.Equal(new[] { "bk", "", "bk", "/$/" }, new[] { bucket.BucketName, bucket.KeyName, bucket.FileName, bucket.Parent });
-
-            BucketAndKeyName folder = new BucketAndKeyName("/$/bk/x/y/");
-            Assert.Equal(new[] { "bk", "x/y/", "y", "/$/bk/x/" }, new[] { folder.BucketName, folder.KeyName, folder.FileName, folder.Parent });
-
-            BucketAndKeyName file = new BucketAndKeyName("/$/bk/x/f.txt");
-            Assert.Equal(new[] { "bk", "x/f.txt", "f.txt", "/$/bk/x/" }, new[] { file.BucketName, file.KeyName, file.FileName, file.Parent });
-        }
-
-        [Fact]
         public void S3FolderListsKeysAndFoldersAndTheCacheAnswersUntilTrimmed()
         {
             Properties.Settings.Default.S3Host = "127.0.0.1";

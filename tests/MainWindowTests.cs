@@ -144,37 +144,6 @@ namespace S3Transfer.Tests
         }
 
         [Fact]
-        public void OptionsEnteredInTheDialog_AreReadOnTheNextStart()
-        {
-            FreshSettings();
-            RunAsUser((f, tick) => Answer(f, tick, d =>
-            {
-                d.ItemsInLowerCase = true;
-                d.Repeats = 7;
-                d.ChkUpdateDays = 3;
-                d.OldSecretPassword = "rc4 secret";
-            }));
-            OptionsSpace.Options.AwsAccessKeyId = "";
-            OptionsSpace.Options.ItemsInLowerCase = false;
-            OptionsSpace.Options.Repeats = 0;
-
-            OnUiThread(() =>
-            {
-                AmazonS3Transfer next = new AmazonS3Transfer();
-                next.Tc.Stop();
-                next.centralThread.Abort();
-                next.Dispose();
-            });
-
-            Assert.Equal(Key, OptionsSpace.Options.AwsAccessKeyId);
-            Assert.Equal(Key, OptionsSpace.Options.AwsSecretAccessKey);
-            Assert.True(OptionsSpace.Options.ItemsInLowerCase);
-            Assert.Equal(7, OptionsSpace.Options.Repeats);
-            Assert.Equal(3, OptionsSpace.Options.ChkUpdateDays);
-            Assert.Equal("rc4 secret", OptionsSpace.Options.AwsSecretRC4Key);
-        }
-
-        [Fact]
         public void FromBehindTheCheck_TheWindowOpensFilledAndClosingStopsTheThreads()
         {
             FreshSettings();

@@ -28,7 +28,7 @@ namespace S3Transfer.Tests
 
         /// <summary>
         /// The panes count themselves and the first of a process is the remote one: a test that
-        /// opens a window as a fresh start of the program would starts the count again.
+        /// opens a window as a fresh start of the program first starts the count again.
         /// </summary>
         public static void FreshStart()
         {

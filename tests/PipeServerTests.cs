@@ -88,11 +88,11 @@ namespace S3Transfer.Tests
         }
 
         [Fact]
-        public void UnknownCommandWordIsAnsweredThroughTheErrorCommand()
+        public void DeleteOfTwoBucketsIsRefusedWithTheReason()
         {
-            string answer = Send("NoSuchCommand", "S3", "/$/", "/$/");
-            Assert.Contains("<Results><Summary>", answer);
-            Assert.DoesNotContain("<Value>", answer);
+            string one = Driver.Bucket(w, "pipe"), other = Driver.Bucket(w, "pipe");
+            string answer = Send("S3Delete", "S3", "/$/" + one, "/$/", "S3", "/$/" + other, "/$/");
+            Assert.Contains("<Summary>fail</Summary><ErrorDetails>Select One Bucket Only to Delete</ErrorDetails>", answer);
         }
     }
 }

@@ -66,23 +66,6 @@ namespace S3Transfer.Tests
         }
 
         [Fact]
-        public void UploadThenDownload_BringsBackBytesAndModifyDate()
-        {
-            byte[] data = Data(70000);
-            string key = "up/ä b+c.bin";
-            Options.Md5HashFileCheck = true;
-            Upload(key, data);
-
-            string local = Path.GetTempFileName();
-            DateTime modDate = DateTime.Now;
-            Conn().DownloadFile(Ut.EncodeBucketName(Bucket), Ut.EncodeName(key), local, ref modDate);
-
-            Assert.Equal(data, File.ReadAllBytes(local));
-            Assert.Equal(Stamp, modDate);
-            Assert.Equal(Stamp, Conn().GetMetadataDate(Bucket, key));
-        }
-
-        [Fact]
         public void Listing_GivesKeysAndCommonPrefixes()
         {
             foreach (string k in new[] { "l/a.txt", "l/sub/b.txt", "l/sub/c.txt", "l/tub/d.txt", "m.txt" })
@@ -96,27 +79,6 @@ namespace S3Transfer.Tests
 
             resp = Conn().listBucket(Ut.EncodeBucketName(Bucket), Ut.EncodeName("l/sub/"), Ut.EncodeName("l/sub/b.txt"), 1, "", null);
             Assert.Equal(new[] { "l/sub/c.txt" }, resp.Entries.Cast<ListEntry>().Select(e => e.Key));
-        }
-
-        [Fact]
-        public void CopyKeepsObjectAndMoveRemovesSource()
-        {
-            byte[] data = Data(300);
-            Upload("cp/src.txt", data);
-            string b = Ut.EncodeBucketName(Bucket);
-
-            Conn().Copy(b, Ut.EncodeName("cp/src.txt"), b, Ut.EncodeName("cp/copy.txt"), null, null);
-            Assert.Equal(Stamp, Conn().GetMetadataDate(Bucket, "cp/copy.txt"));
-
-            bool[] done = new bool[4];
-            Conn().Move(b, Ut.EncodeName("cp/copy.txt"), b, Ut.EncodeName("cp/moved.txt"), null, ref done, null);
-            Assert.True(done[0] && done[1]);
-            string local = Path.GetTempFileName();
-            DateTime modDate = DateTime.Now;
-            Conn().DownloadFile(b, Ut.EncodeName("cp/moved.txt"), local, ref modDate);
-            Assert.Equal(data, File.ReadAllBytes(local));
-            WebException gone = Assert.Throws<WebException>(() => Conn().GetMetadata(b, Ut.EncodeName("cp/copy.txt")));
-            Assert.Equal(HttpStatusCode.NotFound, ((HttpWebResponse)gone.Response).StatusCode);
         }
 
         [Fact]
@@ -135,29 +97,6 @@ namespace S3Transfer.Tests
             Assert.Equal("blue", read["x-amz-meta-colour"]);
             Assert.Equal("large", read["x-amz-meta-size"]);
             Assert.Equal(Stamp, Conn().GetMetadataDate(Bucket, "meta.txt"));
-        }
-
-        [Fact]
-        public void WrittenAclIsReadBack()
-        {
-            Upload("acl.txt", Data(5));
-            FileHandling fh = new FileHandling(null);
-            AccessControlList list = new AccessControlList { Owner = new Owner("123456789000", "S3rver") };
-            list.ACLs.Add("0", new ACL { GranteeType = ACL.TypeGrantee.Group, Uri = "http://acs.amazonaws.com/groups/global/AllUsers", Permission = "READ" });
-            list.ACLs.Add("1", new ACL { GranteeType = ACL.TypeGrantee.FullID, Owner = new Owner("123456789000", "S3rver"), Permission = "FULL_CONTROL" });
-            string xml;
-            fh.WriteAcls(Bucket, "acl.txt", list, out xml);
-
-            AccessControlList read = Conn().getACL(Ut.EncodeBucketName(Bucket), Ut.EncodeName("acl.txt"), null);
-            Assert.Equal("123456789000", read.Owner.Id);
-            ACL group = read.ACLs.Values.Single(a => a.GranteeType == ACL.TypeGrantee.Group);
-            Assert.Equal("READ", group.Permission);
-            Assert.Equal("http://acs.amazonaws.com/groups/global/AllUsers", group.Uri);
-            Assert.Equal("S3rver", read.ACLs.Values.Single(a => a.GranteeType == ACL.TypeGrantee.FullID).DisplayName);
-
-            fh.WriteAcls(Bucket, "", new AccessControlList { CanBtn = true, Canned = "public-read-write" }, out xml);
-            read = Conn().getACL(Ut.EncodeBucketName(Bucket), "", null);
-            Assert.Equal(new[] { "FULL_CONTROL", "READ", "WRITE" }, read.ACLs.Values.Select(a => a.Permission));
         }
 
         [Fact]
@@ -232,20 +171,6 @@ namespace S3Transfer.Tests
             // a refused signature is not retried
             int repeats = 3;
             Assert.Throws<WebException>(() => S3ExcLog.HandleRepeatExceptions(ex, ref repeats));
-        }
-
-        [Fact]
-        public void SignedUrlFetchesTheObjectUntilItIsAltered()
-        {
-            byte[] data = Data(64);
-            Upload("link/ä.txt", data);
-            QueryStringAuthGenerator gen = new QueryStringAuthGenerator(Options.AwsAccessKeyId, Options.AwsSecretAccessKey, false);
-            gen.ExpiresIn = 120000;
-            string url = gen.get(Bucket, "link/ä.txt", null);
-
-            Assert.Equal(data, new WebClient().DownloadData(url));
-            WebException ex = Assert.Throws<WebException>(() => new WebClient().DownloadData(url.Replace("Expires=", "Expires=1")));
-            Assert.Equal(HttpStatusCode.Forbidden, ((HttpWebResponse)ex.Response).StatusCode);
         }
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for the Amazon CloudFront REST API (2010-11-01), which can't be had here: only the calls
-// the CloudFront dialog makes (list, create, get and update a distribution's config), kept in
+// the CloudFront dialog makes (list and create distributions, get and update a config), kept in
 // memory. Requests are signed like CloudFront's: "Authorization: AWS KEY:SIG", SIG the base64
 // HMAC-SHA1 of the Date (or x-amz-date) header with the secret key.
 // Usage: node server.js PORT [ACCESS_KEY SECRET_KEY]   (keys default to the S3 stand-in's)
@@ -72,10 +72,6 @@ http.createServer((req, res) => {
     if (req.method === 'GET' && one[2]) {
       res.writeHead(200, { 'Content-Type': 'text/xml', ETag: d.etag });
       return res.end(`<?xml version="1.0" encoding="UTF-8"?>${d.config.replace('<DistributionConfig>', `<DistributionConfig xmlns="${ns}">`)}`);
-    }
-    if (req.method === 'GET') {
-      res.writeHead(200, { 'Content-Type': 'text/xml', ETag: d.etag });
-      return res.end(distribution(one[1], d));
     }
     if (req.method === 'PUT' && one[2]) {
       if (req.headers['if-match'] !== d.etag) return error(res, 412, 'PreconditionFailed', 'The ETag does not match.');
