@@ -197,12 +197,16 @@ namespace S3Transfer.Tests
                 dialogs.Add(f);
                 if (f is DlgMkDir)
                     ((DlgMkDir)f).Folder = bucket;
+                if (f is DlgS3Properties)
+                    ((DlgS3Properties)f).Canned = "public-read";
                 Driver.Ok(f);
             });
             // The name, then the new bucket's properties.
             Assert.IsType<DlgMkDir>(dialogs[0]);
             Assert.IsType<DlgS3Properties>(dialogs[1]);
             Driver.WaitFor(() => Driver.Head(w, bucket) == HttpStatusCode.OK, "bucket not made");
+            using (WebClient c = new WebClient())
+                Assert.Contains("AllUsers</URI></Grantee><Permission>READ", c.DownloadString("http://127.0.0.1:" + w.Port + "/" + bucket + "?acl"));
         }
 
         [Fact]

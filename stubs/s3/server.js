@@ -1,6 +1,8 @@
 // S3 stand-in for runs and tests: s3rver 3.7.1 on 127.0.0.1 with a data folder, plus what the
 // client calls and s3rver lacks: bucket and object ACLs (GET/PUT ?acl, and the canned ACL an
-// x-amz-acl header writes). The ACL a request writes is kept per bucket and key and answered back.
+// x-amz-acl header writes on a bucket or key). The ACL a request writes is kept per bucket and key
+// and answered back. Where s3rver answers otherwise than S3, it is put right: common prefixes end
+// with the whole delimiter, and a PUT whose body is shorter than its Content-Length keeps nothing.
 // Usage: node server.js PORT DATADIR        Key pair: S3RVER / S3RVER (s3rver's default).
 'use strict';
 
@@ -38,13 +40,12 @@ async function target(ctx) {
   return `${bucket}/${key}`;
 }
 
-function readBody(ctx) {
-  return new Promise((resolve, reject) => {
-    let body = '';
-    ctx.req.setEncoding('utf8');
-    ctx.req.on('data', chunk => { body += chunk; });
-    ctx.req.on('end', () => resolve(body));
-    ctx.req.on('error', reject);
+// The body of a request as far as it came (a cut connection ends it short).
+function readBody(req) {
+  return new Promise(resolve => {
+    const chunks = [];
+    const done = () => resolve(Buffer.concat(chunks));
+    req.on('data', chunk => chunks.push(chunk)).on('end', done).on('close', done).on('error', done);
   });
 }
 
@@ -81,7 +82,7 @@ aclRouter.get('/:bucket/:key*', async ctx => {
 });
 aclRouter.put('/:bucket/:key*', async ctx => {
   const id = await target(ctx);
-  const body = await readBody(ctx);
+  const body = (await readBody(ctx.req)).toString();
   if (body.trim()) {
     if (!/<AccessControlPolicy[\s>]/.test(body)) throw new S3Error('MalformedACLError', 'The XML you provided was not well-formed or did not validate against our published schema');
     acls.set(id, body);
@@ -93,11 +94,12 @@ aclRouter.put('/:bucket/:key*', async ctx => {
 });
 const aclRoutes = aclRouter.routes();
 
-// A PUT or copy of an object writes its ACL as S3 does (x-amz-acl, else private); a delete drops it.
+// A PUT or copy of an object, or a PUT of a bucket, writes its ACL as S3 does (x-amz-acl, else
+// private); a delete drops it.
 async function acl(ctx, next) {
   if ('acl' in ctx.query) return aclRoutes(ctx, next);
   await next();
-  const m = /^\/([^/]+)\/(.+)$/.exec(ctx.path);
+  const m = /^\/([^/]+)\/?(.*)$/.exec(ctx.path);
   if (!m || ctx.status >= 300) return;
   const id = `${decodeURIComponent(m[1])}/${decodeURIComponent(m[2])}`;
   if (ctx.method === 'DELETE') acls.delete(id);
@@ -110,4 +112,23 @@ async function acl(ctx, next) {
 const server = new S3rver({ address: '127.0.0.1', port: Number(port), directory, silent: true, allowMismatchedSignatures: true });
 // Before s3rver's router (the last middleware), so ?acl never reaches its 501 answers.
 server.middleware.splice(server.middleware.length - 1, 0, verify, acl);
+
+// s3rver cuts a common prefix one character after the delimiter starts; S3 ends it with the whole one.
+const { store } = server;
+const listObjects = store.listObjects.bind(store);
+store.listObjects = async (bucket, options) => {
+  const list = await listObjects(bucket, options);
+  if (options.delimiter) list.commonPrefixes = list.commonPrefixes.map(p => p.slice(0, -1) + options.delimiter).sort();
+  return list;
+};
+// s3rver stores whatever part of a body came; S3 refuses one shorter than its Content-Length.
+const putObject = store.putObject.bind(store);
+store.putObject = async object => {
+  const length = object.content.headers && object.content.headers['content-length'];
+  if (length === undefined) return putObject(object);
+  object.content = await readBody(object.content);
+  if (object.content.length < Number(length))
+    throw new S3Error('IncompleteBody', 'You did not provide the number of bytes specified by the Content-Length HTTP header.');
+  return putObject(object);
+};
 server.run().then(({ port: p }) => console.log(`S3 stand-in on 127.0.0.1:${p}, data in ${directory}`));

@@ -138,7 +138,18 @@ namespace com.amazon.s3
                         req.ContentLength = cipher == null ? fs.Length : (fs.Length / block + 1) * block;
                         using (Stream rs = req.GetRequestStream())
                         using (Stream to = cipher == null ? rs : new CryptoStream(rs, cipher.CreateEncryptor(), CryptoStreamMode.Write))
-                            Pump(fs, to, OptionsSpace.Options.UploadBufferSize);
+                        {
+                            try
+                            {
+                                Pump(fs, to, OptionsSpace.Options.UploadBufferSize);
+                            }
+                            catch
+                            {
+                                // A body cut short is not sent as whole: the request is dropped.
+                                req.Abort();
+                                throw;
+                            }
+                        }
                     }
                 }
                 new Response(req).RespConnectionClose();

@@ -1,0 +1,138 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Windows.Forms;
+using ExecuteWorkScheduleSpace;
+using S3Transfer.Forms;
+using WindowForms;
+using Xunit;
+
+namespace S3Transfer.Tests
+{
+    /// <summary>
+    /// Jobs that rest on the S3 stand-in answering as S3 does: convert folder (a listing with the
+    /// old marker as its delimiter), search with its mask, a drop on the remote pane, and an
+    /// upload aborted in the transfer window.
+    /// </summary>
+    [Collection("MainWindow")]
+    public class StandInJobTests
+    {
+        private readonly MainWindowFixture w;
+
+        public StandInJobTests(MainWindowFixture fixture)
+        {
+            w = fixture;
+        }
+
+        static string Folder(params string[] files)
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "job" + Guid.NewGuid().ToString("N").Substring(0, 8));
+            Directory.CreateDirectory(dir);
+            foreach (string f in files)
+                File.WriteAllText(Path.Combine(dir, f), f);
+            return dir;
+        }
+
+        [Fact]
+        public void ConvertFolderReplacesTheOldMarkerWithTheNewOne()
+        {
+            string bucket = Driver.Bucket(w, "cv");
+            string old = bucket + "/old1/" + Util.Ut.OldFileAsDirectory;
+            w.Put(old, "");
+            Driver.Remote(w, bucket + "/");
+
+            Driver.Handler(w, "convertFolderToolStripMenuItem_Click", Driver.Ok);
+            // The conversion tells its end in a message box from the worker.
+            string told = null;
+            Action stop = Driver.Answer(w, f => { told = f.Text; Driver.Ok(f); });
+            Driver.WaitFor(() => told != null, "conversion did not finish");
+            stop();
+            Assert.Equal(HttpStatusCode.OK, Driver.Head(w, bucket + "/old1/"));
+            Assert.Equal(HttpStatusCode.NotFound, Driver.Head(w, old));
+        }
+
+        /// <summary>Searches the selected folder and gives the names of the files it lists.</summary>
+        string[] Search(FileSystemListView pane)
+        {
+            Driver.Select(w, pane, "f");
+            ITransferStatus before = w.On(() => w.Form.Tranny);
+            Driver.Handler(w, "searchBtn_Click", Driver.Ok);
+            TransferStatus ts = Driver.Window(w, before);
+            string[] found = w.On(() => ts.OriginalSortExtrasItems.Keys.Select(k => k.Replace('\\', '/'))
+                .Where(k => !k.EndsWith("/")).Select(Path.GetFileName).ToArray());
+            w.On(() => ((Button)ts.Controls.Find("stop", true)[0]).PerformClick());
+            Driver.WaitFor(() => w.On(() => w.Form.Tranny) == null || ts.IsDisposed, "search window not closed");
+            return found;
+        }
+
+        [Fact]
+        public void SearchListsTheKeysTheMaskIncludesThenExcludes()
+        {
+            string bucket = Driver.Bucket(w, "se");
+            w.Put(bucket + "/f/", "");
+            w.Put(bucket + "/f/a.txt", "a");
+            w.Put(bucket + "/f/b.log", "b");
+            FileSystemListView pane = Driver.Remote(w, bucket + "/");
+            w.On(() => w.Form.Filter = "*.txt");
+            try
+            {
+                Assert.Equal(new[] { "a.txt" }, Search(pane));
+                Driver.Handler(w, "incexcBtn_Click", Driver.Ok);
+                Assert.Equal(new[] { "b.log" }, Search(pane));
+            }
+            finally
+            {
+                w.On(() => w.Form.Filter = "");
+                OptionsSpace.Options.IncOrExc = true;
+            }
+        }
+
+        [Fact]
+        public void FilesDroppedOnTheRemotePaneAreUploaded()
+        {
+            string bucket = Driver.Bucket(w, "dd");
+            string dir = Folder("a.txt", "b.txt");
+            FileSystemListView pane = Driver.Remote(w, bucket + "/");
+            DataObject data = new DataObject(DataFormats.FileDrop, new[] { Path.Combine(dir, "a.txt"), Path.Combine(dir, "b.txt") });
+
+            w.Raise(pane, "OnDragDrop", new DragEventArgs(data, 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy));
+            Driver.WaitFor(() => Driver.Head(w, bucket + "/a.txt") == HttpStatusCode.OK
+                && Driver.Head(w, bucket + "/b.txt") == HttpStatusCode.OK, "dropped files not uploaded");
+            Directory.Delete(dir, true);
+        }
+
+        [Fact]
+        public void UploadAbortedInTheTransferWindowLeavesNoObject()
+        {
+            string bucket = Driver.Bucket(w, "ab");
+            string dir = Folder();
+            File.WriteAllBytes(Path.Combine(dir, "big.bin"), new byte[2000000]);
+            int buffer = OptionsSpace.Options.UploadBufferSize;
+            // Small buffers make the upload last long enough to be aborted midway.
+            OptionsSpace.Options.UploadBufferSize = 16;
+            try
+            {
+                Driver.Remote(w, bucket + "/");
+                FileSystemListView local = w.Pane("localFileSystem");
+                w.On(() => local.NewFolderView(dir, FileSystemListView.FileSystem.Shell));
+                w.WaitIdle(local);
+                Driver.Select(w, local, "big.bin");
+                ITransferStatus before = w.On(() => w.Form.Tranny);
+                Driver.Handler(w, "LocalToRemote_Click", Driver.Ok);
+                TransferStatus ts = Driver.Run(w, before);
+                Driver.WaitFor(() => TransferStatusInfo.CurrentFileBytes > 0, "upload not started");
+                Action stop = Driver.Answer(w, Driver.Ok);
+                w.On(() => ((Button)ts.Controls.Find("Abort", true)[0]).PerformClick());
+                Driver.WaitFor(() => w.On(() => w.Form.Tranny) == null || ts.IsDisposed, "window not closed");
+                stop();
+                Assert.Equal(HttpStatusCode.NotFound, Driver.Head(w, bucket + "/big.bin"));
+            }
+            finally
+            {
+                OptionsSpace.Options.UploadBufferSize = buffer;
+                Directory.Delete(dir, true);
+            }
+        }
+    }
+}
