@@ -53,6 +53,8 @@ namespace S3Transfer.Forms
         public AmazonS3Transfer()
         {
             InitializeComponent();
+            // Mono scales the controls for AutoScaleBaseSize on Load, after ResizeForm laid them out.
+            Load += ResizeForm;
             LoadOptions();
             // The licence state Form1_Load tests; it runs again there after a first-run Options
             // dialog, so that it locks to the credentials just entered.

@@ -20,7 +20,7 @@ namespace S3Transfer.Forms
     /// </summary>
     public class DlgOptionsForm : Form
     {
-        int y = 10;
+        int y = 12;
         TextBox accessID, secretKey, locationS3, cryptoKey, cryptoIV, oldSecret;
         CheckBox timeInUTC, useCache, inhLocalDel, inhRemoteDel, inhLocalOld, inhRemoteOld, encryption,
             md5, deleteOldMkr, foreign, storePass, nagleOff, ssl, lowerCase, emptyFolderOp, showDirMkr, pipeToNSE;
