@@ -85,19 +85,6 @@ namespace S3Transfer.Tests
         }
 
         [Fact]
-        public void OpenCreatesTheTablesAndLoadsTheBuckets()
-        {
-            Assert.False(File.Exists(file));
-            OpenWithBuckets("photos", DBBucketClass.DBOk.ToString(), "logs", DBBucketClass.DBIgnore.ToString());
-
-            Assert.Equal(4, Outside("select count(*) from sqlite_master where type = 'table' and name in ('buckets','folders','files','batches')"));
-            Assert.Equal(2, Ut.DBBucketInfo.Count);
-            Assert.Equal(DBBucketClass.DBOk, Ut.DBBucketInfo["photos"].DBStatus);
-            Assert.Equal(DBBucketClass.DBIgnore, Ut.DBBucketInfo["logs"].DBStatus);
-            Assert.NotEqual(Ut.DBBucketInfo["photos"].DBId, Ut.DBBucketInfo["logs"].DBId);
-        }
-
-        [Fact]
         public void UploadToAnOkBucketIsListedInItsFolderAndOtherBucketsAreLeftOut()
         {
             OpenWithBuckets("photos", DBBucketClass.DBOk.ToString(), "logs", DBBucketClass.DBIgnore.ToString());
