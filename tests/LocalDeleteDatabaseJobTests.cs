@@ -62,7 +62,7 @@ namespace S3Transfer.Tests
         public void EveryControlOfTheMainWindowIsInsideItAtItsFirstSize()
         {
             Rectangle client = w.On(() => w.Form.ClientRectangle);
-            Assert.Empty(w.On(() => Boxes(w.Form, Point.Empty)).Where(r => !client.Contains(r)));
+            Assert.DoesNotContain(w.On(() => Boxes(w.Form, Point.Empty)), r => !client.Contains(r));
         }
 
         [Fact]
@@ -71,7 +71,7 @@ namespace S3Transfer.Tests
             using (DlgOptionsForm dlg = new DlgOptionsForm())
             {
                 Control[] buttons = { dlg.Controls["okButton"], dlg.Controls["cancelButton"] };
-                Assert.Empty(dlg.Controls.Cast<Control>().Where(c => !buttons.Contains(c) && buttons.Any(b => b.Bounds.IntersectsWith(c.Bounds))));
+                Assert.DoesNotContain(dlg.Controls.Cast<Control>(), c => !buttons.Contains(c) && buttons.Any(b => b.Bounds.IntersectsWith(c.Bounds)));
             }
         }
 
@@ -127,6 +127,8 @@ namespace S3Transfer.Tests
             Assert.IsType<DlgBucketDelete>(dialog);
             Driver.Run(w, before);
             Driver.WaitFor(() => Driver.Head(w, bucket) == HttpStatusCode.NotFound, "bucket not deleted");
+            // Forgotten too: else each later look-up of every bucket's location fails on it.
+            Driver.WaitFor(() => !w.On(() => Util.Ut.BucketInfoExists(bucket)), "deleted bucket still known", 10);
         }
 
         [Fact]

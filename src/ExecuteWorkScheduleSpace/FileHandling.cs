@@ -1361,8 +1361,8 @@ namespace ExecuteWorkScheduleSpace
 
         public void DeleteBucketFH()
         {
-            // Bucket deletion is attempted once. The location cache is cleared because the cached
-            // regions may include the deleted bucket.
+            // Bucket deletion is attempted once. The bucket is forgotten and the location cache
+            // cleared, because the cached regions may include the deleted bucket.
             int RepeatCount = 1;
 
             AWSAuthConnection conn = null;
@@ -1374,6 +1374,8 @@ namespace ExecuteWorkScheduleSpace
                     conn.Init();
                     conn.deleteBucket(Ut.EncodeBucketName(order.Buck.BucketName), null).RespConnectionClose();
 
+                    lock (Ut.BucketInfo)
+                        Ut.BucketInfo.Remove(order.Buck.BucketName);
                     Ut.ClearLocationCache();
                     CommWithExecOk();
                 }
