@@ -187,6 +187,14 @@ namespace S3Transfer.Tests
             w.Put(bucket + "/top.txt", "top");
             w.Put(bucket + "/dir/x.txt", "x");
 
+            // Both look up every known bucket's location: an external bucket S3 does not hold (one
+            // another test added) would fail with a message box on a worker thread.
+            lock (Util.Ut.BucketInfo)
+            {
+                foreach (string external in Util.Ut.ExternalBuckets)
+                    Util.Ut.BucketInfo.Remove(external);
+                Util.Ut.ExternalBuckets.Clear();
+            }
             Driver.Handler(w, "maintenanceDBToolStripMenuItem_Click", Choose(bucket, "DBIgnore"));
             Driver.WaitFor(() => Status(bucket) == DBBucketClass.DBIgnore, "status not written");
 
