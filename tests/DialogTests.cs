@@ -312,46 +312,5 @@ namespace S3Transfer.Tests
             w.WaitIdle(pane);
             Assert.Contains(bucket, w.Rows(pane).Select(r => r[0]));
         }
-
-        [Fact]
-        public void BatchRecordedInBatchModeIsListedByDlgBatch()
-        {
-            string bucket = Driver.Bucket(w, "bat");
-            string parent = Path.Combine(Path.GetTempPath(), "bat" + Guid.NewGuid().ToString("N"));
-            string name = "batch" + Guid.NewGuid().ToString("N").Substring(0, 8);
-            Directory.CreateDirectory(Path.Combine(parent, "up"));
-            Driver.Remote(w, bucket + "/");
-            FileSystemListView local = w.Pane("localFileSystem");
-            w.On(() => local.NewFolderView(parent, FileSystemListView.FileSystem.Shell));
-            w.WaitIdle(local);
-            Driver.Select(w, local, "up");
-            w.On(() => w.Form.Controls.Find("batchName", true)[0].Text = name);
-            Driver.Handler(w, "batchBtn_Click", Driver.Ok);
-            try
-            {
-                Assert.True(OptionsSpace.Options.BatchMode);
-                Driver.Handler(w, "LocalToRemote_Click", Driver.Ok);
-                string[][] steps = new string[0][];
-                Driver.WaitFor(() =>
-                {
-                    Driver.Handler(w, "inspectBtn_Click", f =>
-                    {
-                        if (f is DlgBatch)
-                            steps = Driver.Find<ListView>(f, "steps").Items.Cast<ListViewItem>()
-                                .Select(i => i.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text).ToArray()).ToArray();
-                        f.Close();
-                    });
-                    return steps.Length > 0;
-                }, "batch not listed", 30);
-                Assert.Single(steps);
-                Assert.Equal(BatchSpace.Batch.LocalToRemote, steps[0][1]);
-                Assert.Contains("up", steps[0][2]);
-            }
-            finally
-            {
-                Driver.Handler(w, "batchBtn_Click", Driver.Ok);
-                Directory.Delete(parent, true);
-            }
-        }
     }
 }

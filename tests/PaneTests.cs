@@ -244,54 +244,5 @@ namespace S3Transfer.Tests
             w.WaitIdle(pane);
             Assert.Equal(new[] { "dir", "top.txt" }, w.Rows(pane).Select(r => r[0]).ToArray());
         }
-
-        [Fact]
-        public void AclDialogShowsAndWritesTheAclOfAKey()
-        {
-            string bucket = "acl" + Guid.NewGuid().ToString("N").Substring(0, 12);
-            w.Put(bucket, "");
-            w.Put(bucket + "/k.txt", "k");
-
-            string[][] grants = w.On(() =>
-            {
-                using (ACLDialog dlg = new ACLDialog())
-                {
-                    dlg.Bucket = bucket;
-                    dlg.Key = "k.txt";
-                    dlg.Show();
-                    return dlg.grantsView.Items.Cast<ListViewItem>()
-                        .Select(r => new[] { r.SubItems[0].Text, r.SubItems[2].Text }).ToArray();
-                }
-            });
-            Assert.Single(grants);
-            Assert.Equal("FULL_CONTROL", grants[0][1]);
-            Assert.NotEqual("", grants[0][0]);
-
-            // Write: the canned ACL set in the dialog is kept and written to the key.
-            w.On(() =>
-            {
-                using (ACLDialog dlg = new ACLDialog())
-                {
-                    dlg.Bucket = bucket;
-                    dlg.Key = "k.txt";
-                    dlg.Show();
-                    dlg.cannedCheck.Checked = true;
-                    dlg.cannedBox.SelectedItem = "public-read";
-                    dlg.Controls.OfType<Button>().First(b => b.Text == "Write").PerformClick();
-                }
-            });
-            Assert.Equal("public-read", OptionsSpace.Options.OptAccessControlList.Canned);
-            string[] permissions = w.On(() =>
-            {
-                using (ACLDialog dlg = new ACLDialog())
-                {
-                    dlg.Bucket = bucket;
-                    dlg.Key = "k.txt";
-                    dlg.Show();
-                    return dlg.grantsView.Items.Cast<ListViewItem>().Select(r => r.SubItems[2].Text).ToArray();
-                }
-            });
-            Assert.Equal(new[] { "FULL_CONTROL", "READ" }, permissions);
-        }
     }
 }

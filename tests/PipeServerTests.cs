@@ -88,6 +88,16 @@ namespace S3Transfer.Tests
         }
 
         [Fact]
+        public void S3ToS3CopiesEachKeyUnderItsOwnName()
+        {
+            w.Put(bucket + "/a.txt", "a");
+            w.Put(bucket + "/b.txt", "b");
+            Send("S3ToS3", "S3", "/$/" + bucket + "/a.txt", "/$/" + bucket + "/", "S3", "/$/" + bucket + "/b.txt", "/$/" + bucket + "/",
+                "PC", "", "/$/" + bucket + "/copies/");
+            Driver.WaitFor(() => Keys().Contains("copies/a.txt") && Keys().Contains("copies/b.txt"), "copies not under their names");
+        }
+
+        [Fact]
         public void DeleteOfTwoBucketsIsRefusedWithTheReason()
         {
             string one = Driver.Bucket(w, "pipe"), other = Driver.Bucket(w, "pipe");

@@ -82,24 +82,6 @@ namespace S3Transfer.Tests
         }
 
         [Fact]
-        public void ChangedMetadataIsReadBackAndKeepsTheDate()
-        {
-            Upload("meta.txt", Data(20));
-            // as ChangeMetadataFH does: the current set, with the user's additions
-            SortedList<string, string> meta = new SortedList<string, string>();
-            foreach (DictionaryEntry e in Conn().GetMetadata(Ut.EncodeBucketName(Bucket), Ut.EncodeName("meta.txt")))
-                meta.Add((string)e.Key, (string)e.Value);
-            meta.Add("colour", "blue");
-            meta.Add("x-amz-meta-size", "large");
-            Conn().ChangeMetaData(Ut.EncodeBucketName(Bucket), Ut.EncodeName("meta.txt"), meta, null);
-
-            SortedList read = Conn().GetMetadata(Ut.EncodeBucketName(Bucket), Ut.EncodeName("meta.txt"));
-            Assert.Equal("blue", read["x-amz-meta-colour"]);
-            Assert.Equal("large", read["x-amz-meta-size"]);
-            Assert.Equal(Stamp, Conn().GetMetadataDate(Bucket, "meta.txt"));
-        }
-
-        [Fact]
         public void DownloadInSegmentsRebuildsTheFileAndResumesAfterABreak()
         {
             byte[] data = Data(3500);

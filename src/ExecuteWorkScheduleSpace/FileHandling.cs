@@ -615,7 +615,7 @@ namespace ExecuteWorkScheduleSpace
             // Only actual buckets and objects can have ACLs, not our psuedo folders
             try
             {
-                if (order.BFolder == false)
+                if (order.BFolder == false || order.Buck.KeyName == "")
                 {
                     if (OptionsSpace.Options.OptAccessControlList != null)
                     {
@@ -857,10 +857,10 @@ namespace ExecuteWorkScheduleSpace
                         {
                             workingMetadata.Add(meta);
                         }
-                        // The order of the steps matters. First the requested deletions are kept,
-                        // then existing keys and additions are pulled in from the current
-                        // metadata, then genuinely new keys are added, and changed values are
-                        // applied last so they override the current ones.
+                        // The order of the steps matters. First the requested deletions (those
+                        // not also changed) are gathered, then the current metadata without them
+                        // and without the additions is kept, then the additions are added, and
+                        // changed values are applied last so they override the current ones.
                         Ut.Intersect(workingMetadata, metaRem, newMetaData);
 
                         // add all updated metadata

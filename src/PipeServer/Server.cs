@@ -470,7 +470,6 @@ message+="\x00";
                     BucketAndKeyName bnk2 = new BucketAndKeyName(myPipevar.Vpc[0].CurrDir);
                     string copyBucket = bnk2.BucketName;
                     string copyKey = bnk2.KeyName;
-                    string searchPattern = "*";
 
                     RemoteNewFolder(myPipevar.Vpc[0].CurrDir);
                     ArrayList filesItems = new ArrayList();
@@ -493,7 +492,7 @@ message+="\x00";
                     }
 
                     TransferStatusLoad(Operations.OpCopy);
-                    ContextCopyPWS contextPWSCopy = new ContextCopyPWS(Operations.OpCopy, filesItems, copyBucket, copyKey, searchPattern, AST.LocalFileSystem, AST.S3RemoteFileSystem);
+                    ContextCopyPWS contextPWSCopy = new ContextCopyPWS(Operations.OpCopy, filesItems, copyBucket, copyKey, "", AST.LocalFileSystem, AST.S3RemoteFileSystem);
                     CentralCommMsg cmCopy = new CentralCommMsg(CMType.GuiRequestsOperation, contextPWSCopy);
                     cmCopy.procAre = new AutoResetEvent(false);
                     tc.QueueMC.ProduceAndWait(cmCopy, cmCopy.procAre);

@@ -305,14 +305,15 @@ namespace Util
         }
 
         /// <summary>
-        /// Copies into target the entries of source whose keys are in keys.
+        /// Makes target the entries of source whose keys are not in keys.
         /// </summary>
         public static void Intersect(List<string> keys, SortedList<string, string> source, SortedList<string, string> target)
         {
-            foreach (string key in keys)
+            target.Clear();
+            foreach (KeyValuePair<string, string> entry in source)
             {
-                if (source.ContainsKey(key))
-                    target[key] = source[key];
+                if (!keys.Contains(entry.Key))
+                    target[entry.Key] = entry.Value;
             }
         }
 

@@ -405,7 +405,9 @@ namespace S3Transfer.Forms
 					ArrayList al = new System.Collections.ArrayList();
 					al.Add(fi);
 
-					// next prepare to not show change on local view
+					// next prepare to not show change on local view (unlocked to be navigated,
+					// as BatchRemoteNewFolderView does for the remote one)
+					localFileSystem.DisableControl = false;
 					LocalNewFolderView(bat.dstFolder);
 
 

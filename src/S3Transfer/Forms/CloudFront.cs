@@ -34,11 +34,17 @@ namespace S3Transfer.Forms
             DlgLayout.Row(this, "Bucket", bucketBox, ref y);
             foreach (string column in new[] { "Id", "Bucket", "Domain Name", "Enabled", "Status" })
                 distributionList.Columns.Add(column, 90);
-            DlgLayout.Row(this, "Distributions", distributionList, ref y);
+            DlgLayout.Row(this, "Distributions", distributionList, ref y).Width = 470;
             y += distributionList.Height - 28;
             Button create = new Button { Name = "createButton", Text = "Create", Left = 150, Top = y };
             Button toggle = new Button { Name = "enableButton", Text = "Enable/Disable", Left = 240, Top = y, Width = 110 };
-            create.Click += delegate { Run(delegate { Create(bucketBox.Text); }); };
+            create.Click += delegate
+            {
+                if (bucketBox.Text == "")
+                    statusLabel.Text = "Choose a bucket";
+                else
+                    Run(delegate { Create(bucketBox.Text); });
+            };
             toggle.Click += delegate
             {
                 if (distributionList.SelectedItems.Count == 1)

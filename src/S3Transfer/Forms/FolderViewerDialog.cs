@@ -35,6 +35,17 @@ namespace S3Transfer.Forms
             set { start = value; }
         }
 
+        /// <summary>
+        /// Under Mono a closed dialog loses its handles, and a tree without one gives the node
+        /// set while it had none: the chosen node is set again, for the caller to read.
+        /// </summary>
+        protected override void DestroyHandle()
+        {
+            TreeNode chosen = folderTreeView.SelectedNode;
+            base.DestroyHandle();
+            folderTreeView.SelectedNode = chosen;
+        }
+
         static TreeNode FolderNode(string name, string path)
         {
             TreeNode node = new TreeNode(name);
