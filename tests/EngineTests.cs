@@ -181,31 +181,11 @@ namespace S3Transfer.Tests
             Assert.True(Exists(bucket, key + "sub/c.txt"));
         }
 
-        [Fact]
-        public void DownloadIntoEmptyFolderGivesSameBytesAndDates()
-        {
-            string bucket = Bucket();
-            string dir = Dir("dl/a.txt", "dl/b.txt", "dl/sub/c.txt");
-            UploadFolder(bucket, dir, "dl");
-            string target = Dir();
-
-            ArrayList items = new ArrayList { RemoteItem("/$/" + bucket + "/in/", "dl") };
-            Run(Operations.OpRemoteToLocal, items, target, "/$/" + bucket + "/in/");
-
-            foreach (string f in new[] { "a.txt", "b.txt", Path.Combine("sub", "c.txt") })
-            {
-                string got = Path.Combine(target, "dl", f);
-                Assert.Equal(File.ReadAllBytes(Path.Combine(dir, "dl", f)), File.ReadAllBytes(got));
-                Assert.Equal(Stamp, File.GetLastWriteTimeUtc(got));
-            }
-        }
-
         /// <summary>
-        /// After a first upload, a file is added on each side: both sides get both files, or the
-        /// master side's set wins on both.
+        /// After a first upload, a file is added on each side: the master side's set wins on both
+        /// (RealsSynch, both ways, is TransferJobTests').
         /// </summary>
         [Theory]
-        [InlineData(SynchTypes.RealsSynch, true, true)]
         [InlineData(SynchTypes.LocalMaster, true, false)]
         [InlineData(SynchTypes.RemoteMaster, false, true)]
         public void SynchronisationFollowsTheSynchType(SynchTypes type, bool localNewKept, bool remoteNewKept)

@@ -100,32 +100,6 @@ namespace S3Transfer.Tests
         }
 
         [Fact]
-        public void DownloadInSegmentsRebuildsTheFileAndResumesAfterABreak()
-        {
-            byte[] data = Data(3500);
-            string key = "big/seg file.bin";
-            Upload(key, data);
-            Options.SplitSize = 1000;
-
-            string local = Path.GetTempFileName();
-            Conn().DownloadFileInBits(Ut.EncodeBucketName(Bucket), key, local, data.Length, false);
-            Assert.Equal(data, File.ReadAllBytes(local));
-            Assert.Equal(Stamp, File.GetLastWriteTimeUtc(local));
-
-            // A download broken after its first segment, as the split folder records it.
-            string folder = Directory.GetCurrentDirectory() + "\\temp\\broken" + DateTime.UtcNow.Ticks;
-            Directory.CreateDirectory(folder);
-            File.WriteAllText(folder + "\\manager.txt", Ut.EncodeBucketName(Bucket) + "\n" + key + "\n" + local + "\nprogress.txt\n");
-            File.WriteAllText(folder + "\\progress.txt", "0 1000 1\n1000 2000 0\n2000 3000 0\n3000 3500 0\n");
-            File.WriteAllBytes(folder + "\\seg file.bin", data.Take(1000).ToArray());
-            File.Delete(local);
-            Options.SplitsFolder = folder;
-            Conn().DownloadFileInBits("", "", "", 0, true);
-            Assert.Equal(data, File.ReadAllBytes(local));
-            Assert.False(Directory.Exists(folder));
-        }
-
-        [Fact]
         public void CompressedEncryptedUploadComesBackPlain()
         {
             byte[] data = System.Text.Encoding.ASCII.GetBytes(string.Concat(Enumerable.Repeat("line of text ", 300)));

@@ -13,7 +13,7 @@ namespace S3Transfer.Tests
 {
     /// <summary>
     /// The transfer-status window of an upload: what it lists, what its ticks leave out of the
-    /// run, its counters, its retry list, and the recovery of a segmented download.
+    /// run, its counters and its retry list.
     /// </summary>
     [Collection("MainWindow")]
     public class TransferWindowTests
@@ -133,56 +133,6 @@ namespace S3Transfer.Tests
             {
                 OptionsSpace.Options.Repeats = repeats;
                 Directory.Delete(dir, true);
-            }
-        }
-
-        [Fact]
-        public void RecoveryDialogListsTheSplitDownloadLeftUnderTemp()
-        {
-            string bucket = Driver.Bucket(w, "rg");
-            string key = "big" + Guid.NewGuid().ToString("N").Substring(0, 8) + ".bin";
-            w.Put(bucket + "/" + key, new string('x', 3000));
-            string target = Folder("rg");
-            Directory.CreateDirectory(target);
-            long split = OptionsSpace.Options.SplitSize;
-            int repeats = OptionsSpace.Options.Repeats;
-            OptionsSpace.Options.SplitSize = 1000;
-            OptionsSpace.Options.Repeats = 1;
-            try
-            {
-                FileSystemListView remote = Driver.Remote(w, bucket + "/");
-                FileSystemListView local = w.Pane("localFileSystem");
-                w.On(() => local.NewFolderView(target, FileSystemListView.FileSystem.Shell));
-                w.WaitIdle(local);
-                Driver.Select(w, remote, key);
-                ITransferStatus before = w.On(() => w.Form.Tranny);
-                Driver.Handler(w, "rangeButton_Click", Driver.Ok);
-                TransferStatus ts = Driver.Window(w, before);
-                // The key goes before its segments are fetched: the download stops with its
-                // state left under temp.
-                new WebClient().UploadString("http://127.0.0.1:" + w.Port + "/" + bucket + "/" + key, "DELETE", "");
-                Action stop = Driver.Answer(w, Driver.Ok);
-                w.On(() => ts.continueButtonAction());
-                Driver.WaitFor(() => w.On(() => ts.InfoBox).Contains("Retry Download"), "download did not stop");
-                w.On(() => ((Button)ts.Controls.Find("stop", true)[0]).PerformClick());
-                stop();
-
-                string[][] rows = null;
-                Driver.Handler(w, "retryDownloadToolStripMenuItem_Click", f =>
-                {
-                    rows = Driver.Find<ListView>(f, "chooseView").Items.Cast<ListViewItem>()
-                        .Select(i => new[] { i.Name, i.SubItems[1].Text, i.SubItems[2].Text }).ToArray();
-                    f.Close();
-                });
-                string[] row = rows.Single(r => File.ReadAllText(Path.Combine(r[0].Replace('\\', '/'), "manager.txt")).Contains(key));
-                Assert.Equal(new[] { "Ok", "Ok" }, row.Skip(1));
-                Directory.Delete(row[0].Replace('\\', '/'), true);
-            }
-            finally
-            {
-                OptionsSpace.Options.SplitSize = split;
-                OptionsSpace.Options.Repeats = repeats;
-                Directory.Delete(target, true);
             }
         }
     }

@@ -35,8 +35,10 @@ namespace Cache
 
         /// <summary>
         /// Puts one listed key into the kept listing of the folder holding it, replacing an item
-        /// of the same path. A folder with no kept listing gets none: a flat listing of keys
-        /// alone would lack the sub-folders that have no marker key.
+        /// of the same path; a folder with no kept listing gets one. So the items of a flat
+        /// listing (S3AllFolderItems) are those a walk of its folders finds, and the stored dates
+        /// that the walk's orders read reach them. Sub-folders without a marker key are missing
+        /// from such a listing.
         /// </summary>
         public static void AddItemToCache(S3FolderItem item)
         {
@@ -45,7 +47,7 @@ namespace Cache
             {
                 CacheStore cs;
                 if (!store.TryGetValue(parent, out cs))
-                    return;
+                    store[parent] = cs = new CacheStore(new BaseFolderItems());
                 BaseFolderItems kept = new BaseFolderItems();
                 foreach (IBaseFolderItem old in cs.sfi)
                     if (old.Path != item.Path)

@@ -121,9 +121,11 @@ namespace DBSqlSpace
                 case CMType.GuiRequestsOperation:
                     StoreBatch(msg.ctx);
                     break;
+                case CMType.WorkSheetProduced:
                 case CMType.WorkSheetCompleted:
                     // The sheet's orders came earlier on this queue and are recorded; they are
-                    // made lasting here if no CMTDBCommit has done it yet.
+                    // made lasting here if no CMTDBCommit has done it yet. A sheet that failed to
+                    // be made comes on as it was produced, and is answered as completed too.
                     Commit();
                     break;
                 case CMType.S3OperationsCompleted:
@@ -140,6 +142,7 @@ namespace DBSqlSpace
         {
             switch (msg.cmType)
             {
+                case CMType.WorkSheetProduced:
                 case CMType.WorkSheetCompleted:
                     msg.SetType(CMType.CMTWorkSheetCompletedDB);
                     Tc.QueueMC.Produce(msg);

@@ -756,7 +756,7 @@ namespace ProduceWorkScheduleSpace
                         {
                             destPathMove = destFolder + src.Name + "/";
                         }
-                        if (String.IsNullOrEmpty(ctx.RemoteFile))
+                        else if (String.IsNullOrEmpty(ctx.RemoteFile))
                             destPathMove = destFolder + src.Name;
                         else
                             destPathMove = destFolder + ctx.RemoteFile;
@@ -1236,11 +1236,11 @@ namespace ProduceWorkScheduleSpace
 
         public void Synchronisation()
         {
-            // Disk-to-bucket synchronisation. Left keys use '\\', and ToLocal and ToRemote build
-            // download and upload jobs.
+            // Disk-to-bucket synchronisation. Left keys use the separator of the local paths, and
+            // ToLocal and ToRemote build download and upload jobs.
             local = true;
-            locSlash = "\\";
-            locSlashChar = '\\';
+            locSlash = PathBuilder.SlashFromString(ctx.LocalFileSystem.CurrentDir);
+            locSlashChar = locSlash[0];
 
             InitArrays();
 
@@ -1465,7 +1465,15 @@ namespace ProduceWorkScheduleSpace
                     // up once the slashes are swapped. The source item must sit under locCurrDir +
                     // locSynchDir, or Substring throws.
                     lkey = lkey.Substring(locLenCurrDir);  // not shell
+                    // A local folder's path has no closing separator; its key gets one, as the
+                    // right side's folder keys have.
+                    if (item1.IsFolder)
+                        lkey = PathBuilder.FormFolder(lkey, "", locSlash);
                     rkey = lkey.Replace(locSlashChar, '/');
+                    // The left root itself (listed with an S3 folder) is skipped, as on the right:
+                    // it was added above.
+                    if (rkey == "/")
+                        continue;
 
                     if (item1.IsFolder)
                     {

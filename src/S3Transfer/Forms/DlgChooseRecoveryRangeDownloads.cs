@@ -48,9 +48,7 @@ namespace S3Transfer.Forms
         ListViewItem item = this.chooseView.SelectedItems[ 0 ];
         if ( item.SubItems[ 1 ].Text == "Ok" && item.SubItems[ 2 ].Text == "Ok" )
         {
-          // ListViewItem.Name is stored on SubItems[0], so this reads the folder path assigned in
-          // SetList.
-          return item.SubItems[ 0 ].Name;
+          return item.Name;
         }
       }
       return "";
@@ -133,7 +131,7 @@ namespace S3Transfer.Forms
       {
         // there can be only one...
         ListViewItem item = this.chooseView.SelectedItems[ 0 ];
-        string folder = item.SubItems[ 0 ].Name;
+        string folder = item.Name;
         string file = ( string )item.Tag;
         // Each delete has its own try, so one failure still lets the others run.
         try

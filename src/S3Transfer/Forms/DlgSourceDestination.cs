@@ -52,7 +52,14 @@ namespace S3Transfer.Forms
         public string SourceFolder { get { return sourceFolder.Text; } set { sourceFolder.Text = value; } }
         public string SourceFile { get { return sourceFile.Text; } set { sourceFile.Text = value; } }
         public string DestinationBucket { get { return destinationBucket.Text; } set { destinationBucket.Text = value; } }
-        public string DestinationFolder { get { return destinationFolder.Text; } set { destinationFolder.Text = value; } }
+        /// <summary>
+        /// A folder typed without its closing "/" is given one: the caller puts names right after it.
+        /// </summary>
+        public string DestinationFolder
+        {
+            get { return destinationFolder.Text == "" || destinationFolder.Text.EndsWith("/") ? destinationFolder.Text : destinationFolder.Text + "/"; }
+            set { destinationFolder.Text = value; }
+        }
         public string DestinationFile { get { return destinationFile.Text; } set { destinationFile.Text = value; } }
     }
 }

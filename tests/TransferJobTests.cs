@@ -1,0 +1,319 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Windows.Forms;
+using com.amazon.s3;
+using ExecuteWorkScheduleSpace;
+using S3Transfer.Forms;
+using WindowForms;
+using Xunit;
+
+namespace S3Transfer.Tests
+{
+    /// <summary>
+    /// Download, synchronisation and the moves inside S3 (jobs 8, 9 and 15) as a user runs them:
+    /// the main window's handlers, their dialogs answered, the result read on the S3 stand-in
+    /// and on disk.
+    /// </summary>
+    [Collection("MainWindow")]
+    public class TransferJobTests
+    {
+        static readonly DateTime Stamp = new DateTime(2019, 3, 4, 5, 6, 7, DateTimeKind.Utc);
+        // The test folders' parent: only these tests change it, so the local pane lists it safely.
+        static readonly string Base = Path.Combine(Path.GetTempPath(), "transferjobs");
+        readonly MainWindowFixture w;
+
+        public TransferJobTests(MainWindowFixture fixture)
+        {
+            w = fixture;
+        }
+
+        /// <summary>An object stored as the program stores it: with its file's modify date.</summary>
+        static void Store(string bucket, string key, byte[] data)
+        {
+            string file = Path.GetTempFileName();
+            File.WriteAllBytes(file, data);
+            AWSAuthConnection conn = new AWSAuthConnection((ExecuteWorkSchedule)null);
+            conn.Init();
+            conn.UploadFile(bucket, key, file, Stamp, null);
+            File.Delete(file);
+        }
+
+        static byte[] Data(int n)
+        {
+            byte[] data = new byte[n];
+            new Random(n).NextBytes(data);
+            return data;
+        }
+
+        /// <summary>A new folder on disk holding the files named, each dated Stamp.</summary>
+        static string Folder(params string[] files)
+        {
+            string dir = Path.Combine(Base, "job" + Guid.NewGuid().ToString("N").Substring(0, 8));
+            Directory.CreateDirectory(dir);
+            foreach (string f in files)
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(dir, f)));
+                File.WriteAllBytes(Path.Combine(dir, f), Data(f.Length));
+                File.SetLastWriteTimeUtc(Path.Combine(dir, f), Stamp);
+            }
+            return dir;
+        }
+
+        FileSystemListView Local(string dir)
+        {
+            FileSystemListView local = w.Pane("localFileSystem");
+            w.On(() => local.NewFolderView(dir, FileSystemListView.FileSystem.Shell));
+            w.WaitIdle(local);
+            return local;
+        }
+
+        /// <summary>
+        /// Deletes a folder the local pane shows, once the pane has left it: a listing of a
+        /// folder that goes meanwhile fails, and its message box keeps the pane locked.
+        /// </summary>
+        void Delete(string dir)
+        {
+            w.WaitIdle(w.Pane("localFileSystem"));
+            Local(Base);
+            Directory.Delete(dir, true);
+        }
+
+        /// <summary>Waits until the transfer window has closed, as it does when all is done.</summary>
+        void Finished()
+        {
+            Driver.WaitFor(() => w.On(() => w.Form.Tranny) == null, "transfer window not closed");
+        }
+
+        /// <summary>
+        /// Starts a synchronisation's list once it is made: the window first runs the reading of
+        /// the remote dates by itself, then offers the list.
+        /// </summary>
+        void Start(TransferStatus ts)
+        {
+            Button start = w.On(() => (Button)ts.Controls.Find("continueButton", true)[0]);
+            Driver.WaitFor(() => w.On(() => start.Enabled), "nothing offered to start");
+            w.On(() => ts.continueButtonAction());
+            Finished();
+        }
+
+        [Fact]
+        public void DownloadOfAFileAndAFolderGivesTheirBytesAndDates()
+        {
+            string bucket = Driver.Bucket(w, "dl");
+            Store(bucket, "f.txt", Data(10));
+            Store(bucket, "d/", new byte[0]);
+            Store(bucket, "d/g.txt", Data(20));
+            string target = Folder();
+            Local(target);
+            FileSystemListView remote = Driver.Remote(w, bucket + "/");
+            Driver.Select(w, remote, "f.txt");
+            int folder = w.Rows(remote).ToList().FindIndex(r => r[0] == "d");
+            w.On(() => remote.SelectedIndices.Add(folder));
+
+            Driver.Handler(w, "RemoteToLocal_Click", Driver.Ok);
+            Driver.Run(w, null);
+            Finished();
+            Assert.Equal(Data(10), File.ReadAllBytes(Path.Combine(target, "f.txt")));
+            Assert.Equal(Data(20), File.ReadAllBytes(Path.Combine(target, "d", "g.txt")));
+            Assert.Equal(Stamp, File.GetLastWriteTimeUtc(Path.Combine(target, "f.txt")));
+            Assert.Equal(Stamp, File.GetLastWriteTimeUtc(Path.Combine(target, "d", "g.txt")));
+            Delete(target);
+        }
+
+        /// <summary>
+        /// The key shrinks to its first two segments once the download is listed, so the third
+        /// segment is refused and the download stops with two segments recorded under temp; with
+        /// the key whole again, the retry chosen in the recovery dialog finishes it.
+        /// </summary>
+        [Fact]
+        public void SplitDownloadBrokenMidwayIsFinishedByTheRetry()
+        {
+            string bucket = Driver.Bucket(w, "rg");
+            byte[] data = Data(3500);
+            Store(bucket, "big.bin", data);
+            string target = Folder();
+            long split = OptionsSpace.Options.SplitSize;
+            OptionsSpace.Options.SplitSize = 1000;
+            try
+            {
+                Local(target);
+                Driver.Select(w, Driver.Remote(w, bucket + "/"), "big.bin");
+                Driver.Handler(w, "rangeButton_Click", Driver.Ok);
+                TransferStatus ts = Driver.Window(w, null);
+                Store(bucket, "big.bin", data.Take(2000).ToArray());
+                Action stop = Driver.Answer(w, Driver.Ok);
+                w.On(() => ts.continueButtonAction());
+                Driver.WaitFor(() => w.On(() => ts.InfoBox).Contains("Retry Download"), "download did not stop");
+                w.On(() => ((Button)ts.Controls.Find("stop", true)[0]).PerformClick());
+                Finished();
+                stop();
+                Store(bucket, "big.bin", data);
+
+                string done = null;
+                Driver.Handler(w, "retryDownloadToolStripMenuItem_Click", f =>
+                {
+                    if (f is DlgRecover)
+                    {
+                        done = ((DlgRecover)f).TempComplete;
+                        Driver.Ok(f);
+                        return;
+                    }
+                    // The row of this download, among any others left under temp.
+                    ListView rows = Driver.Find<ListView>(f, "chooseView");
+                    rows.Items.Cast<ListViewItem>().First(i => File.ReadAllText(Path.Combine(i.Name.Replace('\\', '/'), "manager.txt"))
+                        .Contains(bucket)).Selected = true;
+                    Driver.Find<Button>(f, "OK").PerformClick();
+                });
+                Assert.Equal("2000", done);
+                Finished();
+                string file = Path.Combine(target, "big.bin");
+                Assert.Equal(Stamp, File.GetLastWriteTimeUtc(file));
+                Assert.Equal(data, File.ReadAllBytes(file));
+                Delete(target);
+            }
+            finally
+            {
+                OptionsSpace.Options.SplitSize = split;
+            }
+        }
+
+        /// <summary>
+        /// A folder holding a subfolder, synchronised both ways; a second synchronisation of the
+        /// unchanged folders finds nothing to do.
+        /// </summary>
+        [Fact]
+        public void SynchronisedFoldersNeedNoSecondSynchronisation()
+        {
+            string bucket = Driver.Bucket(w, "sy");
+            Store(bucket, "s/", new byte[0]);
+            Store(bucket, "s/r.txt", Data(30));
+            string parent = Folder("s/l1.txt", "s/sub/c.txt");
+            Syncher.SynchTypes type = OptionsSpace.Options.SynchType;
+            OptionsSpace.Options.SynchType = Syncher.SynchTypes.RealsSynch;
+            try
+            {
+                Func<TransferStatus> synch = () =>
+                {
+                    Driver.Select(w, Local(parent), "s");
+                    Driver.Select(w, Driver.Remote(w, bucket + "/"), "s");
+                    Driver.Handler(w, "Synch_Click", Driver.Ok);
+                    return w.On(() => (TransferStatus)w.Form.Tranny);
+                };
+                Start(synch());
+                Assert.Equal(HttpStatusCode.OK, Driver.Head(w, bucket + "/s/l1.txt"));
+                Assert.Equal(HttpStatusCode.OK, Driver.Head(w, bucket + "/s/sub/c.txt"));
+                Assert.Equal(Data(30), File.ReadAllBytes(Path.Combine(parent, "s", "r.txt")));
+                Assert.Equal(Stamp, File.GetLastWriteTimeUtc(Path.Combine(parent, "s", "r.txt")));
+
+                TransferStatus ts = synch();
+                Label noOp = w.On(() => (Label)ts.Controls.Find("NoOp", true)[0]);
+                Button start = w.On(() => (Button)ts.Controls.Find("continueButton", true)[0]);
+                Driver.WaitFor(() => w.On(() => noOp.Text == "No Files" || start.Enabled), "second list not made");
+                Assert.Empty(w.On(() => ts.OriginalSortExtrasItems.Keys.ToArray()));
+                w.On(() => ((Button)ts.Controls.Find("stop", true)[0]).PerformClick());
+                Finished();
+                Delete(parent);
+            }
+            finally
+            {
+                OptionsSpace.Options.SynchType = type;
+            }
+        }
+
+        /// <summary>Runs a handler of DlgSourceDestination on the selected remote item.</summary>
+        TransferStatus SourceDestination(string handler, string bucket, string folder, string file)
+        {
+            ITransferStatus before = w.On(() => w.Form.Tranny);
+            Driver.Handler(w, handler, f =>
+            {
+                DlgSourceDestination d = (DlgSourceDestination)f;
+                d.DestinationBucket = bucket;
+                d.DestinationFolder = folder;
+                d.DestinationFile = file;
+                Driver.Ok(f);
+            });
+            return Driver.Window(w, before);
+        }
+
+        [Fact]
+        public void MovedFolderKeepsItsMarkerUnderATypedFolder()
+        {
+            string bucket = Driver.Bucket(w, "mv");
+            Store(bucket, "h/", new byte[0]);
+            Store(bucket, "h/a.txt", Data(5));
+            Driver.Select(w, Driver.Remote(w, bucket + "/"), "h");
+            TransferStatus ts = SourceDestination("moveBtn_Click", bucket, "dest", "");
+            w.On(() => ts.continueButtonAction());
+            Finished();
+            Assert.Equal(HttpStatusCode.OK, Driver.Head(w, bucket + "/dest/h/"));
+            Assert.Equal(HttpStatusCode.OK, Driver.Head(w, bucket + "/dest/h/a.txt"));
+            Assert.Equal(HttpStatusCode.NotFound, Driver.Head(w, bucket + "/h/a.txt"));
+        }
+
+        [Fact]
+        public void RenamedKeyTakesTheNewName()
+        {
+            string bucket = Driver.Bucket(w, "rn");
+            Store(bucket, "r.txt", Data(5));
+            Driver.Select(w, Driver.Remote(w, bucket + "/"), "r.txt");
+            TransferStatus ts = SourceDestination("renameBtn_Click", bucket, "", "n.txt");
+            w.On(() => ts.continueButtonAction());
+            Finished();
+            Assert.Equal(HttpStatusCode.OK, Driver.Head(w, bucket + "/n.txt"));
+            Assert.Equal(HttpStatusCode.NotFound, Driver.Head(w, bucket + "/r.txt"));
+        }
+
+        [Fact]
+        public void S3SynchGivesEachFolderTheOthersKeys()
+        {
+            string bucket = Driver.Bucket(w, "ss");
+            Store(bucket, "src/", new byte[0]);
+            Store(bucket, "src/a.txt", Data(5));
+            Store(bucket, "dst/", new byte[0]);
+            Store(bucket, "dst/d.txt", Data(6));
+            Syncher.SynchTypes type = OptionsSpace.Options.SynchType;
+            OptionsSpace.Options.SynchType = Syncher.SynchTypes.RealsSynch;
+            try
+            {
+                Driver.Select(w, Driver.Remote(w, bucket + "/"), "src");
+                Start(SourceDestination("synchBtn_Click", bucket, "dst/", ""));
+                Assert.Equal(HttpStatusCode.OK, Driver.Head(w, bucket + "/dst/a.txt"));
+                Assert.Equal(HttpStatusCode.OK, Driver.Head(w, bucket + "/src/d.txt"));
+            }
+            finally
+            {
+                OptionsSpace.Options.SynchType = type;
+            }
+        }
+
+        /// <summary>
+        /// An S3 synchronisation with a bucket that is not there fails to make its list: once
+        /// that is told, the window closes and the panes are free again.
+        /// </summary>
+        [Fact]
+        public void FailedWorkOrderReleasesTheWindowAndPane()
+        {
+            string bucket = Driver.Bucket(w, "sf");
+            Store(bucket, "src/", new byte[0]);
+            FileSystemListView pane = Driver.Remote(w, bucket + "/");
+            Driver.Select(w, pane, "src");
+            Driver.Handler(w, "synchBtn_Click", f =>
+            {
+                ((DlgSourceDestination)f).DestinationBucket = "absent" + Guid.NewGuid().ToString("N").Substring(0, 8);
+                Driver.Ok(f);
+            });
+            // The failure is told in a message box.
+            Action stop = Driver.Answer(w, Driver.Ok);
+            try
+            {
+                Driver.WaitFor(() => w.On(() => w.Form.Tranny == null && !pane.DisableControl), "window or pane not released");
+            }
+            finally
+            {
+                stop();
+            }
+        }
+    }
+}
