@@ -157,6 +157,24 @@ namespace S3Transfer.Tests
             });
         }
 
+        /// <summary>
+        /// Deletes a folder the local pane may show, once the pane has left it for a folder only
+        /// the tests use: a listing of a folder that goes meanwhile fails, and its message box
+        /// keeps the pane locked.
+        /// </summary>
+        public static void DeleteLocal(MainWindowFixture w, string dir)
+        {
+            FileSystemListView local = w.Pane("localFileSystem");
+            string quiet = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "s3transfer-tests")).FullName;
+            WaitFor(() =>
+            {
+                w.On(() => local.NewFolderView(quiet, FileSystemListView.FileSystem.Shell));
+                w.WaitIdle(local);
+                return w.On(() => local.CurrentDir).TrimEnd('/') == quiet;
+            }, "local pane not moved", 30);
+            Directory.Delete(dir, true);
+        }
+
         /// <summary>The transfer window a handler opened (another than before).</summary>
         public static TransferStatus Window(MainWindowFixture w, ITransferStatus before)
         {
@@ -273,7 +291,7 @@ namespace S3Transfer.Tests
             {
                 OptionsSpace.Options.CacheControl = OptionsSpace.Options.ContentLanguage = "";
                 OptionsSpace.Options.HdrName1 = OptionsSpace.Options.HdrValue1 = "";
-                Directory.Delete(dir, true);
+                Driver.DeleteLocal(w, dir);
             }
         }
 

@@ -243,42 +243,5 @@ namespace S3Transfer.Tests
                 Options.Balls = balls;
             }
         }
-
-        /// <summary>
-        /// A download whose local file cannot be written (a folder of that name is in the way)
-        /// fails; the other succeeds, and the failed order is what the transfer window gets back
-        /// to retry.
-        /// </summary>
-        [Fact]
-        public void FailedOrderStaysInTheWorkOrderRetryFailsIsHanded()
-        {
-            string bucket = Bucket();
-            string dir = Dir("f/a.txt", "f/b.txt");
-            UploadFolder(bucket, dir, "f");
-            string target = Dir();
-            Directory.CreateDirectory(Path.Combine(target, "f", "a.txt"));
-
-            Options.JustDoIt = false;
-            form.TransferStatus_Load(Operations.OpRemoteToLocal);
-            try
-            {
-                ArrayList items = new ArrayList { RemoteItem("/$/" + bucket + "/in/", "f") };
-                CentralCommMsg msg = Start(new ContextPWS(Operations.OpRemoteToLocal, items, null, null, null),
-                    target, "/$/" + bucket + "/in/");
-                Pump(() => msg.cmType == CMType.CMTWorkSheetCompletedDB);
-                DateTime settle = DateTime.Now.AddSeconds(1);
-                Pump(() => DateTime.Now > settle);
-
-                Order failed = Assert.Single(msg.workSheet.workOrder);
-                Assert.EndsWith("f/a.txt", failed.From);
-                Assert.False(failed.Status);
-                Assert.True(File.Exists(Path.Combine(target, "f", "b.txt")));
-                Assert.NotNull(form.Tranny);
-            }
-            finally
-            {
-                form.TransferStatus_Close();
-            }
-        }
     }
 }

@@ -94,7 +94,7 @@ namespace S3Transfer.Tests
             }
             finally
             {
-                Directory.Delete(dir, true);
+                Driver.DeleteLocal(w, dir);
             }
         }
 
@@ -150,7 +150,7 @@ namespace S3Transfer.Tests
             }
             finally
             {
-                Directory.Delete(dir, true);
+                Driver.DeleteLocal(w, dir);
             }
         }
 

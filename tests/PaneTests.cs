@@ -87,7 +87,7 @@ namespace S3Transfer.Tests
                 Thread.Sleep(100);
                 idle = On(() => pane.DisableControl) ? 0 : idle + 1;
             }
-            Assert.True(idle >= 5, "pane still loading");
+            Assert.True(idle >= 5, "pane still loading; open: " + On(() => string.Join(", ", Application.OpenForms.Cast<Form>().Select(f => f.Text))));
         }
 
         /// <summary>Row texts of the pane: name, size, type and date columns.</summary>

@@ -84,7 +84,7 @@ namespace S3Transfer.Tests
             File.WriteAllText(Path.Combine(dir, "up.txt"), "uploaded");
             Assert.Contains("<Summary>ok</Summary>", Send("PCToS3", "S3", "", "/$/" + bucket + "/", "PC", Path.Combine(dir, "up.txt"), dir));
             Driver.WaitFor(() => Keys().Contains("up.txt"), "file not uploaded");
-            Directory.Delete(dir, true);
+            Driver.DeleteLocal(w, dir);
         }
 
         [Fact]

@@ -223,7 +223,7 @@ namespace S3Transfer.Tests
                 if (OptionsSpace.Options.BatchMode)
                     Driver.Handler(w, "batchBtn_Click", Driver.Ok);
                 Util.Ut.BatchRunning = false;
-                Directory.Delete(parent, true);
+                Driver.DeleteLocal(w, parent);
             }
         }
     }

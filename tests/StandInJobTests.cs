@@ -131,7 +131,7 @@ namespace S3Transfer.Tests
             finally
             {
                 OptionsSpace.Options.UploadBufferSize = buffer;
-                Directory.Delete(dir, true);
+                Driver.DeleteLocal(w, dir);
             }
         }
     }

@@ -20,7 +20,7 @@ namespace S3Transfer.Tests
     public class TransferJobTests
     {
         static readonly DateTime Stamp = new DateTime(2019, 3, 4, 5, 6, 7, DateTimeKind.Utc);
-        // The test folders' parent: only these tests change it, so the local pane lists it safely.
+        // The test folders' parent.
         static readonly string Base = Path.Combine(Path.GetTempPath(), "transferjobs");
         readonly MainWindowFixture w;
 
@@ -69,17 +69,6 @@ namespace S3Transfer.Tests
             return local;
         }
 
-        /// <summary>
-        /// Deletes a folder the local pane shows, once the pane has left it: a listing of a
-        /// folder that goes meanwhile fails, and its message box keeps the pane locked.
-        /// </summary>
-        void Delete(string dir)
-        {
-            w.WaitIdle(w.Pane("localFileSystem"));
-            Local(Base);
-            Directory.Delete(dir, true);
-        }
-
         /// <summary>Waits until the transfer window has closed, as it does when all is done.</summary>
         void Finished()
         {
@@ -119,7 +108,7 @@ namespace S3Transfer.Tests
             Assert.Equal(Data(20), File.ReadAllBytes(Path.Combine(target, "d", "g.txt")));
             Assert.Equal(Stamp, File.GetLastWriteTimeUtc(Path.Combine(target, "f.txt")));
             Assert.Equal(Stamp, File.GetLastWriteTimeUtc(Path.Combine(target, "d", "g.txt")));
-            Delete(target);
+            Driver.DeleteLocal(w, target);
         }
 
         /// <summary>
@@ -171,7 +160,7 @@ namespace S3Transfer.Tests
                 string file = Path.Combine(target, "big.bin");
                 Assert.Equal(Stamp, File.GetLastWriteTimeUtc(file));
                 Assert.Equal(data, File.ReadAllBytes(file));
-                Delete(target);
+                Driver.DeleteLocal(w, target);
             }
             finally
             {
@@ -214,7 +203,7 @@ namespace S3Transfer.Tests
                 Assert.Empty(w.On(() => ts.OriginalSortExtrasItems.Keys.ToArray()));
                 w.On(() => ((Button)ts.Controls.Find("stop", true)[0]).PerformClick());
                 Finished();
-                Delete(parent);
+                Driver.DeleteLocal(w, parent);
             }
             finally
             {

@@ -100,7 +100,7 @@ namespace S3Transfer.Tests
             Assert.Equal(new long[] { 5, 5 }, counters);
             Assert.Equal(HttpStatusCode.NotFound, Driver.Head(w, remote + "bb.txt"));
             Assert.Equal(HttpStatusCode.NotFound, Driver.Head(w, remote + "sub/ccc.txt"));
-            Directory.Delete(dir, true);
+            Driver.DeleteLocal(w, dir);
         }
 
         [Fact]
@@ -132,7 +132,7 @@ namespace S3Transfer.Tests
             finally
             {
                 OptionsSpace.Options.Repeats = repeats;
-                Directory.Delete(dir, true);
+                Driver.DeleteLocal(w, dir);
             }
         }
     }

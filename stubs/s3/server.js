@@ -121,6 +121,11 @@ store.listObjects = async (bucket, options) => {
   if (options.delimiter) list.commonPrefixes = list.commonPrefixes.map(p => p.slice(0, -1) + options.delimiter).sort();
   return list;
 };
+// s3rver's delete removes the folders it empties, and fails when deletes in one folder overlap; S3
+// does not: they run one at a time.
+const deleteObject = store.deleteObject.bind(store);
+let deleting = Promise.resolve();
+store.deleteObject = (bucket, key) => (deleting = deleting.catch(() => {}).then(() => deleteObject(bucket, key)));
 // s3rver stores whatever part of a body came; S3 refuses one shorter than its Content-Length.
 const putObject = store.putObject.bind(store);
 store.putObject = async object => {
