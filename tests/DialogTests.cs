@@ -79,10 +79,12 @@ namespace S3Transfer.Tests
         /// <summary>Fails with what and the main window's status line.</summary>
         public static void WaitFor(Func<bool> done, string what, int seconds = 60)
         {
-            for (int i = 0; i < seconds * 10 && !done(); i++)
+            for (int i = 0; !done(); i++)
+            {
+                if (i == seconds * 10)
+                    Assert.Fail(what + " (status: " + Form1Status() + ")");
                 Thread.Sleep(100);
-            if (!done())
-                Assert.Fail(what + " (status: " + Form1Status() + ")");
+            }
         }
 
         static MainWindowFixture current;
@@ -164,15 +166,21 @@ namespace S3Transfer.Tests
         /// </summary>
         public static void DeleteLocal(MainWindowFixture w, string dir)
         {
+            Local(w, Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "s3transfer-tests")).FullName);
+            Directory.Delete(dir, true);
+        }
+
+        /// <summary>Opens a local folder in the local pane, as Remote does for the remote one.</summary>
+        public static FileSystemListView Local(MainWindowFixture w, string dir)
+        {
             FileSystemListView local = w.Pane("localFileSystem");
-            string quiet = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "s3transfer-tests")).FullName;
             WaitFor(() =>
             {
-                w.On(() => local.NewFolderView(quiet, FileSystemListView.FileSystem.Shell));
+                w.On(() => local.NewFolderView(dir, FileSystemListView.FileSystem.Shell));
                 w.WaitIdle(local);
-                return w.On(() => local.CurrentDir).TrimEnd('/') == quiet;
-            }, "local pane not moved", 30);
-            Directory.Delete(dir, true);
+                return w.On(() => local.CurrentDir).TrimEnd('/') == dir.TrimEnd('/');
+            }, "local folder not opened: " + dir, 30);
+            return local;
         }
 
         /// <summary>The transfer window a handler opened (another than before).</summary>
@@ -273,10 +281,7 @@ namespace S3Transfer.Tests
                 Assert.Equal("max-age=77", OptionsSpace.Options.CacheControl);
 
                 Driver.Remote(w, bucket + "/");
-                FileSystemListView local = w.Pane("localFileSystem");
-                w.On(() => local.NewFolderView(dir, FileSystemListView.FileSystem.Shell));
-                w.WaitIdle(local);
-                Driver.Select(w, local, "h.txt");
+                Driver.Select(w, Driver.Local(w, dir), "h.txt");
                 ITransferStatus before = w.On(() => w.Form.Tranny);
                 Driver.Handler(w, "LocalToRemote_Click", Driver.Ok);
                 Driver.Run(w, before);

@@ -40,14 +40,6 @@ namespace S3Transfer.Tests
             });
         }
 
-        FileSystemListView Local(string dir)
-        {
-            FileSystemListView local = w.Pane("localFileSystem");
-            w.On(() => local.NewFolderView(dir, FileSystemListView.FileSystem.Shell));
-            w.WaitIdle(local);
-            return local;
-        }
-
         /// <summary>Each control's bounds in the client area of the form that holds it.</summary>
         static Rectangle[] Boxes(Control c, Point at)
         {
@@ -82,7 +74,7 @@ namespace S3Transfer.Tests
             Directory.CreateDirectory(dir);
             try
             {
-                Local(dir);
+                Driver.Local(w, dir);
                 TextBox name = w.On(() => (TextBox)w.Form.Controls.Find("LocalMkDirTextBox", true)[0]);
                 w.On(() => name.Text = "made");
                 Driver.Handler(w, "LocalMkDir_Click", Driver.Ok);
@@ -141,7 +133,7 @@ namespace S3Transfer.Tests
             File.WriteAllText(Path.Combine(dir, "keep.txt"), "keep");
             try
             {
-                SelectAll(Local(dir), "f.txt", "sub");
+                SelectAll(Driver.Local(w, dir), "f.txt", "sub");
                 ITransferStatus before = w.On(() => w.Form.Tranny);
                 Driver.Handler(w, "localDeleteBtn_Click", Driver.Ok);
                 Driver.Run(w, before);

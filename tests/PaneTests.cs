@@ -163,11 +163,7 @@ namespace S3Transfer.Tests
             File.WriteAllText(Path.Combine(dir, "sub", "inner.txt"), "x");
             File.WriteAllText(Path.Combine(dir, "b.txt"), "123");
             File.WriteAllText(Path.Combine(dir, "a.log"), "0123456789");
-            FileSystemListView pane = w.Pane("localFileSystem");
-
-            w.On(() => pane.NewFolderView(dir, FileSystemListView.FileSystem.Shell));
-            w.WaitIdle(pane);
-            Assert.Equal(dir.TrimEnd('\\', '/'), w.On(() => pane.CurrentDir).TrimEnd('\\', '/'));
+            FileSystemListView pane = Driver.Local(w, dir);
             Assert.Equal(new[] { "Local Disk Name", "Size", "Type" }, w.On(() => pane.Columns.Cast<ColumnHeader>().Take(3).Select(c => c.Text).ToArray()));
             Assert.StartsWith("Date Modified", w.On(() => pane.Columns[3].Text));
             string[][] rows = w.Rows(pane);

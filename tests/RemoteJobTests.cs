@@ -178,20 +178,13 @@ namespace S3Transfer.Tests
             Directory.CreateDirectory(Path.Combine(parent, "down"));
             File.WriteAllText(Path.Combine(parent, "up", "u.txt"), "u");
             FileSystemListView remote = Driver.Remote(w, bucket + "/");
-            FileSystemListView local = w.Pane("localFileSystem");
-            // The pane ignores a navigation while it is locked: open the folder until it is there.
-            Action<string> localDir = dir => Driver.WaitFor(() =>
-            {
-                w.On(() => local.NewFolderView(dir, FileSystemListView.FileSystem.Shell));
-                w.WaitIdle(local);
-                return w.On(() => local.CurrentDir).TrimEnd('/') == dir;
-            }, "local folder not opened: " + dir, 30);
+            Action<string> localDir = dir => Driver.Local(w, dir);
             w.On(() => w.Form.Controls.Find("batchName", true)[0].Text = name);
             Driver.Handler(w, "batchBtn_Click", Driver.Ok);
             try
             {
                 localDir(parent);
-                Driver.Select(w, local, "up");
+                Driver.Select(w, w.Pane("localFileSystem"), "up");
                 Driver.Handler(w, "LocalToRemote_Click", Driver.Ok);
                 localDir(Path.Combine(parent, "down"));
                 Driver.Select(w, remote, "remote1");

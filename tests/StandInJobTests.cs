@@ -114,10 +114,7 @@ namespace S3Transfer.Tests
             try
             {
                 Driver.Remote(w, bucket + "/");
-                FileSystemListView local = w.Pane("localFileSystem");
-                w.On(() => local.NewFolderView(dir, FileSystemListView.FileSystem.Shell));
-                w.WaitIdle(local);
-                Driver.Select(w, local, "big.bin");
+                Driver.Select(w, Driver.Local(w, dir), "big.bin");
                 ITransferStatus before = w.On(() => w.Form.Tranny);
                 Driver.Handler(w, "LocalToRemote_Click", Driver.Ok);
                 TransferStatus ts = Driver.Run(w, before);

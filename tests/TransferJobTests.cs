@@ -61,14 +61,6 @@ namespace S3Transfer.Tests
             return dir;
         }
 
-        FileSystemListView Local(string dir)
-        {
-            FileSystemListView local = w.Pane("localFileSystem");
-            w.On(() => local.NewFolderView(dir, FileSystemListView.FileSystem.Shell));
-            w.WaitIdle(local);
-            return local;
-        }
-
         /// <summary>Waits until the transfer window has closed, as it does when all is done.</summary>
         void Finished()
         {
@@ -95,7 +87,7 @@ namespace S3Transfer.Tests
             Store(bucket, "d/", new byte[0]);
             Store(bucket, "d/g.txt", Data(20));
             string target = Folder();
-            Local(target);
+            Driver.Local(w, target);
             FileSystemListView remote = Driver.Remote(w, bucket + "/");
             Driver.Select(w, remote, "f.txt");
             int folder = w.Rows(remote).ToList().FindIndex(r => r[0] == "d");
@@ -127,7 +119,7 @@ namespace S3Transfer.Tests
             OptionsSpace.Options.SplitSize = 1000;
             try
             {
-                Local(target);
+                Driver.Local(w, target);
                 Driver.Select(w, Driver.Remote(w, bucket + "/"), "big.bin");
                 Driver.Handler(w, "rangeButton_Click", Driver.Ok);
                 TransferStatus ts = Driver.Window(w, null);
@@ -185,7 +177,7 @@ namespace S3Transfer.Tests
             {
                 Func<TransferStatus> synch = () =>
                 {
-                    Driver.Select(w, Local(parent), "s");
+                    Driver.Select(w, Driver.Local(w, parent), "s");
                     Driver.Select(w, Driver.Remote(w, bucket + "/"), "s");
                     Driver.Handler(w, "Synch_Click", Driver.Ok);
                     return w.On(() => (TransferStatus)w.Form.Tranny);

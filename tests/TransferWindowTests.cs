@@ -29,10 +29,7 @@ namespace S3Transfer.Tests
         TransferStatus Upload(string bucket, string dir)
         {
             Driver.Remote(w, bucket + "/");
-            FileSystemListView local = w.Pane("localFileSystem");
-            w.On(() => local.NewFolderView(Path.GetDirectoryName(dir), FileSystemListView.FileSystem.Shell));
-            w.WaitIdle(local);
-            Driver.Select(w, local, Path.GetFileName(dir));
+            Driver.Select(w, Driver.Local(w, Path.GetDirectoryName(dir)), Path.GetFileName(dir));
             ITransferStatus before = w.On(() => w.Form.Tranny);
             Driver.Handler(w, "LocalToRemote_Click", Driver.Ok);
             return Driver.Window(w, before);

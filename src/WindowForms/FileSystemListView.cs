@@ -545,6 +545,8 @@ namespace WindowForms
 
             ClearItems();
             arrCacheItems.Clear();
+            // A row kept from the listing being replaced is not selected in this one.
+            keepItem = null;
             //*** those serve S3/DB/Shell
             // optionally add parent folder item to our collection
             if (AllowParentFolderSelection)
