@@ -52,10 +52,13 @@ namespace S3Transfer.Tests
             Assert.Equal(HttpStatusCode.NotFound, Driver.Head(w, old));
         }
 
-        /// <summary>Searches the selected folder and gives the names of the files it lists.</summary>
-        string[] Search(FileSystemListView pane)
+        /// <summary>
+        /// Searches folder f of the bucket and gives the names of the files it lists. The folder
+        /// is opened afresh: a search that ends refreshes the pane, which drops its selection.
+        /// </summary>
+        string[] Search(string bucket)
         {
-            Driver.Select(w, pane, "f");
+            Driver.Select(w, Driver.Remote(w, bucket + "/"), "f");
             ITransferStatus before = w.On(() => w.Form.Tranny);
             Driver.Handler(w, "searchBtn_Click", Driver.Ok);
             TransferStatus ts = Driver.Window(w, before);
@@ -73,13 +76,12 @@ namespace S3Transfer.Tests
             w.Put(bucket + "/f/", "");
             w.Put(bucket + "/f/a.txt", "a");
             w.Put(bucket + "/f/b.log", "b");
-            FileSystemListView pane = Driver.Remote(w, bucket + "/");
             w.On(() => w.Form.Filter = "*.txt");
             try
             {
-                Assert.Equal(new[] { "a.txt" }, Search(pane));
+                Assert.Equal(new[] { "a.txt" }, Search(bucket));
                 Driver.Handler(w, "incexcBtn_Click", Driver.Ok);
-                Assert.Equal(new[] { "b.log" }, Search(pane));
+                Assert.Equal(new[] { "b.log" }, Search(bucket));
             }
             finally
             {
@@ -99,7 +101,8 @@ namespace S3Transfer.Tests
             w.Raise(pane, "OnDragDrop", new DragEventArgs(data, 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy));
             Driver.WaitFor(() => Driver.Head(w, bucket + "/a.txt") == HttpStatusCode.OK
                 && Driver.Head(w, bucket + "/b.txt") == HttpStatusCode.OK, "dropped files not uploaded");
-            Directory.Delete(dir, true);
+            // The drop opened their folder in the local pane.
+            Driver.DeleteLocal(w, dir);
         }
 
         [Fact]
