@@ -170,6 +170,26 @@ namespace S3Transfer.Tests
             Directory.Delete(dir, true);
         }
 
+        /// <summary>A new folder on disk holding the files named (each holds its name).</summary>
+        public static string Folder(string prefix, params string[] files)
+        {
+            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), prefix + Guid.NewGuid().ToString("N").Substring(0, 8))).FullName;
+            foreach (string f in files)
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(dir, f)));
+                File.WriteAllText(Path.Combine(dir, f), f);
+            }
+            return dir;
+        }
+
+        /// <summary>n bytes, the same for the same n.</summary>
+        public static byte[] Data(int n)
+        {
+            byte[] data = new byte[n];
+            new Random(n).NextBytes(data);
+            return data;
+        }
+
         /// <summary>Opens a local folder in the local pane, as Remote does for the remote one.</summary>
         public static FileSystemListView Local(MainWindowFixture w, string dir)
         {

@@ -178,15 +178,13 @@ namespace S3Transfer.Tests
             Directory.CreateDirectory(Path.Combine(parent, "down"));
             File.WriteAllText(Path.Combine(parent, "up", "u.txt"), "u");
             FileSystemListView remote = Driver.Remote(w, bucket + "/");
-            Action<string> localDir = dir => Driver.Local(w, dir);
             w.On(() => w.Form.Controls.Find("batchName", true)[0].Text = name);
             Driver.Handler(w, "batchBtn_Click", Driver.Ok);
             try
             {
-                localDir(parent);
-                Driver.Select(w, w.Pane("localFileSystem"), "up");
+                Driver.Select(w, Driver.Local(w, parent), "up");
                 Driver.Handler(w, "LocalToRemote_Click", Driver.Ok);
-                localDir(Path.Combine(parent, "down"));
+                Driver.Local(w, Path.Combine(parent, "down"));
                 Driver.Select(w, remote, "remote1");
                 Driver.Handler(w, "RemoteToLocal_Click", Driver.Ok);
                 string[][] steps = new string[0][];
@@ -205,7 +203,7 @@ namespace S3Transfer.Tests
 
                 // The run starts each step's transfer itself, wherever the panes are.
                 Driver.Handler(w, "batchBtn_Click", Driver.Ok);
-                localDir(parent);
+                Driver.Local(w, parent);
                 Driver.Handler(w, "runBtn_Click", Driver.Ok);
                 Driver.WaitFor(() => Driver.Head(w, bucket + "/up/u.txt") == HttpStatusCode.OK, "upload missing");
                 Driver.WaitFor(() => !Util.Ut.BatchRunning, "batch still running");

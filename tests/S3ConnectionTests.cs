@@ -53,13 +53,6 @@ namespace S3Transfer.Tests
             return path;
         }
 
-        static byte[] Data(int n)
-        {
-            byte[] data = new byte[n];
-            new Random(n).NextBytes(data);
-            return data;
-        }
-
         static void Upload(string key, byte[] data)
         {
             Conn().UploadFile(Ut.EncodeBucketName(Bucket), Ut.EncodeName(key), LocalFile(data), Stamp, null);
@@ -69,7 +62,7 @@ namespace S3Transfer.Tests
         public void Listing_GivesKeysAndCommonPrefixes()
         {
             foreach (string k in new[] { "l/a.txt", "l/sub/b.txt", "l/sub/c.txt", "l/tub/d.txt", "m.txt" })
-                Upload(k, Data(10));
+                Upload(k, Driver.Data(10));
 
             ListBucketResponse resp = Conn().listBucket(Ut.EncodeBucketName(Bucket), Ut.EncodeName("l/"), "", 0, Ut.EncodeName("/"), null);
             Assert.Equal(new[] { "l/a.txt" }, resp.Entries.Cast<ListEntry>().Select(e => e.Key));
@@ -119,7 +112,7 @@ namespace S3Transfer.Tests
         {
             AWSAuthConnection.AwsSecretAccessKey = "not-the-secret";
             AWSAuthConnection conn = Conn();
-            WebException ex = Assert.Throws<WebException>(() => conn.UploadFile(Ut.EncodeBucketName(Bucket), "denied.txt", LocalFile(Data(3)), Stamp, null));
+            WebException ex = Assert.Throws<WebException>(() => conn.UploadFile(Ut.EncodeBucketName(Bucket), "denied.txt", LocalFile(Driver.Data(3)), Stamp, null));
             Assert.Equal(HttpStatusCode.Forbidden, ((HttpWebResponse)ex.Response).StatusCode);
             string msg = S3ExcLog.LogHandleWebException(ex, conn.LogRequest);
             Assert.Contains("SignatureDoesNotMatch", msg);

@@ -25,15 +25,6 @@ namespace S3Transfer.Tests
             w = fixture;
         }
 
-        static string Folder(params string[] files)
-        {
-            string dir = Path.Combine(Path.GetTempPath(), "job" + Guid.NewGuid().ToString("N").Substring(0, 8));
-            Directory.CreateDirectory(dir);
-            foreach (string f in files)
-                File.WriteAllText(Path.Combine(dir, f), f);
-            return dir;
-        }
-
         [Fact]
         public void ConvertFolderReplacesTheOldMarkerWithTheNewOne()
         {
@@ -94,7 +85,7 @@ namespace S3Transfer.Tests
         public void FilesDroppedOnTheRemotePaneAreUploaded()
         {
             string bucket = Driver.Bucket(w, "dd");
-            string dir = Folder("a.txt", "b.txt");
+            string dir = Driver.Folder("job", "a.txt", "b.txt");
             FileSystemListView pane = Driver.Remote(w, bucket + "/");
             DataObject data = new DataObject(DataFormats.FileDrop, new[] { Path.Combine(dir, "a.txt"), Path.Combine(dir, "b.txt") });
 
@@ -109,7 +100,7 @@ namespace S3Transfer.Tests
         public void UploadAbortedInTheTransferWindowLeavesNoObject()
         {
             string bucket = Driver.Bucket(w, "ab");
-            string dir = Folder();
+            string dir = Driver.Folder("job");
             File.WriteAllBytes(Path.Combine(dir, "big.bin"), new byte[2000000]);
             int buffer = OptionsSpace.Options.UploadBufferSize;
             // Small buffers make the upload last long enough to be aborted midway.

@@ -40,13 +40,6 @@ namespace S3Transfer.Tests
             File.Delete(file);
         }
 
-        static byte[] Data(int n)
-        {
-            byte[] data = new byte[n];
-            new Random(n).NextBytes(data);
-            return data;
-        }
-
         /// <summary>A new folder on disk holding the files named, each dated Stamp.</summary>
         static string Folder(params string[] files)
         {
@@ -55,7 +48,7 @@ namespace S3Transfer.Tests
             foreach (string f in files)
             {
                 Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(dir, f)));
-                File.WriteAllBytes(Path.Combine(dir, f), Data(f.Length));
+                File.WriteAllBytes(Path.Combine(dir, f), Driver.Data(f.Length));
                 File.SetLastWriteTimeUtc(Path.Combine(dir, f), Stamp);
             }
             return dir;
@@ -83,9 +76,9 @@ namespace S3Transfer.Tests
         public void DownloadOfAFileAndAFolderGivesTheirBytesAndDates()
         {
             string bucket = Driver.Bucket(w, "dl");
-            Store(bucket, "f.txt", Data(10));
+            Store(bucket, "f.txt", Driver.Data(10));
             Store(bucket, "d/", new byte[0]);
-            Store(bucket, "d/g.txt", Data(20));
+            Store(bucket, "d/g.txt", Driver.Data(20));
             string target = Folder();
             Driver.Local(w, target);
             FileSystemListView remote = Driver.Remote(w, bucket + "/");
@@ -96,8 +89,8 @@ namespace S3Transfer.Tests
             Driver.Handler(w, "RemoteToLocal_Click", Driver.Ok);
             Driver.Run(w, null);
             Finished();
-            Assert.Equal(Data(10), File.ReadAllBytes(Path.Combine(target, "f.txt")));
-            Assert.Equal(Data(20), File.ReadAllBytes(Path.Combine(target, "d", "g.txt")));
+            Assert.Equal(Driver.Data(10), File.ReadAllBytes(Path.Combine(target, "f.txt")));
+            Assert.Equal(Driver.Data(20), File.ReadAllBytes(Path.Combine(target, "d", "g.txt")));
             Assert.Equal(Stamp, File.GetLastWriteTimeUtc(Path.Combine(target, "f.txt")));
             Assert.Equal(Stamp, File.GetLastWriteTimeUtc(Path.Combine(target, "d", "g.txt")));
             Driver.DeleteLocal(w, target);
@@ -112,7 +105,7 @@ namespace S3Transfer.Tests
         public void SplitDownloadBrokenMidwayIsFinishedByTheRetry()
         {
             string bucket = Driver.Bucket(w, "rg");
-            byte[] data = Data(3500);
+            byte[] data = Driver.Data(3500);
             Store(bucket, "big.bin", data);
             string target = Folder();
             long split = OptionsSpace.Options.SplitSize;
@@ -169,7 +162,7 @@ namespace S3Transfer.Tests
         {
             string bucket = Driver.Bucket(w, "sy");
             Store(bucket, "s/", new byte[0]);
-            Store(bucket, "s/r.txt", Data(30));
+            Store(bucket, "s/r.txt", Driver.Data(30));
             string parent = Folder("s/l1.txt", "s/sub/c.txt");
             Syncher.SynchTypes type = OptionsSpace.Options.SynchType;
             OptionsSpace.Options.SynchType = Syncher.SynchTypes.RealsSynch;
@@ -185,7 +178,7 @@ namespace S3Transfer.Tests
                 Start(synch());
                 Assert.Equal(HttpStatusCode.OK, Driver.Head(w, bucket + "/s/l1.txt"));
                 Assert.Equal(HttpStatusCode.OK, Driver.Head(w, bucket + "/s/sub/c.txt"));
-                Assert.Equal(Data(30), File.ReadAllBytes(Path.Combine(parent, "s", "r.txt")));
+                Assert.Equal(Driver.Data(30), File.ReadAllBytes(Path.Combine(parent, "s", "r.txt")));
                 Assert.Equal(Stamp, File.GetLastWriteTimeUtc(Path.Combine(parent, "s", "r.txt")));
 
                 TransferStatus ts = synch();
@@ -223,7 +216,7 @@ namespace S3Transfer.Tests
         {
             string bucket = Driver.Bucket(w, "mv");
             Store(bucket, "h/", new byte[0]);
-            Store(bucket, "h/a.txt", Data(5));
+            Store(bucket, "h/a.txt", Driver.Data(5));
             Driver.Select(w, Driver.Remote(w, bucket + "/"), "h");
             TransferStatus ts = SourceDestination("moveBtn_Click", bucket, "dest", "");
             w.On(() => ts.continueButtonAction());
@@ -237,7 +230,7 @@ namespace S3Transfer.Tests
         public void RenamedKeyTakesTheNewName()
         {
             string bucket = Driver.Bucket(w, "rn");
-            Store(bucket, "r.txt", Data(5));
+            Store(bucket, "r.txt", Driver.Data(5));
             Driver.Select(w, Driver.Remote(w, bucket + "/"), "r.txt");
             TransferStatus ts = SourceDestination("renameBtn_Click", bucket, "", "n.txt");
             w.On(() => ts.continueButtonAction());
@@ -251,9 +244,9 @@ namespace S3Transfer.Tests
         {
             string bucket = Driver.Bucket(w, "ss");
             Store(bucket, "src/", new byte[0]);
-            Store(bucket, "src/a.txt", Data(5));
+            Store(bucket, "src/a.txt", Driver.Data(5));
             Store(bucket, "dst/", new byte[0]);
-            Store(bucket, "dst/d.txt", Data(6));
+            Store(bucket, "dst/d.txt", Driver.Data(6));
             Syncher.SynchTypes type = OptionsSpace.Options.SynchType;
             OptionsSpace.Options.SynchType = Syncher.SynchTypes.RealsSynch;
             try

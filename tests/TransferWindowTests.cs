@@ -35,17 +35,6 @@ namespace S3Transfer.Tests
             return Driver.Window(w, before);
         }
 
-        static string Folder(string prefix, params string[] files)
-        {
-            string dir = Path.Combine(Path.GetTempPath(), prefix + Guid.NewGuid().ToString("N").Substring(0, 8));
-            foreach (string f in files)
-            {
-                Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(dir, f)));
-                File.WriteAllText(Path.Combine(dir, f), f);
-            }
-            return dir;
-        }
-
         static ThreeStateTreeNode Node(TreeNodeCollection nodes, string tag)
         {
             foreach (ThreeStateTreeNode n in nodes)
@@ -63,7 +52,7 @@ namespace S3Transfer.Tests
         public void TicksChooseWhatRunsAndTheCountersReachTheTotals()
         {
             string bucket = Driver.Bucket(w, "tw");
-            string dir = Folder("up", "a.txt", "bb.txt", Path.Combine("sub", "ccc.txt"));
+            string dir = Driver.Folder("up", "a.txt", "bb.txt", Path.Combine("sub", "ccc.txt"));
             TransferStatus ts = Upload(bucket, dir);
             ThreeStateThreeView tree = w.On(() => (ThreeStateThreeView)ts.Controls.Find("transferTreeView", true)[0]);
             string[] keys = w.On(() => ts.OriginalSortExtrasItems.Keys.ToArray());
@@ -104,7 +93,7 @@ namespace S3Transfer.Tests
         public void FailedOrderComesBackInTheRetryList()
         {
             string bucket = Driver.Bucket(w, "rt");
-            string dir = Folder("rt", "ok.txt", "gone.txt");
+            string dir = Driver.Folder("rt", "ok.txt", "gone.txt");
             int repeats = OptionsSpace.Options.Repeats;
             OptionsSpace.Options.Repeats = 1;
             try
