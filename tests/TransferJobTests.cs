@@ -98,33 +98,53 @@ namespace S3Transfer.Tests
 
         /// <summary>
         /// The key shrinks to its first two segments once the download is listed, so the third
-        /// segment is refused and the download stops with two segments recorded under temp; with
-        /// the key whole again, the retry chosen in the recovery dialog finishes it.
+        /// segment is refused and the download stops with two segments recorded under temp. Delete
+        /// in the recovery dialog removes that folder; a second such download, with the key whole
+        /// again, is finished by the retry chosen in the dialog.
         /// </summary>
         [Fact]
         public void SplitDownloadBrokenMidwayIsFinishedByTheRetry()
         {
             string bucket = Driver.Bucket(w, "rg");
             byte[] data = Driver.Data(3500);
-            Store(bucket, "big.bin", data);
             string target = Folder();
             long split = OptionsSpace.Options.SplitSize;
             OptionsSpace.Options.SplitSize = 1000;
             try
             {
                 Driver.Local(w, target);
-                Driver.Select(w, Driver.Remote(w, bucket + "/"), "big.bin");
-                Driver.Handler(w, "rangeButton_Click", Driver.Ok);
-                TransferStatus ts = Driver.Window(w, null);
-                Store(bucket, "big.bin", data.Take(2000).ToArray());
-                Action stop = Driver.Answer(w, Driver.Ok);
-                w.On(() => ts.continueButtonAction());
-                Driver.WaitFor(() => w.On(() => ts.InfoBox).Contains("Retry Download"), "download did not stop");
-                w.On(() => ((Button)ts.Controls.Find("stop", true)[0]).PerformClick());
-                Finished();
-                stop();
-                Store(bucket, "big.bin", data);
+                Action interrupted = () =>
+                {
+                    Store(bucket, "big.bin", data);
+                    Driver.Select(w, Driver.Remote(w, bucket + "/"), "big.bin");
+                    Driver.Handler(w, "rangeButton_Click", Driver.Ok);
+                    TransferStatus ts = Driver.Window(w, null);
+                    Store(bucket, "big.bin", data.Take(2000).ToArray());
+                    Action stop = Driver.Answer(w, Driver.Ok);
+                    w.On(() => ts.continueButtonAction());
+                    Driver.WaitFor(() => w.On(() => ts.InfoBox).Contains("Retry Download"), "download did not stop");
+                    w.On(() => ((Button)ts.Controls.Find("stop", true)[0]).PerformClick());
+                    Finished();
+                    stop();
+                    Store(bucket, "big.bin", data);
+                };
+                // The row of this download, among any others left under temp.
+                Func<Form, ListViewItem> row = f => Driver.Find<ListView>(f, "chooseView").Items.Cast<ListViewItem>()
+                    .First(i => File.ReadAllText(Path.Combine(i.Name.Replace('\\', '/'), "splits.txt")).Contains(bucket));
 
+                interrupted();
+                string deleted = null;
+                Driver.Handler(w, "retryDownloadToolStripMenuItem_Click", f =>
+                {
+                    ListViewItem item = row(f);
+                    deleted = item.Name.Replace('\\', '/');
+                    item.Selected = true;
+                    Driver.Find<Button>(f, "delete").PerformClick();
+                    Driver.Find<Button>(f, "Cancel").PerformClick();
+                });
+                Assert.False(Directory.Exists(deleted));
+
+                interrupted();
                 string done = null;
                 Driver.Handler(w, "retryDownloadToolStripMenuItem_Click", f =>
                 {
@@ -134,10 +154,7 @@ namespace S3Transfer.Tests
                         Driver.Ok(f);
                         return;
                     }
-                    // The row of this download, among any others left under temp.
-                    ListView rows = Driver.Find<ListView>(f, "chooseView");
-                    rows.Items.Cast<ListViewItem>().First(i => File.ReadAllText(Path.Combine(i.Name.Replace('\\', '/'), "manager.txt"))
-                        .Contains(bucket)).Selected = true;
+                    row(f).Selected = true;
                     Driver.Find<Button>(f, "OK").PerformClick();
                 });
                 Assert.Equal("2000", done);
@@ -155,7 +172,8 @@ namespace S3Transfer.Tests
 
         /// <summary>
         /// A folder holding a subfolder, synchronised both ways; a second synchronisation of the
-        /// unchanged folders finds nothing to do.
+        /// unchanged folders finds nothing to do; a third, with the remote as master, removes what
+        /// is only local.
         /// </summary>
         [Fact]
         public void SynchronisedFoldersNeedNoSecondSynchronisation()
@@ -188,6 +206,18 @@ namespace S3Transfer.Tests
                 Assert.Empty(w.On(() => ts.OriginalSortExtrasItems.Keys.ToArray()));
                 w.On(() => ((Button)ts.Controls.Find("stop", true)[0]).PerformClick());
                 Finished();
+
+                // With the remote as master, a local-only file in the shared subfolder and a
+                // local-only folder with its files go in one pass; the shared subfolder stays.
+                string[] only = { Path.Combine("sub", "only.txt"), Path.Combine("lonly", "a.txt"), Path.Combine("lonly", "b.txt") };
+                Directory.CreateDirectory(Path.Combine(parent, "s", "lonly"));
+                foreach (string f in only)
+                    File.WriteAllBytes(Path.Combine(parent, "s", f), Driver.Data(5));
+                OptionsSpace.Options.SynchType = Syncher.SynchTypes.RemoteMaster;
+                Start(synch());
+                Assert.False(File.Exists(Path.Combine(parent, "s", only[0])));
+                Assert.False(Directory.Exists(Path.Combine(parent, "s", "lonly")));
+                Assert.True(File.Exists(Path.Combine(parent, "s", "sub", "c.txt")));
                 Driver.DeleteLocal(w, parent);
             }
             finally

@@ -600,11 +600,11 @@ namespace ExecuteWorkScheduleSpace
           WorkOrderContainer deleteDoubles = new WorkOrderContainer( true );
           WorkOrderContainer deleteFilesDoubles = new WorkOrderContainer();
 
-          // Sync order: create folders, copy files, delete remote files, then remote folders, so a
-          // remote folder goes only after its files.
+          // Sync order: create folders, copy files, delete files, then folders, so a folder goes
+          // only after its files.
           foreach ( ThreadMessagesSpace.Order order in localFolders.Woc )
           {
-            if ( order.Fop == FHOperations.FHDeleteRemoteFolder )
+            if ( order.Fop == FHOperations.FHDeleteRemoteFolder || order.Fop == FHOperations.FHDeleteLocalFolder )
             {
               deleteDoubles.Woc.Add( order );
               continue;
@@ -613,7 +613,7 @@ namespace ExecuteWorkScheduleSpace
           }
           foreach ( ThreadMessagesSpace.Order order in localStuff.Woc )
           {
-            if ( order.Fop == FHOperations.FHDeleteRemoteFile )
+            if ( order.Fop == FHOperations.FHDeleteRemoteFile || order.Fop == FHOperations.FHDeleteLocalFile )
             {
               deleteFilesDoubles.Woc.Add( order );
               continue;

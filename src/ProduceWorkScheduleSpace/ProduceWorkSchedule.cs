@@ -1979,6 +1979,11 @@ namespace ProduceWorkScheduleSpace
                 
                 if (local)
                 {
+                    if (leftOnlyListBFI[key].DummyOp)
+                    {
+                        ToRemoteDir(leftOnlyListBFI[key]);
+                        return;
+                    }
                     ord = new OrdLocalDelete(leftOnlyListBFI[key].bfi);
                 }
                 else

@@ -359,23 +359,23 @@ namespace Util
 
         /// <summary>
         /// Reads a split-download folder as AWSAuthConnection.DownloadFileInBits writes it:
-        /// "manager.txt" holds the bucket, the key, the local file and the name of the progress
-        /// file, one a line; the progress file holds a line "start end done" for each segment.
-        /// The segments are added to splits as splitCell.
+        /// "splits.txt" holds the bucket, the key and the local file, one a line, then a line
+        /// "start end done" for each segment. The segments are added to splits as splitCell;
+        /// progressFile is the name of that file.
         /// </summary>
         public static void ReadManager(string folder, out string bucket, out string key, out string localFolder,
             out string progressFile, ArrayList splits, ReadersDigest rd)
         {
-            string[] manager = File.ReadAllLines(PathBuilder.FormFile(folder, "manager.txt", PathBuilder.WindowSlash));
+            progressFile = "splits.txt";
+            string[] manager = File.ReadAllLines(PathBuilder.FormFile(folder, progressFile, PathBuilder.WindowSlash));
             bucket = manager[0];
             key = manager[1];
             localFolder = manager[2];
-            progressFile = manager[3];
-            foreach (string line in File.ReadAllLines(PathBuilder.FormFile(folder, progressFile, PathBuilder.WindowSlash)))
+            for (int i = 3; i < manager.Length; i++)
             {
-                if (line.Length == 0)
+                if (manager[i].Length == 0)
                     continue;
-                string[] parts = line.Split(' ');
+                string[] parts = manager[i].Split(' ');
                 splits.Add(new splitCell(long.Parse(parts[0]), long.Parse(parts[1]), int.Parse(parts[2])));
             }
         }

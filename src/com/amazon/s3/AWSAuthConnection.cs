@@ -179,9 +179,9 @@ namespace com.amazon.s3
         /// <summary>
         /// Downloads a large object in segments of Options.SplitSize bytes with Range requests into
         /// a temporary file in a folder of its own under "temp" in the current directory. That
-        /// folder holds the state Ut.ReadManager reads: "manager.txt" (bucket, key, local file and
-        /// the progress file name, one a line) and "progress.txt" (a line "start end done" for each
-        /// segment, end exclusive). The state is rewritten after every segment, so an interrupted
+        /// folder holds, beside the temporary file, the state Ut.ReadManager reads: "splits.txt"
+        /// (bucket, key and local file, one a line, then a line "start end done" for each segment,
+        /// end exclusive). The state is rewritten after every segment, so an interrupted
         /// download resumes with recover = true from the folder in Options.SplitsFolder (the other
         /// arguments are then unused). When all segments are in, the file moves to the local file
         /// with the stored modify date and the folder is deleted.
@@ -203,8 +203,7 @@ namespace com.amazon.s3
                 long segment = OptionsSpace.Options.SplitSize > 0 ? OptionsSpace.Options.SplitSize : size;
                 for (long start = 0; start < size; start += segment)
                     splits.Add(new splitCell(start, Math.Min(start + segment, size), 0));
-                File.WriteAllText(folder + "\\manager.txt", bucket + "\n" + key + "\n" + localFile + "\nprogress.txt\n");
-                WriteProgress(folder, splits);
+                WriteProgress(folder, bucket, key, localFile, splits);
             }
 
             string tempFile = AmazonFileSystem.PathBuilder.FormFileFromPath(folder, key, AmazonFileSystem.PathBuilder.WindowSlash);
@@ -230,7 +229,7 @@ namespace com.amazon.s3
                     }
                     fs.Flush();
                     sc.done = 1;
-                    WriteProgress(folder, splits);
+                    WriteProgress(folder, bucket, key, localFile, splits);
                 }
             }
 
@@ -258,12 +257,12 @@ namespace com.amazon.s3
             Directory.Delete(folder, true);
         }
 
-        private static void WriteProgress(string folder, ArrayList splits)
+        private static void WriteProgress(string folder, string bucket, string key, string localFile, ArrayList splits)
         {
-            StringBuilder sb = new StringBuilder();
+            StringBuilder sb = new StringBuilder(bucket + "\n" + key + "\n" + localFile + "\n");
             foreach (splitCell sc in splits)
                 sb.Append(sc.start).Append(' ').Append(sc.end).Append(' ').Append(sc.done).Append('\n');
-            File.WriteAllText(folder + "\\progress.txt", sb.ToString());
+            File.WriteAllText(folder + "\\splits.txt", sb.ToString());
         }
 
         public Response delete(string bucket, string key, SortedList headers)
