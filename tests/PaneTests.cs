@@ -207,6 +207,23 @@ namespace S3Transfer.Tests
             w.WaitIdle(pane);
             Assert.Equal(dir.TrimEnd('\\', '/'), w.On(() => pane.CurrentDir).TrimEnd('\\', '/'));
             Assert.Equal(3, w.On(() => pane.VirtualListSize));
+
+            for (int i = 0; i < 60; i++)
+                File.WriteAllText(Path.Combine(dir, "f" + i + ".txt"), "x");
+            OpenFromTheEnd(Driver.Local(w, dir), "sub");
+        }
+
+        /// <summary>
+        /// Scrolls the pane to its last row and opens the folder named: the folder's rows are
+        /// shown from the first one.
+        /// </summary>
+        void OpenFromTheEnd(FileSystemListView pane, string folder)
+        {
+            w.On(() => pane.EnsureVisible(pane.VirtualListSize - 1));
+            Driver.Select(w, pane, folder);
+            w.Raise(pane, "OnDoubleClick", EventArgs.Empty);
+            w.WaitIdle(pane);
+            Assert.Equal(0, w.On(() => pane.TopItem.Index));
         }
 
         [Fact]
@@ -239,6 +256,10 @@ namespace S3Transfer.Tests
             w.On(() => pane.UpOne());
             w.WaitIdle(pane);
             Assert.Equal(new[] { "dir", "top.txt" }, w.Rows(pane).Select(r => r[0]).ToArray());
+
+            for (int i = 0; i < 60; i++)
+                w.Put(bucket + "/f" + i + ".txt", "x");
+            OpenFromTheEnd(Driver.Remote(w, bucket + "/"), "dir");
         }
     }
 }

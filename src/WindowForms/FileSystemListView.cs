@@ -612,6 +612,9 @@ namespace WindowForms
                     }
                     // Setting this after arrFolderItems is filled keeps retrieval within range.
                     VirtualListSize = folderItems.Count;
+                    // A new listing starts at its first row (Mono keeps the old scroll offset).
+                    if (VirtualListSize > 0)
+                        EnsureVisible(0);
                     AST.LockControlsExceptFileListView(true);
                     Invalidate();
                     break;
@@ -723,6 +726,8 @@ namespace WindowForms
                     try
                     {
                       VirtualListSize = folderItems.Count;
+                      if (VirtualListSize > 0)
+                        EnsureVisible(0);
                     }
                     catch (Exception exx)
                     {
