@@ -129,6 +129,7 @@ namespace S3Transfer.Tests
             Driver.Select(w, pane, bucket);
             string[][] rows = null;
             int shown = 0, total = 0;
+            string[] narrow = null;
             string refused = null;
 
             Driver.Handler(w, "cloudFrontToolStripMenuItem_Click", f =>
@@ -139,6 +140,9 @@ namespace S3Transfer.Tests
                     .Select(i => i.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text).ToArray()).ToArray();
                 shown = list.ClientSize.Width;
                 total = list.Columns.Cast<ColumnHeader>().Sum(c => c.Width);
+                // Id, bucket and domain name are read whole.
+                narrow = Enumerable.Range(0, 3).Where(i => TextRenderer.MeasureText(rows[0][i], list.Font).Width > list.Columns[i].Width)
+                    .Select(i => list.Columns[i].Text).ToArray();
                 Driver.Find<ComboBox>(f, "bucketBox").SelectedIndex = -1;
                 Driver.Find<Button>(f, "createButton").PerformClick();
                 refused = Driver.Find<Label>(f, "statusLabel").Text;
@@ -149,6 +153,7 @@ namespace S3Transfer.Tests
             Assert.EndsWith(".cloudfront.net", row[2]);
             Assert.Equal("true", row[3]);
             Assert.True(total <= shown, "columns cut off");
+            Assert.Empty(narrow);
             Assert.NotEqual("", refused);
             Assert.DoesNotContain(Distributions(), d => d == ".s3.amazonaws.com");
         }

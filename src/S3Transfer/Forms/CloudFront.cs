@@ -32,9 +32,11 @@ namespace S3Transfer.Forms
             int y = 12;
             Text = "CloudFront";
             DlgLayout.Row(this, "Bucket", bucketBox, ref y);
-            foreach (string column in new[] { "Id", "Bucket", "Domain Name", "Enabled", "Status" })
-                distributionList.Columns.Add(column, 90);
-            DlgLayout.Row(this, "Distributions", distributionList, ref y).Width = 470;
+            string[] columns = { "Id", "Bucket", "Domain Name", "Enabled", "Status" };
+            int[] widths = { 120, 140, 210, 60, 80 };
+            for (int i = 0; i < columns.Length; i++)
+                distributionList.Columns.Add(columns[i], widths[i]);
+            DlgLayout.Row(this, "Distributions", distributionList, ref y).Width = 640;
             y += distributionList.Height - 28;
             Button create = new Button { Name = "createButton", Text = "Create", Left = 150, Top = y };
             Button toggle = new Button { Name = "enableButton", Text = "Enable/Disable", Left = 240, Top = y, Width = 110 };
