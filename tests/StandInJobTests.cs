@@ -31,7 +31,9 @@ namespace S3Transfer.Tests
             string bucket = Driver.Bucket(w, "cv");
             string old = bucket + "/old1/" + Util.Ut.OldFileAsDirectory;
             w.Put(old, "");
-            Driver.Remote(w, bucket + "/");
+            // A folder with no marker of its own, holding only a folder, is listed too.
+            w.Put(bucket + "/old2/sub/" + Util.Ut.OldFileAsDirectory, "");
+            Assert.Equal(new[] { "old1", "old2" }, w.Rows(Driver.Remote(w, bucket + "/")).Select(r => r[0]).ToArray());
 
             Driver.Handler(w, "convertFolderToolStripMenuItem_Click", Driver.Ok);
             // The conversion tells its end in a message box from the worker.
@@ -41,6 +43,7 @@ namespace S3Transfer.Tests
             stop();
             Assert.Equal(HttpStatusCode.OK, Driver.Head(w, bucket + "/old1/"));
             Assert.Equal(HttpStatusCode.NotFound, Driver.Head(w, old));
+            Assert.Equal(HttpStatusCode.OK, Driver.Head(w, bucket + "/old2/sub/"));
         }
 
         /// <summary>

@@ -2,7 +2,8 @@
 // client calls and s3rver lacks: bucket and object ACLs (GET/PUT ?acl, and the canned ACL an
 // x-amz-acl header writes on a bucket or key). The ACL a request writes is kept per bucket and key
 // and answered back. Where s3rver answers otherwise than S3, it is put right: common prefixes end
-// with the whole delimiter, and a PUT whose body is shorter than its Content-Length keeps nothing.
+// with the whole delimiter and include folders holding only folders, and a PUT whose body is shorter
+// than its Content-Length keeps nothing.
 // Usage: node server.js PORT DATADIR        Key pair: S3RVER / S3RVER (s3rver's default).
 'use strict';
 
@@ -113,12 +114,23 @@ const server = new S3rver({ address: '127.0.0.1', port: Number(port), directory,
 // Before s3rver's router (the last middleware), so ?acl never reaches its 501 answers.
 server.middleware.splice(server.middleware.length - 1, 0, verify, acl);
 
-// s3rver cuts a common prefix one character after the delimiter starts; S3 ends it with the whole one.
+// s3rver cuts a common prefix one character after the delimiter starts, and its walk never enters a
+// folder below the first delimiter, so a folder holding only folders gives none. S3 rolls every key
+// up to the whole delimiter: the common prefixes are taken from the keys under the prefix, up to the
+// page's last key.
 const { store } = server;
 const listObjects = store.listObjects.bind(store);
 store.listObjects = async (bucket, options) => {
   const list = await listObjects(bucket, options);
-  if (options.delimiter) list.commonPrefixes = list.commonPrefixes.map(p => p.slice(0, -1) + options.delimiter).sort();
+  const { delimiter, prefix = '' } = options;
+  if (!delimiter) return list;
+  const last = list.isTruncated ? list.objects[list.objects.length - 1].key : undefined;
+  const prefixes = new Set();
+  for (const { key } of (await listObjects(bucket, { prefix, startAfter: options.startAfter })).objects) {
+    const idx = key.indexOf(delimiter, prefix.length);
+    if (idx !== -1 && !(last && key > last)) prefixes.add(key.slice(0, idx + delimiter.length));
+  }
+  list.commonPrefixes = [...prefixes].sort();
   return list;
 };
 // s3rver's delete removes the folders it empties, and fails when deletes in one folder overlap; S3
