@@ -367,15 +367,15 @@ namespace Util
             out string progressFile, ArrayList splits, ReadersDigest rd)
         {
             progressFile = "splits.txt";
-            string[] manager = File.ReadAllLines(PathBuilder.FormFile(folder, progressFile, PathBuilder.WindowSlash));
-            bucket = manager[0];
-            key = manager[1];
-            localFolder = manager[2];
-            for (int i = 3; i < manager.Length; i++)
+            string[] state = File.ReadAllLines(PathBuilder.FormFile(folder, progressFile, PathBuilder.WindowSlash));
+            bucket = state[0];
+            key = state[1];
+            localFolder = state[2];
+            for (int i = 3; i < state.Length; i++)
             {
-                if (manager[i].Length == 0)
+                if (state[i].Length == 0)
                     continue;
-                string[] parts = manager[i].Split(' ');
+                string[] parts = state[i].Split(' ');
                 splits.Add(new splitCell(long.Parse(parts[0]), long.Parse(parts[1]), int.Parse(parts[2])));
             }
         }

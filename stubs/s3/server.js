@@ -116,22 +116,26 @@ server.middleware.splice(server.middleware.length - 1, 0, verify, acl);
 
 // s3rver cuts a common prefix one character after the delimiter starts, and its walk never enters a
 // folder below the first delimiter, so a folder holding only folders gives none. S3 rolls every key
-// up to the whole delimiter: the common prefixes are taken from the keys under the prefix, up to the
-// page's last key.
+// up to the whole delimiter: the page is made here from all the keys under the prefix, in s3rver's
+// own order and with its count of maxKeys.
 const { store } = server;
 const listObjects = store.listObjects.bind(store);
 store.listObjects = async (bucket, options) => {
-  const list = await listObjects(bucket, options);
-  const { delimiter, prefix = '' } = options;
-  if (!delimiter) return list;
-  const last = list.isTruncated ? list.objects[list.objects.length - 1].key : undefined;
+  const { delimiter, prefix = '', maxKeys = Infinity } = options;
+  if (!delimiter) return listObjects(bucket, options);
+  const objects = [];
   const prefixes = new Set();
-  for (const { key } of (await listObjects(bucket, { prefix, startAfter: options.startAfter })).objects) {
-    const idx = key.indexOf(delimiter, prefix.length);
-    if (idx !== -1 && !(last && key > last)) prefixes.add(key.slice(0, idx + delimiter.length));
+  let isTruncated = false;
+  for (const object of (await listObjects(bucket, { prefix, startAfter: options.startAfter })).objects) {
+    const idx = object.key.indexOf(delimiter, prefix.length);
+    if (idx !== -1) prefixes.add(object.key.slice(0, idx + delimiter.length));
+    else if (objects.length < maxKeys) objects.push(object);
+    else {
+      isTruncated = true;
+      break;
+    }
   }
-  list.commonPrefixes = [...prefixes].sort();
-  return list;
+  return { objects, commonPrefixes: [...prefixes].sort(), isTruncated };
 };
 // s3rver's delete removes the folders it empties, and fails when deletes in one folder overlap; S3
 // does not: they run one at a time.
