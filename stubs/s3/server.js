@@ -2,8 +2,8 @@
 // client calls and s3rver lacks: bucket and object ACLs (GET/PUT ?acl, and the canned ACL an
 // x-amz-acl header writes on a bucket or key). The ACL a request writes is kept per bucket and key
 // and answered back. Where s3rver answers otherwise than S3, it is put right: common prefixes end
-// with the whole delimiter and include folders holding only folders, and a PUT whose body is shorter
-// than its Content-Length keeps nothing.
+// with the whole delimiter and include folders holding only folders, a PUT whose body is shorter
+// than its Content-Length keeps nothing, and a key is read only with the metadata its PUT wrote.
 // Usage: node server.js PORT DATADIR        Key pair: S3RVER / S3RVER (s3rver's default).
 'use strict';
 
@@ -142,14 +142,30 @@ store.listObjects = async (bucket, options) => {
 const deleteObject = store.deleteObject.bind(store);
 let deleting = Promise.resolve();
 store.deleteObject = (bucket, key) => (deleting = deleting.catch(() => {}).then(() => deleteObject(bucket, key)));
-// s3rver stores whatever part of a body came; S3 refuses one shorter than its Content-Length.
+// s3rver stores whatever part of a body came; S3 refuses one shorter than its Content-Length. And
+// s3rver writes an object's body before its metadata, where S3 shows a PUT whole: a read of the key
+// meanwhile waits for the metadata.
 const putObject = store.putObject.bind(store);
+const writing = new Map(); // "bucket/key" -> the write of its body and metadata
 store.putObject = async object => {
   const length = object.content.headers && object.content.headers['content-length'];
-  if (length === undefined) return putObject(object);
-  object.content = await readBody(object.content);
-  if (object.content.length < Number(length))
-    throw new S3Error('IncompleteBody', 'You did not provide the number of bytes specified by the Content-Length HTTP header.');
-  return putObject(object);
+  if (length !== undefined) {
+    object.content = await readBody(object.content);
+    if (object.content.length < Number(length))
+      throw new S3Error('IncompleteBody', 'You did not provide the number of bytes specified by the Content-Length HTTP header.');
+  }
+  const id = `${object.bucket}/${object.key}`;
+  const write = putObject(object);
+  writing.set(id, write);
+  try {
+    return await write;
+  } finally {
+    if (writing.get(id) === write) writing.delete(id);
+  }
+};
+const getMetadata = store.getMetadata.bind(store);
+store.getMetadata = async (bucket, key) => {
+  await Promise.resolve(writing.get(`${bucket}/${key}`)).catch(() => {});
+  return getMetadata(bucket, key);
 };
 server.run().then(({ port: p }) => console.log(`S3 stand-in on 127.0.0.1:${p}, data in ${directory}`));
