@@ -173,7 +173,7 @@ namespace S3Transfer.Tests
         /// <summary>
         /// A folder holding a subfolder, synchronised both ways; a second synchronisation of the
         /// unchanged folders finds nothing to do; a third, with the remote as master, removes what
-        /// is only local.
+        /// is only local, after which again nothing is left to do.
         /// </summary>
         [Fact]
         public void SynchronisedFoldersNeedNoSecondSynchronisation()
@@ -199,25 +199,35 @@ namespace S3Transfer.Tests
                 Assert.Equal(Driver.Data(30), File.ReadAllBytes(Path.Combine(parent, "s", "r.txt")));
                 Assert.Equal(Stamp, File.GetLastWriteTimeUtc(Path.Combine(parent, "s", "r.txt")));
 
-                TransferStatus ts = synch();
-                Label noOp = w.On(() => (Label)ts.Controls.Find("NoOp", true)[0]);
-                Button start = w.On(() => (Button)ts.Controls.Find("continueButton", true)[0]);
-                Driver.WaitFor(() => w.On(() => noOp.Text == "No Files" || start.Enabled), "second list not made");
-                Assert.Empty(w.On(() => ts.OriginalSortExtrasItems.Keys.ToArray()));
-                w.On(() => ((Button)ts.Controls.Find("stop", true)[0]).PerformClick());
-                Finished();
+                Action nothingLeft = () =>
+                {
+                    TransferStatus ts = synch();
+                    Label noOp = w.On(() => (Label)ts.Controls.Find("NoOp", true)[0]);
+                    Button start = w.On(() => (Button)ts.Controls.Find("continueButton", true)[0]);
+                    Driver.WaitFor(() => w.On(() => noOp.Text == "No Files" || start.Enabled), "second list not made");
+                    Assert.Empty(w.On(() => ts.OriginalSortExtrasItems.Keys.ToArray()));
+                    w.On(() => ((Button)ts.Controls.Find("stop", true)[0]).PerformClick());
+                    Finished();
+                };
+                nothingLeft();
 
-                // With the remote as master, a local-only file in the shared subfolder and a
-                // local-only folder with its files go in one pass; the shared subfolder stays.
-                string[] only = { Path.Combine("sub", "only.txt"), Path.Combine("lonly", "a.txt"), Path.Combine("lonly", "b.txt") };
-                Directory.CreateDirectory(Path.Combine(parent, "s", "lonly"));
+                // With the remote as master, local-only files in the shared subfolders and a
+                // local-only folder holding a folder go in one pass; the shared subfolders stay,
+                // nm too, which the remote holds only by a key under it (no marker key).
+                string[] only = { Path.Combine("sub", "only.txt"), Path.Combine("nm", "l.txt"), Path.Combine("lonly", "a.txt"), Path.Combine("lonly", "inner", "b.txt") };
+                Directory.CreateDirectory(Path.Combine(parent, "s", "lonly", "inner"));
+                Directory.CreateDirectory(Path.Combine(parent, "s", "nm"));
                 foreach (string f in only)
                     File.WriteAllBytes(Path.Combine(parent, "s", f), Driver.Data(5));
+                Store(bucket, "s/nm/n.txt", Driver.Data(7));
                 OptionsSpace.Options.SynchType = Syncher.SynchTypes.RemoteMaster;
                 Start(synch());
                 Assert.False(File.Exists(Path.Combine(parent, "s", only[0])));
+                Assert.False(File.Exists(Path.Combine(parent, "s", only[1])));
                 Assert.False(Directory.Exists(Path.Combine(parent, "s", "lonly")));
                 Assert.True(File.Exists(Path.Combine(parent, "s", "sub", "c.txt")));
+                Assert.Equal(Driver.Data(7), File.ReadAllBytes(Path.Combine(parent, "s", "nm", "n.txt")));
+                nothingLeft();
                 Driver.DeleteLocal(w, parent);
             }
             finally

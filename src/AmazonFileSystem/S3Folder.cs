@@ -99,7 +99,9 @@ namespace AmazonFileSystem
         }
 
         /// <summary>
-        /// Appends every key under this folder, at any depth, and puts them in the cache.
+        /// Appends every key under this folder, at any depth, and puts them in the cache. A folder
+        /// that holds keys but has no marker key of its own is appended too, as the delimited
+        /// listing of its parent shows it.
         /// </summary>
         public void S3AllFolderItems(ArrayList entries)
         {
@@ -118,6 +120,16 @@ namespace AmazonFileSystem
                     break;
                 marker = resp.NextMarker ?? new BucketAndKeyName(((IBaseFolderItem)entries[entries.Count - 1]).Path).KeyName;
             }
+            HashSet<string> listed = new HashSet<string>();
+            foreach (IBaseFolderItem item in entries)
+                listed.Add(item.Path);
+            foreach (string path in new List<string>(listed))
+                for (string p = new BucketAndKeyName(path).Parent; p.Length > Path.Length && listed.Add(p); p = new BucketAndKeyName(p).Parent)
+                {
+                    S3FolderItem folder = new S3FolderItem(new BucketAndKeyName(p), Ut.MyMinValue(), true, 0, "");
+                    entries.Add(folder);
+                    Cache.CacheItems.AddItemToCache(folder);
+                }
         }
 
         /// <summary>

@@ -37,8 +37,7 @@ namespace Cache
         /// Puts one listed key into the kept listing of the folder holding it, replacing an item
         /// of the same path; a folder with no kept listing gets one. So the items of a flat
         /// listing (S3AllFolderItems) are those a walk of its folders finds, and the stored dates
-        /// that the walk's orders read reach them. Sub-folders without a marker key are missing
-        /// from such a listing.
+        /// that the walk's orders read reach them.
         /// </summary>
         public static void AddItemToCache(S3FolderItem item)
         {

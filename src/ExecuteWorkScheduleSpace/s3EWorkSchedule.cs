@@ -620,6 +620,8 @@ namespace ExecuteWorkScheduleSpace
             }
             fileItems.Woc.Add( order );
           }
+          // Folder deletes are non-recursive: deepest first, as in RemoveLocalFileAndFolders.
+          deleteDoubles.Woc.Sort( this.CompareFolders );
 
           // Mirror up to server
           workOrders.Add( folders );
