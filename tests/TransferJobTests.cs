@@ -97,8 +97,8 @@ namespace S3Transfer.Tests
         }
 
         /// <summary>
-        /// The key shrinks to its first two segments once the download is listed, so the third
-        /// segment is refused and the download stops with two segments recorded under temp. Delete
+        /// The key shrinks to two and a half segments once the download is listed, so the third
+        /// segment comes back short and the download stops with two segments recorded under temp. Delete
         /// in the recovery dialog removes that folder; a second such download, with the key whole
         /// again, is finished by the retry chosen in the dialog.
         /// </summary>
@@ -119,7 +119,7 @@ namespace S3Transfer.Tests
                     Driver.Select(w, Driver.Remote(w, bucket + "/"), "big.bin");
                     Driver.Handler(w, "rangeButton_Click", Driver.Ok);
                     TransferStatus ts = Driver.Window(w, null);
-                    Store(bucket, "big.bin", data.Take(2000).ToArray());
+                    Store(bucket, "big.bin", data.Take(2500).ToArray());
                     Action stop = Driver.Answer(w, Driver.Ok);
                     w.On(() => ts.continueButtonAction());
                     Driver.WaitFor(() => w.On(() => ts.InfoBox).Contains("Retry Download"), "download did not stop");
@@ -151,7 +151,7 @@ namespace S3Transfer.Tests
                     if (f is DlgRecover)
                     {
                         done = ((DlgRecover)f).TempComplete;
-                        Driver.Ok(f);
+                        if (done == "2000") Driver.Ok(f); else f.Close();
                         return;
                     }
                     row(f).Selected = true;

@@ -226,6 +226,9 @@ namespace com.amazon.s3
                         fs.Position = sc.start;
                         using (Stream rs = resp.GetResponseStream())
                             Pump(rs, fs, OptionsSpace.Options.DownloadBufferSize);
+                        // a dropped connection can end the body without an error
+                        if (fs.Position != sc.end)
+                            throw new CalvotecException(10, "Segment " + sc.start + " of " + key + " ended at " + fs.Position);
                     }
                     fs.Flush();
                     sc.done = 1;
