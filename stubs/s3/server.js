@@ -3,7 +3,8 @@
 // x-amz-acl header writes on a bucket or key). The ACL a request writes is kept per bucket and key
 // and answered back. Where s3rver answers otherwise than S3, it is put right: common prefixes end
 // with the whole delimiter and include folders holding only folders, a PUT whose body is shorter
-// than its Content-Length keeps nothing, and a key is read only with the metadata its PUT wrote.
+// than its Content-Length keeps nothing, and a key is read only with the whole metadata its PUT or
+// copy wrote.
 // Usage: node server.js PORT DATADIR        Key pair: S3RVER / S3RVER (s3rver's default).
 'use strict';
 
@@ -143,10 +144,18 @@ const deleteObject = store.deleteObject.bind(store);
 let deleting = Promise.resolve();
 store.deleteObject = (bucket, key) => (deleting = deleting.catch(() => {}).then(() => deleteObject(bucket, key)));
 // s3rver stores whatever part of a body came; S3 refuses one shorter than its Content-Length. And
-// s3rver writes an object's body before its metadata, where S3 shows a PUT whole: a read of the key
-// meanwhile waits for the metadata.
-const putObject = store.putObject.bind(store);
+// s3rver writes an object's body before its metadata, and a metadata file in place (as a copy that
+// replaces the metadata does), where S3 shows a write whole: a read of the key meanwhile waits.
 const writing = new Map(); // "bucket/key" -> the write of its body and metadata
+async function whole(id, write) {
+  writing.set(id, write);
+  try {
+    return await write;
+  } finally {
+    if (writing.get(id) === write) writing.delete(id);
+  }
+}
+const putObject = store.putObject.bind(store);
 store.putObject = async object => {
   const length = object.content.headers && object.content.headers['content-length'];
   if (length !== undefined) {
@@ -154,18 +163,19 @@ store.putObject = async object => {
     if (object.content.length < Number(length))
       throw new S3Error('IncompleteBody', 'You did not provide the number of bytes specified by the Content-Length HTTP header.');
   }
-  const id = `${object.bucket}/${object.key}`;
-  const write = putObject(object);
-  writing.set(id, write);
-  try {
-    return await write;
-  } finally {
-    if (writing.get(id) === write) writing.delete(id);
-  }
+  return whole(`${object.bucket}/${object.key}`, putObject(object));
 };
+const putMetadata = store.putMetadata.bind(store);
+store.putMetadata = (bucket, key, ...rest) => whole(`${bucket}/${key}`, putMetadata(bucket, key, ...rest));
 const getMetadata = store.getMetadata.bind(store);
 store.getMetadata = async (bucket, key) => {
-  await Promise.resolve(writing.get(`${bucket}/${key}`)).catch(() => {});
-  return getMetadata(bucket, key);
+  const written = () => Promise.resolve(writing.get(`${bucket}/${key}`)).catch(() => {});
+  await written();
+  // A read begun before the write can find the metadata file half written: it is read again after.
+  return getMetadata(bucket, key).catch(async err => {
+    if (!(err instanceof SyntaxError)) throw err;
+    await written();
+    return getMetadata(bucket, key);
+  });
 };
 server.run().then(({ port: p }) => console.log(`S3 stand-in on 127.0.0.1:${p}, data in ${directory}`));
