@@ -29,10 +29,14 @@ namespace S3Transfer.Tests
         /// <summary>
         /// The panes count themselves and the first of a process is the remote one: a test that
         /// opens a window as a fresh start of the program first starts the count again.
+        /// The pointer is parked in the far corner of the screen, off the windows: Mono's X11 driver
+        /// has one hover timer for all threads, and a message box of a worker thread opening under
+        /// the pointer stops it from there while the main window's loop reads its timers.
         /// </summary>
         public static void FreshStart()
         {
             typeof(FileSystemListView).GetField("cnt", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
+            Cursor.Position = new System.Drawing.Point(Screen.PrimaryScreen.Bounds.Right - 1, Screen.PrimaryScreen.Bounds.Bottom - 1);
         }
 
         public MainWindowFixture()
