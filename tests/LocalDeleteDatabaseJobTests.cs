@@ -196,6 +196,9 @@ namespace S3Transfer.Tests
             w.Put(bucket + "/late.txt", "late");
 
             FileSystemListView pane = w.Pane("s3RemoteFileSystem");
+            // The button is disabled while the pane loads: a switch to DB then would leave the S3
+            // load unfinished.
+            w.WaitIdle(pane);
             Driver.Handler(w, "DBS3Btn_Click", Driver.Ok);
             try
             {
