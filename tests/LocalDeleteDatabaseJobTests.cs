@@ -146,6 +146,35 @@ namespace S3Transfer.Tests
             }
         }
 
+        /// <summary>
+        /// A folder holding a file the filter leaves out stays, with that file; its other file goes.
+        /// </summary>
+        [Fact]
+        public void LocalDeleteKeepsAFolderHoldingAFilteredOutFile()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "ldel" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(dir, "mixed"));
+            File.WriteAllText(Path.Combine(dir, "mixed", "a.txt"), "a");
+            File.WriteAllText(Path.Combine(dir, "mixed", "b.log"), "b");
+            // The filter "*.txt" as the last operation's start left it (a local delete reads it).
+            OptionsSpace.Options.Filters.Add("^.*\\.txt$");
+            try
+            {
+                SelectAll(Driver.Local(w, dir), "mixed");
+                ITransferStatus before = w.On(() => w.Form.Tranny);
+                Driver.Handler(w, "localDeleteBtn_Click", Driver.Ok);
+                TransferStatus ts = Driver.Run(w, before);
+                Driver.WaitFor(() => w.On(() => w.Form.Tranny) == null || ts.IsDisposed, "window not closed");
+                Assert.False(File.Exists(Path.Combine(dir, "mixed", "a.txt")));
+                Assert.True(File.Exists(Path.Combine(dir, "mixed", "b.log")));
+            }
+            finally
+            {
+                OptionsSpace.Options.Filters.Clear();
+                Driver.DeleteLocal(w, dir);
+            }
+        }
+
         long Status(string bucket)
         {
             using (SqliteConnection c = new SqliteConnection("Data Source=" + DBSqlSpace.DBMessageReciever.DBFile))

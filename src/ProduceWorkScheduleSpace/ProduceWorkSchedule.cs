@@ -1091,10 +1091,8 @@ namespace ProduceWorkScheduleSpace
                         // If anything inside the folder was counted (a filtered-out file, or a
                         // subfolder whose own delete was dropped), the folder's delete order is
                         // taken back off. The parent then counts it, so no ancestor of a kept item
-                        // is deleted either. This relies on the folder's order still being the
-                        // last entry; the recursion in between only appends orders when cnt stays
-                        // 0 for the folder.
-                        workOrderNew.RemoveAt(workOrderNew.Count - 1);
+                        // is deleted either. The orders of its other contents stay.
+                        workOrderNew.Remove(ord);
                         leftcnt++;
                     }
                     tn.Nodes.Add(tn1);
