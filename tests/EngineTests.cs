@@ -213,6 +213,21 @@ namespace S3Transfer.Tests
             Assert.True(File.Exists(Path.Combine(dir, "s", "a.txt")));
         }
 
+        /// <summary>
+        /// A local delete with nothing to delete, and an abort while no sheet runs, are answered.
+        /// </summary>
+        [Fact]
+        public void EmptyLocalDeleteAndIdleAbortAreAnswered()
+        {
+            string dir = Dir();
+            Run(Operations.OpDeleteLocal, new ArrayList(), dir, "/$/");
+            CentralCommMsg abort = new CentralCommMsg(CMType.Abort);
+            abort.procAre = new AutoResetEvent(false);
+            AmazonS3Transfer.tc.QueueMC.Produce(abort);
+            Pump(() => abort.procAre.WaitOne(0));
+            Assert.True(abort.abort);
+        }
+
         [Fact]
         public void AbortMidSheetStopsTheRest()
         {

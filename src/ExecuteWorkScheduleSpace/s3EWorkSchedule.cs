@@ -216,13 +216,13 @@ namespace ExecuteWorkScheduleSpace
               this.failures.Woc.Clear();
               this.pool.Clear();
 
-              // With no work the sheet is answered at once. OpDeleteLocal is excluded because
-              // RemoveLocalFileAndFolders has already sent its completion and cleared com.
+              // With no work the sheet is answered at once, unless RemoveLocalFileAndFolders (a
+              // local delete with orders) has already sent its completion and cleared com.
               if ( !PreExecuteWork() )
               {
                 // delete local is a special task that can be delegated in
                 // _th thread, to allow gui to remain responsive whilst a large delete completes.
-                if ( this.workSheet == null || this.workSheet.op != Operations.OpDeleteLocal ) // something plugged itsef (e.g. deletelocal) back in.
+                if ( this.workSheet.com != null ) // something plugged itsef (e.g. deletelocal) back in.
                 {
                   this.workSheet.com = null;
                   ewm.SetType( CMType.WorkSheetCompleted );//send message to listers, phone home...
@@ -377,13 +377,14 @@ namespace ExecuteWorkScheduleSpace
               {
 
                 // Abort always answers with WorkSheetCompleted and abort set; the stop event was
-                // reset first so the next dispatched work is not told to stop at once.
-                CentralCommMsg ewmc = workSheet.com;
-                workSheet.com = null;
+                // reset first so the next dispatched work is not told to stop at once. With no
+                // sheet running, or its answer already sent, the abort message itself answers.
+                CentralCommMsg ewmc = ( workSheet != null && workSheet.com != null ) ? workSheet.com : ewm;
                 ewmc.SetType( CMType.WorkSheetCompleted ); //send message to listers, phone home...
                 ewmc.abort = true;
                 if ( this.workSheet != null )
                 {
+                  workSheet.com = null;
                   this.workSheet.workOrder.Clear();
                   this.workOrders.Clear();
                 }
