@@ -310,12 +310,13 @@ namespace ExecuteWorkScheduleSpace
 
             case EWType.Abort:
               this.pauser = false;
-              // Waiting is needed only if some stopper is in use.
-              if ( freeStoppers.Count != NumberOfBalls )
+              // Waiting is needed only if some stopper is in use. All stoppers count, as a
+              // single-connection stage lowers NumberOfBalls but not the stoppers.
+              if ( freeStoppers.Count != eWSEventThreadStopped.Length )
               {
                 // Ensure none of the events have been set to true already.
                 // Could be some leftover...
-                for ( int i = 0; i < NumberOfBalls; ++i )
+                for ( int i = 0; i < eWSEventThreadStopped.Length; ++i )
                 {
                   // Clears leftovers so WaitAll reflects only this abort.
                   eWSEventThreadStopped[ i ].Reset();
@@ -340,7 +341,7 @@ namespace ExecuteWorkScheduleSpace
                   // its own stopper, so the wait can end through them too.
                   if ( WaitHandle.WaitAll( eWSEventThreadStopped, 100, true ) )
                   {
-                    for ( int i = 0; i < NumberOfBalls; ++i )
+                    for ( int i = 0; i < eWSEventThreadStopped.Length; ++i )
                     {
                       eWSEventThreadStopped[ i ].Reset();
                     }
