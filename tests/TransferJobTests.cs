@@ -266,6 +266,33 @@ namespace S3Transfer.Tests
             Assert.Equal(HttpStatusCode.NotFound, Driver.Head(w, bucket + "/h/a.txt"));
         }
 
+        /// <summary>
+        /// A folder copied onto itself, which S3 refuses (not as missing), is told as failed and
+        /// offered again, not taken for done.
+        /// </summary>
+        [Fact]
+        public void FolderCopiedOntoItselfIsToldAsFailed()
+        {
+            string bucket = Driver.Bucket(w, "cs");
+            Store(bucket, "h/", new byte[0]);
+            Driver.Select(w, Driver.Remote(w, bucket + "/"), "h");
+            TransferStatus ts = SourceDestination("copyBtn_Click", bucket, "", "");
+            string told = null;
+            Action stop = Driver.Answer(w, f => { told = f.Text; Driver.Ok(f); });
+            try
+            {
+                w.On(() => ts.continueButtonAction());
+                Driver.WaitFor(() => told != null || w.On(() => w.Form.Tranny) == null, "copy did not end");
+                Assert.Equal("Remote Operation failed", told);
+            }
+            finally
+            {
+                stop();
+            }
+            w.On(() => ((Button)ts.Controls.Find("stop", true)[0]).PerformClick());
+            Finished();
+        }
+
         [Fact]
         public void RenamedKeyTakesTheNewName()
         {

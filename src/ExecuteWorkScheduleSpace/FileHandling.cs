@@ -980,6 +980,7 @@ namespace ExecuteWorkScheduleSpace
             
 
             bool srcisFolder = order.SrcItem.IsFolder;
+            bool folderNotFound = false;
             try
             {
                 AWSAuthConnection conn = null;
@@ -1028,23 +1029,24 @@ namespace ExecuteWorkScheduleSpace
                                     if (srcisFolder)
                                     {
                                         // was operating on a folder - attempt to make a folder
+                                        folderNotFound = true;
                                         throw;
                                     }
                                 }
                             }
                         }
 
-                        // doComm is false for folders, so a missing folder is not reported and the
-                        // outer catch can fall through to the mkdir workaround.
-                        staticCatchTransferFile(ex, ref RepeatCount, conn.LogRequest, "Copy Fail: " + order.Buck.NameS3, !srcisFolder, order, EWS);
+                        // A missing folder was rethrown above, unreported, for the mkdir workaround;
+                        // any other failure is reported here.
+                        staticCatchTransferFile(ex, ref RepeatCount, conn.LogRequest, "Copy Fail: " + order.Buck.NameS3, true, order, EWS);
                     }
                 }
             }
             catch
             {
-                // For a file the exception is rethrown. Only folder failures continue to
-                // RemoteMkDirFH.
-                if (!srcisFolder)
+                // Every failure but a missing folder is rethrown (it was reported). Only a missing
+                // folder continues to RemoteMkDirFH.
+                if (!folderNotFound)
                     throw;
             }
 
