@@ -518,12 +518,13 @@ namespace ExecuteWorkScheduleSpace
                         CommWithExecError(pAct);
                         break;
                     }
-                    CatchTransferFile(exW, ref RepeatCount, conn.LogRequest, pAct);
+                    // conn is still null when the root listing failed.
+                    CatchTransferFile(exW, ref RepeatCount, conn == null ? "" : conn.LogRequest, pAct);
                     continue;
                 }
                 catch (Exception ex)
                 {
-                    CatchTransferFile(ex, ref RepeatCount, conn.LogRequest, pAct);
+                    CatchTransferFile(ex, ref RepeatCount, conn == null ? "" : conn.LogRequest, pAct);
                     continue;
                 }
             }
