@@ -1924,8 +1924,9 @@ namespace ProduceWorkScheduleSpace
             }
             if (!Options.InhibitLocalDeletesSynching)
             {
-                // Same rule as the local-master case, on the left side.
-                theLeftList.Remove("/");
+                // Same rule as the local-master case, on the left side, whose root is keyed by
+                // its own separator.
+                theLeftList.Remove(locSlash);
                 foreach (String key in theLeftList.Keys)
                 {
                     DeleteLocal(key);
