@@ -796,6 +796,8 @@ namespace ProduceWorkScheduleSpace
             catch (Exception ex)
             {
                 String st = ex.Message;
+                // The job's own catch reports it as failed; the item is not left out unseen.
+                throw;
             }
             return destOrder;
         }
@@ -2063,6 +2065,8 @@ namespace ProduceWorkScheduleSpace
             catch (Exception ex1)
             {
                 String ss = ex1.Message;
+                // The synchronisation's catch reports it as failed.
+                throw;
             }
         }
         private void DeleteRemote(String key)
@@ -2141,6 +2145,8 @@ namespace ProduceWorkScheduleSpace
             catch (Exception ex1)
             {
                 String ss = ex1.Message;
+                // The synchronisation's catch reports it as failed.
+                throw;
             }
 
         }
