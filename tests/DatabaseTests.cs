@@ -107,6 +107,12 @@ namespace S3Transfer.Tests
             Assert.True(Math.Abs((item.ModifyDateUtc - src.ModifyDateUtc).TotalSeconds) < 2);
             Assert.Equal("2020", new DBFolder("/$/photos/").Items().Cast<IBaseFolderItem>().Single().Name);
             Assert.Null(Ask(CMType.CMTDBFindRemoteFolder, "/$/logs/2020/").output);
+
+            // A file of 2 GB or more is listed and converted with its size.
+            Outside("update files set size = 3000000000");
+            Assert.Equal(3000000000L, new DBFolder("/$/photos/2020/").Items().Cast<IBaseFolderItem>().Single().Size);
+            IBaseFolderItem s3 = new S3FolderItem(new BucketAndKeyName("/$/photos/2020/a.txt"), DateTime.UtcNow, false, 0, "");
+            Assert.Equal(3000000000L, ((IBaseFolderItem)Ask(CMType.CMTDBConvertS3ToDB, s3).output).Size);
         }
 
         [Fact]

@@ -73,14 +73,14 @@ namespace DBFileSystem
           
         }
         /// <summary>
-        /// Int32.Parse throws on an empty or non-numeric parentId or size, and on a size above
-        /// Int32.MaxValue, even though the item stores size as a long.
+        /// Parsing throws on an empty or non-numeric parentId or size. The size is read as a long,
+        /// as the item stores it, so files of 2 GB and more convert.
         /// </summary>
         public DBFolderItem ArrayToDBFolderItem()
         {
             int pid = Int32.Parse(parentId);
             DateTime dt = Util.Ut.DateParse(time);
-            int isz = Int32.Parse(size);
+            long isz = Int64.Parse(size);
             DBFolderItem bfi = new DBFolderItem(new BucketAndKeyName(dirNamePath), 
                 dt, dirId,
                 isz, etag, pid, rowid);
@@ -432,7 +432,7 @@ namespace DBFileSystem
                 dt = Util.Ut.DateParse(dbI.time); 
                     
                 int pid = Int32.Parse(dbI.parentId);
-                int isz = Int32.Parse(dbI.size);
+                long isz = Int64.Parse(dbI.size);
                 // Folders get a trailing "/" so their paths read as folders. With dir "/b/x/" and
                 // name "y", a folder is "/b/x/y/" and a file "/b/x/y".
                 String name1 = dir + dbI.name + (dbI.dirId != "0" ? "/" : "");
