@@ -116,6 +116,14 @@ namespace S3Transfer.Tests
         }
 
         [Fact]
+        public void InsertOfIntsAndStringsHasOneCommaBetweenEachValue()
+        {
+            sqlbuilder sb = new sqlbuilder();
+            Assert.Equal("insert into t values (1,2,'a' );", sb.insertIntsStr("t", new[] { 1, 2 }, new[] { "a" }));
+            Assert.Equal("insert into t values ('a','b' );", sb.insertIntsStr("t", new int[0], new[] { "a", "b" }));
+        }
+
+        [Fact]
         public void BeginAndCommitAroundAWorkSheetLeaveItsRows()
         {
             OpenWithBuckets("photos", DBBucketClass.DBOk.ToString());

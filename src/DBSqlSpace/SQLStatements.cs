@@ -219,7 +219,7 @@ namespace DBSqlSpace
 
             this.insertHdr(ref insert, table);
             this.addValueInts(ref insert, Values);
-            if (Values.Length == 0)
+            if (Values.Length != 0 && strValues.Length != 0)
                 insert += ",";
             this.addValueStrs(ref insert, strValues);
             this.insertTail(ref insert);
