@@ -118,6 +118,12 @@ namespace S3Transfer.Tests
         }
 
         [Fact]
+        public void FolderFromAPathEndingInTheSlashTakesItsLastName()
+        {
+            Assert.Equal("bucket/dest/c/", PathBuilder.FormFolderFromPath("bucket/dest", "a/b/c/", "/"));
+        }
+
+        [Fact]
         public void S3ListingFailureGoesToTheHandlerWhichRetriesOrEnds()
         {
             Properties.Settings.Default.S3Host = "127.0.0.1";

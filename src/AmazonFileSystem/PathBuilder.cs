@@ -108,10 +108,10 @@ namespace AmazonFileSystem
         // assumes that if path is not of specified type of this method, no error results
         public static string FormFolderFromPath(string folder, string path, string slash)
         {
-            // With a trailing slash GetFileName would return "", so the whole directory part is
-            // used instead. That part can carry several levels and Windows separators.
+            // With a trailing slash GetFileName would return "", so the last name of the directory
+            // part is taken instead: "a/b/c/" gives "c".
             if(path.EndsWith(slash))
-                return FormFolder(folder, Path.GetDirectoryName(path), slash);
+                return FormFolder(folder, Path.GetFileName(Path.GetDirectoryName(path)), slash);
 
             return FormFolder(folder, Path.GetFileName(path), slash);
         }
@@ -167,9 +167,9 @@ namespace AmazonFileSystem
             // property value.
             if (slash == @"\")
             {
-                newfolder = System.IO.Path.GetDirectoryName(file);
-                // GetDirectoryName of a root such as "C:\" already ends in a backslash, so none is
-                // added then.
+                newfolder = System.IO.Path.GetDirectoryName(file) ?? file;
+                // A root such as "C:\" has no parent (GetDirectoryName gives null) and stays as it
+                // is. A parent that is a root already ends in a backslash, so none is added then.
                 if (!newfolder.EndsWith(@"\"))
                     newfolder += @"\";
             }
