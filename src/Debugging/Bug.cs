@@ -90,19 +90,20 @@ namespace Debugging
       // receives the data.
       IntPtr windowHandle = FindWindow(null, "QMonitor"); // Get handle of QMonitor
 
-      // For supporting unicode
-      Byte[] temp = Encoding.Unicode.GetBytes(s); 
-      String s1 = Encoding.UTF8.GetString(temp);
+      // lpData goes out in the default (ANSI) code page, so the text takes its round trip
+      // through that code page and temp holds the bytes the receiver gets.
+      Byte[] temp = Encoding.Default.GetBytes(s); 
+      String s1 = Encoding.Default.GetString(temp);
 
-      temp = Encoding.UTF8.GetBytes(s1);
+      temp = Encoding.Default.GetBytes(s1);
 
       COPYDATASTRUCT cds; // structure defined above...
       // Setup contents for buffer
       cds.dwData = (IntPtr)1;
       cds.lpData = s1;
-      // cbData is the UTF-8 byte length of s1 plus two. For "ab" plus the NUL, the round trip
-      // above yields 6 bytes, so cbData is 8.
-      cds.cbData = temp.Length + 2;
+      // cbData is the byte length of s1, its NUL included, within the marshalled buffer (which
+      // adds one more NUL). For "ab" plus the NUL it is 3.
+      cds.cbData = temp.Length;
       int result1 = 0;
       SendMessage(windowHandle, WM_COPYDATA, result1, ref cds);
     }
