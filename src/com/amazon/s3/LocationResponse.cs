@@ -33,7 +33,8 @@ namespace com.amazon.s3
 
         /// <summary>
         /// Reads the first start element as LocationConstraint. An empty value becomes "US".
-        /// Malformed XML is swallowed and leaves location unchanged, possibly null.
+        /// Malformed XML, or a reply without LocationConstraint, throws its XmlException, as the
+        /// listing replies do.
         /// </summary>
         public LocationResponse GetLocationResponse()
         {
@@ -54,6 +55,7 @@ namespace com.amazon.s3
             }
             catch (XmlException)
             {
+                throw;
             }
             return this;
         }
