@@ -384,10 +384,11 @@ namespace ThreadMessagesSpace
         public AutoResetEvent procAre;
         public DebugInfo debugInfo;
         /// <summary>
-        /// Each new message takes the next id from a counter shared by all messages. Level 2 is the
-        /// stack depth later handed to DebugInfo.
+        /// Each new message takes the next id from a counter shared by all messages, counted up
+        /// atomically as messages are made on several threads. Level 2 is the stack depth later
+        /// handed to DebugInfo.
         /// </summary>
-        public ProcMsg() { level = 2; id = idCount++; }
+        public ProcMsg() { level = 2; id = Interlocked.Increment(ref idCount) - 1; }
         /// <summary>
         /// Copies status, payload, event and debug info. It does not set id or level, so both stay
         /// 0.
