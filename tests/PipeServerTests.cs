@@ -2,7 +2,10 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Threading;
+using System.Windows.Forms;
+using AmazonFileSystem;
 using com.amazon.s3;
 using Xunit;
 
@@ -103,6 +106,33 @@ namespace S3Transfer.Tests
             string one = Driver.Bucket(w, "pipe"), other = Driver.Bucket(w, "pipe");
             string answer = Send("S3Delete", "S3", "/$/" + one, "/$/", "S3", "/$/" + other, "/$/");
             Assert.Contains("<Summary>fail</Summary><ErrorDetails>Select One Bucket Only to Delete</ErrorDetails>", answer);
+        }
+
+        [Fact]
+        public void DeletesTheWindowRefusesAreRefusedWithNothingDeleted()
+        {
+            // Keys of a bucket the program did not make (one added as external).
+            w.Put(bucket + "/a.txt", "a");
+            lock (Util.Ut.BucketInfo)
+                Util.Ut.BucketInfo[bucket] = new BucketClass(bucket, S3Type.PlainMode) { Name = bucket, CalvotecBucket = false };
+            Assert.Contains("<Summary>fail</Summary><ErrorDetails>Trying to delete from a non Calvotec bucket</ErrorDetails>",
+                Send("S3Delete", "S3", "/$/" + bucket + "/a.txt", "/$/" + bucket + "/"));
+            Assert.Contains("a.txt", Keys());
+
+            // A bucket whose delete is cancelled in its dialog.
+            string other = Driver.Bucket(w, "pipe");
+            Action stop = Driver.Answer(w, f => f.DialogResult = DialogResult.Cancel);
+            string answer;
+            try
+            {
+                answer = Send("S3Delete", "S3", "/$/" + other, "/$/");
+            }
+            finally
+            {
+                stop();
+            }
+            Assert.Contains("<Summary>fail</Summary>", answer);
+            Assert.Equal(HttpStatusCode.OK, Driver.Head(w, other));
         }
     }
 }

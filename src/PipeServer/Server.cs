@@ -924,7 +924,11 @@ private delegate SimpleDialogue DlgNewFolderName();
             dlgBucketDelete.BatchSize = OptionsSpace.Options.DeleteBatchSize;
 
             if (dlgBucketDelete.ShowDialog() == System.Windows.Forms.DialogResult.Cancel)
+            {
+                err.errorStr = "Cancelled";
+                err.errorNo = 1;
                 return false;
+            }
 
             OptionsSpace.Options.DeleteBatchSize = dlgBucketDelete.BatchSize;
             OptionsSpace.Options.FlatOperation = dlgBucketDelete.FlatMode;
@@ -958,6 +962,8 @@ private delegate SimpleDialogue DlgNewFolderName();
             if (!WritingToCalvotecBucket((its[0] as IBaseFolderItem).Path))
             {
                 err.errorStr = "Trying to delete from a non Calvotec bucket";
+                err.errorNo = 1;
+                return false;
             }
             
             
