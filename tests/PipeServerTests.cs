@@ -27,11 +27,16 @@ namespace S3Transfer.Tests
             w.Put(bucket, "");
         }
 
+        private string Socket()
+        {
+            string pipe = w.Form.Tc.Pipe.PipeName;
+            return "/tmp/" + pipe.Substring(pipe.LastIndexOf('\\') + 1);
+        }
+
         private string Send(string command, params string[] items)
         {
             string root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../.."));
-            string pipe = w.Form.Tc.Pipe.PipeName;
-            string socket = "/tmp/" + pipe.Substring(pipe.LastIndexOf('\\') + 1);
+            string socket = Socket();
             string answer = "";
             // The server begins listening a moment after the window starts.
             for (int i = 0; i < 50 && answer == ""; i++)
@@ -133,6 +138,16 @@ namespace S3Transfer.Tests
             }
             Assert.Contains("<Summary>fail</Summary>", answer);
             Assert.Equal(HttpStatusCode.OK, Driver.Head(w, other));
+        }
+
+        [Fact]
+        public void AClientGoneWithoutAWordLeavesTheServerAnswering()
+        {
+            w.Put(bucket + "/a.txt", "a");
+            Send("List", "S3", "/$/" + bucket + "/", "/$/");
+            using (Process p = Process.Start(new ProcessStartInfo("python3", "-c 'import socket,sys; socket.socket(socket.AF_UNIX).connect(sys.argv[1])' " + Socket()) { UseShellExecute = false }))
+                Assert.True(p.WaitForExit(60000));
+            Assert.Contains("<Name>a.txt</Name>", Send("List", "S3", "/$/" + bucket + "/", "/$/"));
         }
     }
 }

@@ -280,6 +280,8 @@ return;
                     Thread.Sleep(100);
                 }
             }
+        try
+        {
             MessageReceivedVect(client, messageStr);
 
         dbg.bugBool(new StackTrace(true).GetFrame(0).GetFileLineNumber(), 3434, (int)MAX_CHARS, 7, "Read Colsing pipe: IsClosed: ",  clientHandle.IsClosed);
@@ -287,6 +289,11 @@ return;
 
 // Destroy just the filestream lest closing or associating stream with subsequent handles get confused
         client.stream.Close();
+        }
+        // The client has gone before its reply: the pipe is broken
+        catch (IOException)
+        {
+        }
 
         client.handle.Close();
         lock (clients)
@@ -325,10 +332,11 @@ message+="\x00";
             Error err = new Error();
 
             VectorCommands myPipevar = new VectorCommands();
-            myPipevar.ProcessXML(mes);
-            Command cmd = CommandEnum.StringToCommand(myPipevar.Cmd);
+            Command cmd = Command.cmdError;
             try
             {
+                myPipevar.ProcessXML(mes);
+                cmd = CommandEnum.StringToCommand(myPipevar.Cmd);
                 switch (cmd)
                 {
                 case Command.cmdList:
