@@ -40,6 +40,7 @@ namespace PipeServer
 		public const uint PIPE_TYPE_BYTE = 0x00000000;
 		public const uint PIPE_TYPE_MESSAGE = 0x00000004;
 		public const uint PIPE_WAIT = 0x00000000;
+		public const int ERROR_PIPE_CONNECTED = 535;
 
 		public const uint MAX_BATCH = 60000;
 		public const uint MAX_CHARS =  4000;
@@ -193,10 +194,16 @@ public class Client
                 return;
             }
     int i = ConnectNamedPipe(clientHandle, IntPtr.Zero);
+// A client that connected before the call is connected too (ERROR_PIPE_CONNECTED); on a failure
+// the next instance of the pipe waits for the next client
 if (i==0)
 {
     int q = GetLastError();
-return;
+    if (q != ERROR_PIPE_CONNECTED)
+    {
+        clientHandle.Close();
+        continue;
+    }
 }
             Client c = new Client();
 
