@@ -4,9 +4,11 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using AmazonFileSystem;
 using com.amazon.s3;
+using PipeServer;
 using Xunit;
 
 namespace S3Transfer.Tests
@@ -148,6 +150,30 @@ namespace S3Transfer.Tests
             using (Process p = Process.Start(new ProcessStartInfo("python3", "-c 'import socket,sys; socket.socket(socket.AF_UNIX).connect(sys.argv[1])' " + Socket()) { UseShellExecute = false }))
                 Assert.True(p.WaitForExit(60000));
             Assert.Contains("<Name>a.txt</Name>", Send("List", "S3", "/$/" + bucket + "/", "/$/"));
+        }
+
+        [Fact]
+        public async Task RequestsHeldWhileTheWindowIsBusyEachGetTheirOwnAnswer()
+        {
+            string[] folders = { "one", "two", "three" };
+            foreach (string f in folders)
+                w.Put(bucket + "/" + f + "/" + f + ".txt", f);
+            Send("List", "S3", "/$/" + bucket + "/", "/$/");
+            Task<string>[] answers;
+            lock (Server.calvotecDisabledLock)
+                Server.calvotecDisabled = true;
+            try
+            {
+                answers = folders.Select(f => Task.Run(() => Send("List", "S3", "/$/" + bucket + "/" + f + "/", "/$/" + bucket + "/"))).ToArray();
+                Driver.WaitFor(() => { lock (Server.calvotecDisabledLock) return Server.calvotecMessages.Count == folders.Length; }, "requests not held");
+            }
+            finally
+            {
+                lock (Server.calvotecDisabledLock)
+                    Server.calvotecDisabled = false;
+            }
+            for (int i = 0; i < folders.Length; i++)
+                Assert.Contains("<Name>" + folders[i] + ".txt</Name>", await answers[i]);
         }
     }
 }

@@ -278,7 +278,8 @@ if (i==0)
                 {
                     lock (calvotecDisabledLock)
                     {
-                        if (calvotecMessages.Count > 0 && !calvotecDisabled)
+                        // Each reader takes its own message, so each client gets its own answer
+                        if (calvotecMessages.Count > 0 && !calvotecDisabled && calvotecMessages.Peek() == messageStr)
                         {
                             messageStr = calvotecMessages.Dequeue();
                             break;
