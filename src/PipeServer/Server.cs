@@ -415,10 +415,14 @@ message+="\x00";
                         if (item == null)
                         {
                             // Bad user input no more processing
-                            return;
+                            err.errorNo = 1;
+                            err.errorStr = "Cannot find " + comxx.Name;
+                            break;
                         }
                         filesItems.Add(item);
                     }
+                    if (err.errorNo != 0)
+                        break;
                     TransferStatusLoad(Operations.OpLocalToRemote);
                     ContextPWS contextPWS = new ContextPWS(Operations.OpLocalToRemote, filesItems, AST.LocalFileSystem, AST.S3RemoteFileSystem, AST);
                     CentralCommMsg cm = new CentralCommMsg(CMType.GuiRequestsOperation, contextPWS);
@@ -460,10 +464,14 @@ message+="\x00";
                         if (item == null)
                         {
                             // Bad user input - no more processing
-                            return;
+                            err.errorNo = 1;
+                            err.errorStr = "Cannot find " + comxx.Name;
+                            break;
                         }
                         filesItems.Add(item);
                     }
+                    if (err.errorNo != 0)
+                        break;
 
                     TransferStatusLoad(Operations.OpRemoteToLocal);
                     ContextPWS contextPWS = new ContextPWS(Operations.OpRemoteToLocal, filesItems, AST.LocalFileSystem, AST.S3RemoteFileSystem, AST);
@@ -502,10 +510,14 @@ message+="\x00";
                         BaseFileSystem.IBaseFolderItem item = FindInFolder(comxx.Name, foldItems);
                         if (item == null)
                         {
-                            return;
+                            err.errorNo = 1;
+                            err.errorStr = "Cannot find " + comxx.Name;
+                            break;
                         }
                         filesItems.Add(item);
                     }
+                    if (err.errorNo != 0)
+                        break;
 
                     TransferStatusLoad(Operations.OpCopy);
                     ContextCopyPWS contextPWSCopy = new ContextCopyPWS(Operations.OpCopy, filesItems, copyBucket, copyKey, "", AST.LocalFileSystem, AST.S3RemoteFileSystem);
@@ -529,7 +541,9 @@ message+="\x00";
                     {
                         if (comxx.Name == "/$/")
                         {
-                            return;
+                            err.errorNo = 1;
+                            err.errorStr = "/$// received - should be detected before this";
+                            break;
                         }
                         if (first)
                         {
@@ -540,10 +554,14 @@ message+="\x00";
                         BaseFileSystem.IBaseFolderItem item = FindInFolder(comxx.Name, foldItems);
                         if (item == null)
                         {
-                            return;
+                            err.errorNo = 1;
+                            err.errorStr = "Cannot find " + comxx.Name;
+                            break;
                         }
                         filesItems.Add(item);
                     }
+                    if (err.errorNo != 0)
+                        break;
                     if (myPipevar.Vs3[0].CurrDir.CompareTo("/$/") == 0)
                     {
                         RemoteDeleteBucketCheck(filesItems, err);
@@ -664,7 +682,11 @@ message+="\x00";
                     foreach (Commxx comxx in myPipevar.Vs3)
                     {
                         if (comxx.Name == "/$/")
-                            return;
+                        {
+                            err.errorNo = 1;
+                            err.errorStr = "/$// received - should be detected before this";
+                            break;
+                        }
 
                         if (first2)
                         {
@@ -675,10 +697,14 @@ message+="\x00";
                         BaseFileSystem.IBaseFolderItem it1 = FindInFolder(comxx.Name, its);
                         if (it1 == null)
                         {
-                            return;
+                            err.errorNo = 1;
+                            err.errorStr = "Cannot find " + comxx.Name;
+                            break;
                         }
                         it2.Add(it1);
                     }
+                    if (err.errorNo != 0)
+                        break;
                     if (it2.Count > 0)
                         AST.DisplayBtn(it2);
                     break;
