@@ -392,7 +392,7 @@ message+="\x00";
                     w.Flush();
                     byte[] bs = ms.GetBuffer();
                     UnicodeEncoding enc = new UnicodeEncoding();
-                    ans.value = enc.GetString(bs);
+                    ans.value = enc.GetString(bs, 0, (int)ms.Length);
                     break;
                 }
 
@@ -821,7 +821,7 @@ message+="\x00";
             byte[] bs = ms.GetBuffer();
 
             UnicodeEncoding enc = new UnicodeEncoding();
-            string st = enc.GetString(bs);
+            string st = enc.GetString(bs, 0, (int)ms.Length);
             return st;
         }
 
