@@ -175,5 +175,21 @@ namespace S3Transfer.Tests
             for (int i = 0; i < folders.Length; i++)
                 Assert.Contains("<Name>" + folders[i] + ".txt</Name>", await answers[i]);
         }
+
+        [Fact]
+        public void CommandsHoldTheFirstTwoDetailsOfAMessage()
+        {
+            string xml = "<IxdaTec><Command>S3Delete</Command>"
+                + string.Concat(new[] { "a", "b", "c" }.Select(n => "<Details><Loc>S3</Loc><Name>" + n + "</Name></Details>")) + "</IxdaTec>";
+            foreach (Commands c in new[] { new Commands(), new Commands("", "-1") })
+            {
+                c.ProcessXML(xml);
+                Assert.Equal("S3Delete", c.Cmd);
+                c.Index = 0;
+                Assert.Equal("a", c.Name);
+                c.Index = 1;
+                Assert.Equal("b", c.Name);
+            }
+        }
     }
 }

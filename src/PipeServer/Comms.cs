@@ -287,7 +287,7 @@ namespace PipeServer
         }
 
         public Commands(String _list,
-            String moreItemsNumber)
+            String moreItemsNumber) : this()
         {
             this.moreItemsNumber = moreItemsNumber;
         }
@@ -308,10 +308,9 @@ namespace PipeServer
                             cmd = node2.InnerText;
 
                         }
-                        else if (node2.Name.Equals("Details"))
+                        else if (node2.Name.Equals("Details") && index + 1 < name.Length)
                         {
-                            // A third Details element moves the index to 2, and the next property
-                            // write throws IndexOutOfRangeException.
+                            // Details elements after the second are skipped: there are two slots.
                             index++;
                             foreach (XmlNode fileNodes in node2.ChildNodes)
                             {
