@@ -2,8 +2,13 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using AmazonFileSystem;
 using com.amazon.s3;
+using PipeServer;
 using Xunit;
 
 namespace S3Transfer.Tests
@@ -24,11 +29,16 @@ namespace S3Transfer.Tests
             w.Put(bucket, "");
         }
 
+        private string Socket()
+        {
+            string pipe = w.Form.Tc.Pipe.PipeName;
+            return "/tmp/" + pipe.Substring(pipe.LastIndexOf('\\') + 1);
+        }
+
         private string Send(string command, params string[] items)
         {
             string root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../.."));
-            string pipe = w.Form.Tc.Pipe.PipeName;
-            string socket = "/tmp/" + pipe.Substring(pipe.LastIndexOf('\\') + 1);
+            string socket = Socket();
             string answer = "";
             // The server begins listening a moment after the window starts.
             for (int i = 0; i < 50 && answer == ""; i++)
@@ -103,6 +113,83 @@ namespace S3Transfer.Tests
             string one = Driver.Bucket(w, "pipe"), other = Driver.Bucket(w, "pipe");
             string answer = Send("S3Delete", "S3", "/$/" + one, "/$/", "S3", "/$/" + other, "/$/");
             Assert.Contains("<Summary>fail</Summary><ErrorDetails>Select One Bucket Only to Delete</ErrorDetails>", answer);
+        }
+
+        [Fact]
+        public void DeletesTheWindowRefusesAreRefusedWithNothingDeleted()
+        {
+            // Keys of a bucket the program did not make (one added as external).
+            w.Put(bucket + "/a.txt", "a");
+            lock (Util.Ut.BucketInfo)
+                Util.Ut.BucketInfo[bucket] = new BucketClass(bucket, S3Type.PlainMode) { Name = bucket, CalvotecBucket = false };
+            Assert.Contains("<Summary>fail</Summary><ErrorDetails>Trying to delete from a non Calvotec bucket</ErrorDetails>",
+                Send("S3Delete", "S3", "/$/" + bucket + "/a.txt", "/$/" + bucket + "/"));
+            Assert.Contains("a.txt", Keys());
+
+            // A bucket whose delete is cancelled in its dialog.
+            string other = Driver.Bucket(w, "pipe");
+            Action stop = Driver.Answer(w, f => f.DialogResult = DialogResult.Cancel);
+            string answer;
+            try
+            {
+                answer = Send("S3Delete", "S3", "/$/" + other, "/$/");
+            }
+            finally
+            {
+                stop();
+            }
+            Assert.Contains("<Summary>fail</Summary>", answer);
+            Assert.Equal(HttpStatusCode.OK, Driver.Head(w, other));
+        }
+
+        [Fact]
+        public void AClientGoneWithoutAWordLeavesTheServerAnswering()
+        {
+            w.Put(bucket + "/a.txt", "a");
+            Send("List", "S3", "/$/" + bucket + "/", "/$/");
+            using (Process p = Process.Start(new ProcessStartInfo("python3", "-c 'import socket,sys; socket.socket(socket.AF_UNIX).connect(sys.argv[1])' " + Socket()) { UseShellExecute = false }))
+                Assert.True(p.WaitForExit(60000));
+            Assert.Contains("<Name>a.txt</Name>", Send("List", "S3", "/$/" + bucket + "/", "/$/"));
+        }
+
+        [Fact]
+        public async Task RequestsHeldWhileTheWindowIsBusyEachGetTheirOwnAnswer()
+        {
+            string[] folders = { "one", "two", "three" };
+            foreach (string f in folders)
+                w.Put(bucket + "/" + f + "/" + f + ".txt", f);
+            Send("List", "S3", "/$/" + bucket + "/", "/$/");
+            Task<string>[] answers;
+            lock (Server.calvotecDisabledLock)
+                Server.calvotecDisabled = true;
+            try
+            {
+                answers = folders.Select(f => Task.Run(() => Send("List", "S3", "/$/" + bucket + "/" + f + "/", "/$/" + bucket + "/"))).ToArray();
+                Driver.WaitFor(() => { lock (Server.calvotecDisabledLock) return Server.calvotecMessages.Count == folders.Length; }, "requests not held");
+            }
+            finally
+            {
+                lock (Server.calvotecDisabledLock)
+                    Server.calvotecDisabled = false;
+            }
+            for (int i = 0; i < folders.Length; i++)
+                Assert.Contains("<Name>" + folders[i] + ".txt</Name>", await answers[i]);
+        }
+
+        [Fact]
+        public void CommandsHoldTheFirstTwoDetailsOfAMessage()
+        {
+            string xml = "<IxdaTec><Command>S3Delete</Command>"
+                + string.Concat(new[] { "a", "b", "c" }.Select(n => "<Details><Loc>S3</Loc><Name>" + n + "</Name></Details>")) + "</IxdaTec>";
+            foreach (Commands c in new[] { new Commands(), new Commands("", "-1") })
+            {
+                c.ProcessXML(xml);
+                Assert.Equal("S3Delete", c.Cmd);
+                c.Index = 0;
+                Assert.Equal("a", c.Name);
+                c.Index = 1;
+                Assert.Equal("b", c.Name);
+            }
         }
     }
 }

@@ -40,6 +40,7 @@ namespace PipeServer
 		public const uint PIPE_TYPE_BYTE = 0x00000000;
 		public const uint PIPE_TYPE_MESSAGE = 0x00000004;
 		public const uint PIPE_WAIT = 0x00000000;
+		public const int ERROR_PIPE_CONNECTED = 535;
 
 		public const uint MAX_BATCH = 60000;
 		public const uint MAX_CHARS =  4000;
@@ -193,10 +194,16 @@ public class Client
                 return;
             }
     int i = ConnectNamedPipe(clientHandle, IntPtr.Zero);
+// A client that connected before the call is connected too (ERROR_PIPE_CONNECTED); on a failure
+// the next instance of the pipe waits for the next client
 if (i==0)
 {
     int q = GetLastError();
-return;
+    if (q != ERROR_PIPE_CONNECTED)
+    {
+        clientHandle.Close();
+        continue;
+    }
 }
             Client c = new Client();
 
@@ -271,7 +278,8 @@ return;
                 {
                     lock (calvotecDisabledLock)
                     {
-                        if (calvotecMessages.Count > 0 && !calvotecDisabled)
+                        // Each reader takes its own message, so each client gets its own answer
+                        if (calvotecMessages.Count > 0 && !calvotecDisabled && calvotecMessages.Peek() == messageStr)
                         {
                             messageStr = calvotecMessages.Dequeue();
                             break;
@@ -280,6 +288,8 @@ return;
                     Thread.Sleep(100);
                 }
             }
+        try
+        {
             MessageReceivedVect(client, messageStr);
 
         dbg.bugBool(new StackTrace(true).GetFrame(0).GetFileLineNumber(), 3434, (int)MAX_CHARS, 7, "Read Colsing pipe: IsClosed: ",  clientHandle.IsClosed);
@@ -287,6 +297,11 @@ return;
 
 // Destroy just the filestream lest closing or associating stream with subsequent handles get confused
         client.stream.Close();
+        }
+        // The client has gone before its reply: the pipe is broken
+        catch (IOException)
+        {
+        }
 
         client.handle.Close();
         lock (clients)
@@ -325,10 +340,11 @@ message+="\x00";
             Error err = new Error();
 
             VectorCommands myPipevar = new VectorCommands();
-            myPipevar.ProcessXML(mes);
-            Command cmd = CommandEnum.StringToCommand(myPipevar.Cmd);
+            Command cmd = Command.cmdError;
             try
             {
+                myPipevar.ProcessXML(mes);
+                cmd = CommandEnum.StringToCommand(myPipevar.Cmd);
                 switch (cmd)
                 {
                 case Command.cmdList:
@@ -376,7 +392,7 @@ message+="\x00";
                     w.Flush();
                     byte[] bs = ms.GetBuffer();
                     UnicodeEncoding enc = new UnicodeEncoding();
-                    ans.value = enc.GetString(bs);
+                    ans.value = enc.GetString(bs, 0, (int)ms.Length);
                     break;
                 }
 
@@ -399,10 +415,14 @@ message+="\x00";
                         if (item == null)
                         {
                             // Bad user input no more processing
-                            return;
+                            err.errorNo = 1;
+                            err.errorStr = "Cannot find " + comxx.Name;
+                            break;
                         }
                         filesItems.Add(item);
                     }
+                    if (err.errorNo != 0)
+                        break;
                     TransferStatusLoad(Operations.OpLocalToRemote);
                     ContextPWS contextPWS = new ContextPWS(Operations.OpLocalToRemote, filesItems, AST.LocalFileSystem, AST.S3RemoteFileSystem, AST);
                     CentralCommMsg cm = new CentralCommMsg(CMType.GuiRequestsOperation, contextPWS);
@@ -444,10 +464,14 @@ message+="\x00";
                         if (item == null)
                         {
                             // Bad user input - no more processing
-                            return;
+                            err.errorNo = 1;
+                            err.errorStr = "Cannot find " + comxx.Name;
+                            break;
                         }
                         filesItems.Add(item);
                     }
+                    if (err.errorNo != 0)
+                        break;
 
                     TransferStatusLoad(Operations.OpRemoteToLocal);
                     ContextPWS contextPWS = new ContextPWS(Operations.OpRemoteToLocal, filesItems, AST.LocalFileSystem, AST.S3RemoteFileSystem, AST);
@@ -486,10 +510,14 @@ message+="\x00";
                         BaseFileSystem.IBaseFolderItem item = FindInFolder(comxx.Name, foldItems);
                         if (item == null)
                         {
-                            return;
+                            err.errorNo = 1;
+                            err.errorStr = "Cannot find " + comxx.Name;
+                            break;
                         }
                         filesItems.Add(item);
                     }
+                    if (err.errorNo != 0)
+                        break;
 
                     TransferStatusLoad(Operations.OpCopy);
                     ContextCopyPWS contextPWSCopy = new ContextCopyPWS(Operations.OpCopy, filesItems, copyBucket, copyKey, "", AST.LocalFileSystem, AST.S3RemoteFileSystem);
@@ -513,7 +541,9 @@ message+="\x00";
                     {
                         if (comxx.Name == "/$/")
                         {
-                            return;
+                            err.errorNo = 1;
+                            err.errorStr = "/$// received - should be detected before this";
+                            break;
                         }
                         if (first)
                         {
@@ -524,10 +554,14 @@ message+="\x00";
                         BaseFileSystem.IBaseFolderItem item = FindInFolder(comxx.Name, foldItems);
                         if (item == null)
                         {
-                            return;
+                            err.errorNo = 1;
+                            err.errorStr = "Cannot find " + comxx.Name;
+                            break;
                         }
                         filesItems.Add(item);
                     }
+                    if (err.errorNo != 0)
+                        break;
                     if (myPipevar.Vs3[0].CurrDir.CompareTo("/$/") == 0)
                     {
                         RemoteDeleteBucketCheck(filesItems, err);
@@ -648,7 +682,11 @@ message+="\x00";
                     foreach (Commxx comxx in myPipevar.Vs3)
                     {
                         if (comxx.Name == "/$/")
-                            return;
+                        {
+                            err.errorNo = 1;
+                            err.errorStr = "/$// received - should be detected before this";
+                            break;
+                        }
 
                         if (first2)
                         {
@@ -659,10 +697,14 @@ message+="\x00";
                         BaseFileSystem.IBaseFolderItem it1 = FindInFolder(comxx.Name, its);
                         if (it1 == null)
                         {
-                            return;
+                            err.errorNo = 1;
+                            err.errorStr = "Cannot find " + comxx.Name;
+                            break;
                         }
                         it2.Add(it1);
                     }
+                    if (err.errorNo != 0)
+                        break;
                     if (it2.Count > 0)
                         AST.DisplayBtn(it2);
                     break;
@@ -779,7 +821,7 @@ message+="\x00";
             byte[] bs = ms.GetBuffer();
 
             UnicodeEncoding enc = new UnicodeEncoding();
-            string st = enc.GetString(bs);
+            string st = enc.GetString(bs, 0, (int)ms.Length);
             return st;
         }
 
@@ -924,7 +966,11 @@ private delegate SimpleDialogue DlgNewFolderName();
             dlgBucketDelete.BatchSize = OptionsSpace.Options.DeleteBatchSize;
 
             if (dlgBucketDelete.ShowDialog() == System.Windows.Forms.DialogResult.Cancel)
+            {
+                err.errorStr = "Cancelled";
+                err.errorNo = 1;
                 return false;
+            }
 
             OptionsSpace.Options.DeleteBatchSize = dlgBucketDelete.BatchSize;
             OptionsSpace.Options.FlatOperation = dlgBucketDelete.FlatMode;
@@ -958,6 +1004,8 @@ private delegate SimpleDialogue DlgNewFolderName();
             if (!WritingToCalvotecBucket((its[0] as IBaseFolderItem).Path))
             {
                 err.errorStr = "Trying to delete from a non Calvotec bucket";
+                err.errorNo = 1;
+                return false;
             }
             
             
