@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Reflection;
 using System.Windows.Forms;
 using ExecuteWorkScheduleSpace;
 using S3Transfer.Forms;
@@ -46,6 +47,12 @@ namespace S3Transfer.Tests
                     return found;
             }
             return null;
+        }
+
+        /// <summary>Runs one of the window's own handlers with e, as its control raises it.</summary>
+        void Raise(TransferStatus ts, string handler, EventArgs e)
+        {
+            w.On(() => typeof(TransferStatus).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(ts, new object[] { null, e }));
         }
 
         [Fact]
@@ -120,6 +127,36 @@ namespace S3Transfer.Tests
                 OptionsSpace.Options.Repeats = repeats;
                 Driver.DeleteLocal(w, dir);
             }
+        }
+
+        [Fact]
+        public void TicksUnderATreeSelectionReachTheFoldersOutsideIt()
+        {
+            string bucket = Driver.Bucket(w, "ts");
+            string dir = Driver.Folder("ts", Path.Combine("a", "b", "f.txt"), Path.Combine("c", "g.txt"));
+            TransferStatus ts = Upload(bucket, dir);
+            ThreeStateThreeView tree = w.On(() => (ThreeStateThreeView)ts.Controls.Find("transferTreeView", true)[0]);
+            string[] keys = w.On(() => ts.OriginalSortExtrasItems.Keys.ToArray());
+            string Key(string end) => keys.Single(k => k.Replace('\\', '/').EndsWith(end));
+            bool Ticked(string end) => w.On(() => ts.OriginalSortExtrasItems[Key(end)].check);
+
+            // Nothing ticked, and the tree's sub-folder a/b chosen: the list shows what it holds.
+            w.On(() => Node(tree.Nodes, Key(Path.GetFileName(dir))).Checked = false);
+            w.On(() => tree.SelectedNode = Node(tree.Nodes, Key("/a/b")));
+            // Ticking its file ticks the folders above it too.
+            w.On(() => ts.OriginalSortExtrasItems[Key("/f.txt")].item.Checked = true);
+            Assert.True(Ticked("/f.txt") && Ticked("/a/b") && Ticked("/a") && Ticked(Path.GetFileName(dir)));
+            Assert.Equal(ThreeState.Indeterminate, w.On(() => Node(tree.Nodes, Key("/a")).ThreeStateChecked));
+
+            // Sorted by source, descending, the list shows every row; ticking folder c in the tree
+            // (as a click on its box does) ticks it and its file.
+            Raise(ts, "operationsView_ColumnClick", new ColumnClickEventArgs(0));
+            Raise(ts, "operationsView_ColumnClick", new ColumnClickEventArgs(0));
+            w.On(() => Node(tree.Nodes, Key("/c")).ThreeStateChecked = ThreeState.Checked);
+            Assert.True(Ticked("/c") && Ticked("/g.txt"));
+            w.On(() => ((Button)ts.Controls.Find("stop", true)[0]).PerformClick());
+            Driver.WaitFor(() => w.On(() => w.Form.Tranny) == null || ts.IsDisposed, "window not closed");
+            Driver.DeleteLocal(w, dir);
         }
     }
 }

@@ -1227,9 +1227,9 @@ namespace S3Transfer.Forms
         item.Checked = val;
         lviRecursionBuster = false;
       }
-      // item.Text must be a key of sortExtrasItems, which under a tree selection holds only that
-      // folder's items.
-      sortExtrasItems[item.Text].check = val;
+      // The master list holds every item; sortExtrasItems under a tree selection holds only that
+      // folder's items, and the same ExtrasItem.
+      originalSortExtrasItems[item.Text].check = val;
     }
     private void SimulateCheck(ListViewItem item, bool check)
     {
@@ -1311,7 +1311,7 @@ namespace S3Transfer.Forms
         lviRecursionBuster = false;
       }
       item.Checked = val;
-      sortExtrasItems[item.Text].check = val;
+      originalSortExtrasItems[item.Text].check = val;
     }
     #region IndeterminateCheck
     private void SimulateIndeterminate(ListViewItem item)
