@@ -158,5 +158,50 @@ namespace S3Transfer.Tests
             Driver.WaitFor(() => w.On(() => w.Form.Tranny) == null || ts.IsDisposed, "window not closed");
             Driver.DeleteLocal(w, dir);
         }
+
+        [Fact]
+        public void SelectionsFollowTheBlockOfRowsAndTheSort()
+        {
+            string bucket = Driver.Bucket(w, "bk");
+            string dir = Driver.Folder("bk", Enumerable.Range(0, 1001).Select(i => "f" + i.ToString("0000")).ToArray());
+            TransferStatus ts = Upload(bucket, dir);
+            ListView view = w.On(() => (ListView)ts.Controls.Find("operationsView", true)[0]);
+            // 1002 rows (the folder, then its files), of which 1000 are loaded.
+            void Scroll(int from, int to) => Raise(ts, "operationsView_VScrollChanged", new ScrollEventArgs(ScrollEventType.ThumbTrack, from, to));
+            string[] Selected() => w.On(() => view.SelectedItems.Cast<ListViewItem>().Select(i => Path.GetFileName(i.Text)).ToArray());
+            bool Ticked(string name) => w.On(() => ts.OriginalSortExtrasItems.Values.Single(x => Path.GetFileName(x.item.Text) == name).check);
+
+            // Row 2 selected stays so when the block moves to start at it, and unticking another
+            // row leaves it ticked.
+            w.On(() => view.Items[2].Selected = true);
+            Scroll(0, 990);
+            Assert.Equal(new[] { "f0001" }, Selected());
+            w.On(() => view.Items[5].Checked = false);
+            Assert.True(Ticked("f0001"));
+            // Row 1000 selected is kept while the block moves back to row 0, which ends before it.
+            w.On(() => view.Items[998].Selected = true);
+            Scroll(990, 5);
+            Assert.Equal(new[] { "f0001" }, Selected());
+            Scroll(5, 990);
+            Assert.Equal(new[] { "f0001", "f0999" }, Selected());
+            w.On(() => view.SelectedItems.Clear());
+
+            // Sorted by source, descending, with nothing ticked: rows 0 to 3 selected, the block
+            // moved past rows 0 and 1, and the two still loaded ticked, which ticks all four.
+            Raise(ts, "None_Click", null);
+            Raise(ts, "operationsView_ColumnClick", new ColumnClickEventArgs(0));
+            Raise(ts, "operationsView_ColumnClick", new ColumnClickEventArgs(0));
+            w.On(() => view.Items[10].Checked = true);
+            w.On(() => { for (int i = 0; i < 4; i++) view.Items[i].Selected = true; });
+            Scroll(0, 990);
+            w.On(() => { view.Items[0].Checked = true; view.Items[1].Checked = true; });
+            Assert.True(Ticked("f1000") && Ticked("f0999") && Ticked("f0998") && Ticked("f0997"));
+            Assert.False(Ticked("f0000"));
+            // The folder, row 10's file and the four.
+            Assert.Equal(6, TransferStatusInfo.NumberFiles);
+            w.On(() => ((Button)ts.Controls.Find("stop", true)[0]).PerformClick());
+            Driver.WaitFor(() => w.On(() => w.Form.Tranny) == null || ts.IsDisposed, "window not closed");
+            Driver.DeleteLocal(w, dir);
+        }
     }
 }

@@ -288,10 +288,11 @@ namespace S3Transfer.Forms
       public List<int> SelectionForThisView()
       {
         // find all entries less than bottom line 
-        int from = SelectionNotInCurrentWindow.FindIndex(new Predicate(TopLine).Compare);
-        // from is the first entry past TopLine, and to is the first past TopLine + NumberLines.
-        // The entries returned are removed; those outside the block stay for a later block.
-        int to = SelectionNotInCurrentWindow.FindIndex(new Predicate(TopLine + NumberLines).Compare);
+        int from = SelectionNotInCurrentWindow.FindIndex(new Predicate(TopLine - 1).Compare);
+        // from is the first entry at or past TopLine, and to is the first at or past TopLine +
+        // NumberLines, one past the block. The entries returned are removed; those outside the
+        // block stay for a later block.
+        int to = SelectionNotInCurrentWindow.FindIndex(new Predicate(TopLine + NumberLines - 1).Compare);
         List<int> selects = new List<int>();
         if (from == -1)
           return selects;
@@ -1148,7 +1149,7 @@ namespace S3Transfer.Forms
         {
           // handle items that have been lost out of window
           foreach (SelectId sel in lv.SelectionNotInCurrentWindow)
-            arrOriginalSortExtrasItems[sel.line].check = check;
+            SetCheckThis(arrSortExtrasItems[sel.line], check);
           // Reload for a multi-selection or a single folder, since those change rows other than
           // the clicked one.
           if (!bSelectSingle ||( bSelectSingle &&  theOne.folder) )
