@@ -591,6 +591,7 @@ namespace S3Transfer.Forms
               TransferStatusInfo.NumberFiles--;
         ex.order = null;
         originalSortExtrasItems.Remove(key);
+        treeSelectsortExtrasItems.Remove(key);
         operationsView.Items.RemoveByKey(key);
         this.eiOriginalSorter.Remove(ex);
         // When fewer than 50 rows remain loaded but more items exist, the block is reloaded from
@@ -1053,12 +1054,22 @@ namespace S3Transfer.Forms
       check  = e.Item.Checked;
       ListViewItem lvi =  operationsView.Items[index];
       if (lvi == null)
+      {
+        index = -1;
+        lviFirst = false;
+        lviRecursionBuster = false;
         return;
+      }
       
       string s = lvi.Text;
       ExtrasItem theOne = GetExtraFromKey(s);
       if (theOne == null)
+      {
+        index = -1;
+        lviFirst = false;
+        lviRecursionBuster = false;
         return;
+      }
 
       int topIndex = TopItem();
       bool bAnySelect = false;
