@@ -319,9 +319,9 @@ namespace S3Transfer.Forms
           /// </summary>
       public void Unscramble(IList<ExtrasItem> arr)
       {
-          // Remaps each remembered selection to its index in the re-sorted arr by matching names.
-          // Names no longer present are dropped, and a name found at several indices gives one
-          // entry per index.
+          // Remaps each remembered selection to its index in the re-sorted arr by matching names,
+          // then puts them in ascending line order again. Names no longer present are dropped, and
+          // a name found at several indices gives one entry per index.
           List<SelectId> oldSelectionNotInCurrentWindow = new List<SelectId>();
           for (int i = 0; i < SelectionNotInCurrentWindow.Count; i++)
           {
@@ -335,6 +335,7 @@ namespace S3Transfer.Forms
               }
           }
           SelectionNotInCurrentWindow=oldSelectionNotInCurrentWindow;
+          SelectionNotInCurrentWindow.Sort(new SelectComparer());
       }
       #endregion
       #endregion
@@ -2100,7 +2101,7 @@ namespace S3Transfer.Forms
       topIndex = 0;
       lv.TopLine = 0;
       lv.NumberLines = windowNumberLines;
-      ScrollLVWindow(0, 0);
+      ScrollLVWindow(0, 0, true);
     }
     #endregion
     #endregion
@@ -2221,7 +2222,7 @@ namespace S3Transfer.Forms
           {
               List<ExtrasItem> extraList = new List<ExtrasItem>();
               foreach (SelectId sel in lv.SelectionNotInCurrentWindow)
-                  extraList.Add(arrOriginalSortExtrasItems[sel.line]);
+                  extraList.Add(arrSortExtrasItems[sel.line]);
             lv.SelectionNotInCurrentWindow.Clear();
             foreach (ExtrasItem ex in extraList)
               ex.item.Selected=false;
