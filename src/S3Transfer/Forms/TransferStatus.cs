@@ -26,7 +26,7 @@ namespace S3Transfer.Forms
     /// <summary>
     /// base.WndProc runs first, so an SC_CLOSE has already passed through Form_Closing, which
     /// cancels it while bFinishedCleanly is false. ControlExit then marks the window finished and
-    /// sends WorkSheetCompleted, so a later Close succeeds.
+    /// sends WorkSheetCompleted, so a later Close succeeds; that close sends nothing more.
     /// </summary>
     protected override void WndProc(ref Message m)
     {
@@ -41,7 +41,7 @@ namespace S3Transfer.Forms
             Cursor.Current = Cursors.WaitCursor;
           break; 
         case WM_SYSCOMMAND:
-          if (m.WParam.ToInt32() == SC_CLOSE )
+          if (m.WParam.ToInt32() == SC_CLOSE && !bFinishedCleanly)
             ControlExit();
           break;
       }
