@@ -26,7 +26,7 @@ namespace S3Transfer.Forms
     /// <summary>
     /// base.WndProc runs first, so an SC_CLOSE has already passed through Form_Closing, which
     /// cancels it while bFinishedCleanly is false. ControlExit then marks the window finished and
-    /// sends WorkSheetCompleted, so a later Close succeeds.
+    /// sends WorkSheetCompleted, so a later Close succeeds; that close sends nothing more.
     /// </summary>
     protected override void WndProc(ref Message m)
     {
@@ -41,7 +41,7 @@ namespace S3Transfer.Forms
             Cursor.Current = Cursors.WaitCursor;
           break; 
         case WM_SYSCOMMAND:
-          if (m.WParam.ToInt32() == SC_CLOSE )
+          if (m.WParam.ToInt32() == SC_CLOSE && !bFinishedCleanly)
             ControlExit();
           break;
       }
@@ -288,10 +288,11 @@ namespace S3Transfer.Forms
       public List<int> SelectionForThisView()
       {
         // find all entries less than bottom line 
-        int from = SelectionNotInCurrentWindow.FindIndex(new Predicate(TopLine).Compare);
-        // from is the first entry past TopLine, and to is the first past TopLine + NumberLines.
-        // The entries returned are removed; those outside the block stay for a later block.
-        int to = SelectionNotInCurrentWindow.FindIndex(new Predicate(TopLine + NumberLines).Compare);
+        int from = SelectionNotInCurrentWindow.FindIndex(new Predicate(TopLine - 1).Compare);
+        // from is the first entry at or past TopLine, and to is the first at or past TopLine +
+        // NumberLines, one past the block. The entries returned are removed; those outside the
+        // block stay for a later block.
+        int to = SelectionNotInCurrentWindow.FindIndex(new Predicate(TopLine + NumberLines - 1).Compare);
         List<int> selects = new List<int>();
         if (from == -1)
           return selects;
@@ -318,9 +319,9 @@ namespace S3Transfer.Forms
           /// </summary>
       public void Unscramble(IList<ExtrasItem> arr)
       {
-          // Remaps each remembered selection to its index in the re-sorted arr by matching names.
-          // Names no longer present are dropped, and a name found at several indices gives one
-          // entry per index.
+          // Remaps each remembered selection to its index in the re-sorted arr by matching names,
+          // then puts them in ascending line order again. Names no longer present are dropped, and
+          // a name found at several indices gives one entry per index.
           List<SelectId> oldSelectionNotInCurrentWindow = new List<SelectId>();
           for (int i = 0; i < SelectionNotInCurrentWindow.Count; i++)
           {
@@ -334,6 +335,7 @@ namespace S3Transfer.Forms
               }
           }
           SelectionNotInCurrentWindow=oldSelectionNotInCurrentWindow;
+          SelectionNotInCurrentWindow.Sort(new SelectComparer());
       }
       #endregion
       #endregion
@@ -590,6 +592,7 @@ namespace S3Transfer.Forms
               TransferStatusInfo.NumberFiles--;
         ex.order = null;
         originalSortExtrasItems.Remove(key);
+        treeSelectsortExtrasItems.Remove(key);
         operationsView.Items.RemoveByKey(key);
         this.eiOriginalSorter.Remove(ex);
         // When fewer than 50 rows remain loaded but more items exist, the block is reloaded from
@@ -1052,12 +1055,22 @@ namespace S3Transfer.Forms
       check  = e.Item.Checked;
       ListViewItem lvi =  operationsView.Items[index];
       if (lvi == null)
+      {
+        index = -1;
+        lviFirst = false;
+        lviRecursionBuster = false;
         return;
+      }
       
       string s = lvi.Text;
       ExtrasItem theOne = GetExtraFromKey(s);
       if (theOne == null)
+      {
+        index = -1;
+        lviFirst = false;
+        lviRecursionBuster = false;
         return;
+      }
 
       int topIndex = TopItem();
       bool bAnySelect = false;
@@ -1148,7 +1161,7 @@ namespace S3Transfer.Forms
         {
           // handle items that have been lost out of window
           foreach (SelectId sel in lv.SelectionNotInCurrentWindow)
-            arrOriginalSortExtrasItems[sel.line].check = check;
+            SetCheckThis(arrSortExtrasItems[sel.line], check);
           // Reload for a multi-selection or a single folder, since those change rows other than
           // the clicked one.
           if (!bSelectSingle ||( bSelectSingle &&  theOne.folder) )
@@ -1227,9 +1240,9 @@ namespace S3Transfer.Forms
         item.Checked = val;
         lviRecursionBuster = false;
       }
-      // item.Text must be a key of sortExtrasItems, which under a tree selection holds only that
-      // folder's items.
-      sortExtrasItems[item.Text].check = val;
+      // The master list holds every item; sortExtrasItems under a tree selection holds only that
+      // folder's items, and the same ExtrasItem.
+      originalSortExtrasItems[item.Text].check = val;
     }
     private void SimulateCheck(ListViewItem item, bool check)
     {
@@ -1311,7 +1324,7 @@ namespace S3Transfer.Forms
         lviRecursionBuster = false;
       }
       item.Checked = val;
-      sortExtrasItems[item.Text].check = val;
+      originalSortExtrasItems[item.Text].check = val;
     }
     #region IndeterminateCheck
     private void SimulateIndeterminate(ListViewItem item)
@@ -2088,7 +2101,7 @@ namespace S3Transfer.Forms
       topIndex = 0;
       lv.TopLine = 0;
       lv.NumberLines = windowNumberLines;
-      ScrollLVWindow(0, 0);
+      ScrollLVWindow(0, 0, true);
     }
     #endregion
     #endregion
@@ -2209,7 +2222,7 @@ namespace S3Transfer.Forms
           {
               List<ExtrasItem> extraList = new List<ExtrasItem>();
               foreach (SelectId sel in lv.SelectionNotInCurrentWindow)
-                  extraList.Add(arrOriginalSortExtrasItems[sel.line]);
+                  extraList.Add(arrSortExtrasItems[sel.line]);
             lv.SelectionNotInCurrentWindow.Clear();
             foreach (ExtrasItem ex in extraList)
               ex.item.Selected=false;
@@ -2230,34 +2243,41 @@ namespace S3Transfer.Forms
       // very important to setup the selects from view (after the Begin and End update and the clear
       // to ensure it looks and operates naturally
       operationsView.ItemChecked -= new System.Windows.Forms.ItemCheckedEventHandler(this.Item_Checked);
-        // AddSelection must run before UpdateTop and Items.Clear. It turns the view's selected
-        // rows into absolute lines using the old TopLine, and that selection is gone once the rows
-        // are cleared.
-        lv.AddSelection(operationsView);
-        if (unscramble)
-          lv.Unscramble(arrSortExtrasItems); //make sure correct items after sorting
-
-      lv.UpdateTop(top);
-      operationsView.Items.Clear();
-      int ind = 0;
-      for (ind = top; ind < top + lv.NumberLines && ind < arrSortExtrasItems.Count; ind++)
+      try
       {
-          // Item_Checked is unhooked above, so copying the stored tick onto a reused row causes no
-          // propagation and no change to the totals.
-          arrSortExtrasItems[ind].item.Checked = arrSortExtrasItems[ind].check;
-          operationsView.Items.Add(arrSortExtrasItems[ind].item);
+          // AddSelection must run before UpdateTop and Items.Clear. It turns the view's selected
+          // rows into absolute lines using the old TopLine, and that selection is gone once the rows
+          // are cleared.
+          lv.AddSelection(operationsView);
+          if (unscramble)
+            lv.Unscramble(arrSortExtrasItems); //make sure correct items after sorting
+
+        lv.UpdateTop(top);
+        operationsView.Items.Clear();
+        int ind = 0;
+        for (ind = top; ind < top + lv.NumberLines && ind < arrSortExtrasItems.Count; ind++)
+        {
+            // Item_Checked is unhooked above, so copying the stored tick onto a reused row causes no
+            // propagation and no change to the totals.
+            arrSortExtrasItems[ind].item.Checked = arrSortExtrasItems[ind].check;
+            operationsView.Items.Add(arrSortExtrasItems[ind].item);
+        }
+        List<int> selects = lv.SelectionForThisView();
+        operationsView.Focus();  // crashes on selecting anything unless view ports focused :-(
+        foreach (int es in selects)
+            operationsView.Items[es].Selected = true;
+        // displayTopLine is absolute. With TopLine 850 and displayTopLine 900, row 50 of the view is
+        // scrolled to the top.
+        TopItem(lv.ViewEntry(displayTopLine));
       }
-      List<int> selects = lv.SelectionForThisView();
-      operationsView.Focus();  // crashes on selecting anything unless view ports focused :-(
-      foreach (int es in selects)
-          operationsView.Items[es].Selected = true;
-      // displayTopLine is absolute. With TopLine 850 and displayTopLine 900, row 50 of the view is
-      // scrolled to the top.
-      TopItem(lv.ViewEntry(displayTopLine));
-      // Rehooked before EndUpdate, so user checks after the reload are handled again.
-      operationsView.ItemChecked += new System.Windows.Forms.ItemCheckedEventHandler(this.Item_Checked);
-      operationsView.EndUpdate();
+      finally
+      {
+        // Rehooked before EndUpdate, also when the reload fails, so user checks after it are
+        // handled again.
+        operationsView.ItemChecked += new System.Windows.Forms.ItemCheckedEventHandler(this.Item_Checked);
+        operationsView.EndUpdate();
         WindowViewChanging = false;
+      }
     }
     private void TransferStatus_Resize(object sender, EventArgs e)
     {
