@@ -2245,30 +2245,30 @@ namespace S3Transfer.Forms
       operationsView.ItemChecked -= new System.Windows.Forms.ItemCheckedEventHandler(this.Item_Checked);
       try
       {
-          // AddSelection must run before UpdateTop and Items.Clear. It turns the view's selected
-          // rows into absolute lines using the old TopLine, and that selection is gone once the rows
-          // are cleared.
-          lv.AddSelection(operationsView);
-          if (unscramble)
-            lv.Unscramble(arrSortExtrasItems); //make sure correct items after sorting
+        // AddSelection must run before UpdateTop and Items.Clear. It turns the view's selected
+        // rows into absolute lines using the old TopLine, and that selection is gone once the rows
+        // are cleared.
+        lv.AddSelection(operationsView);
+        if (unscramble)
+          lv.Unscramble(arrSortExtrasItems); //make sure correct items after sorting
 
-        lv.UpdateTop(top);
-        operationsView.Items.Clear();
-        int ind = 0;
-        for (ind = top; ind < top + lv.NumberLines && ind < arrSortExtrasItems.Count; ind++)
-        {
-            // Item_Checked is unhooked above, so copying the stored tick onto a reused row causes no
-            // propagation and no change to the totals.
-            arrSortExtrasItems[ind].item.Checked = arrSortExtrasItems[ind].check;
-            operationsView.Items.Add(arrSortExtrasItems[ind].item);
-        }
-        List<int> selects = lv.SelectionForThisView();
-        operationsView.Focus();  // crashes on selecting anything unless view ports focused :-(
-        foreach (int es in selects)
-            operationsView.Items[es].Selected = true;
-        // displayTopLine is absolute. With TopLine 850 and displayTopLine 900, row 50 of the view is
-        // scrolled to the top.
-        TopItem(lv.ViewEntry(displayTopLine));
+      lv.UpdateTop(top);
+      operationsView.Items.Clear();
+      int ind = 0;
+      for (ind = top; ind < top + lv.NumberLines && ind < arrSortExtrasItems.Count; ind++)
+      {
+          // Item_Checked is unhooked above, so copying the stored tick onto a reused row causes no
+          // propagation and no change to the totals.
+          arrSortExtrasItems[ind].item.Checked = arrSortExtrasItems[ind].check;
+          operationsView.Items.Add(arrSortExtrasItems[ind].item);
+      }
+      List<int> selects = lv.SelectionForThisView();
+      operationsView.Focus();  // crashes on selecting anything unless view ports focused :-(
+      foreach (int es in selects)
+          operationsView.Items[es].Selected = true;
+      // displayTopLine is absolute. With TopLine 850 and displayTopLine 900, row 50 of the view is
+      // scrolled to the top.
+      TopItem(lv.ViewEntry(displayTopLine));
       }
       finally
       {
