@@ -188,7 +188,7 @@ namespace S3Transfer.Tests
             w.Raise(pane, "OnColumnClick", new ColumnClickEventArgs(1));
             Assert.Equal(new[] { "a.log", "b.txt", "sub" }, w.Rows(pane).Select(r => r[0]).ToArray());
 
-            // The selection gives the folder items of the selected rows.
+            // The selection gives the folder items of the selected rows, and its file rows.
             ArrayList selected = w.On(() =>
             {
                 pane.SelectedIndices.Clear();
@@ -197,6 +197,7 @@ namespace S3Transfer.Tests
                 return pane.MySelectedItems;
             });
             Assert.Equal(new[] { "a.log", "sub" }, selected.Cast<IBaseFolderItem>().Select(f => f.Name).ToArray());
+            Assert.Equal(new[] { "a.log" }, w.On(() => pane.SelectedFileItems.Select(i => i.Text).ToArray()));
 
             // Double click on the folder opens it; UpOne comes back.
             w.On(() =>

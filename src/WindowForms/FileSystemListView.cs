@@ -1046,8 +1046,8 @@ namespace WindowForms
             get
             {
                 FileListViewItem[] items;
-                // Each selected item is cast to ExplorerListViewItem, but MySelectedItems holds
-                // IBaseFolderItem entries from arrFolderItems.
+                // The rows are the list view items of the selected indices, as MySelectedItems
+                // holds the IBaseFolderItem entries of arrFolderItems instead.
                 if (SelectedIndices.Count == 0)
                 {
                     items = new FileListViewItem[0];
@@ -1055,8 +1055,9 @@ namespace WindowForms
                 else
                 {   // Get count of file items selected
                     int count = 0;
-                    foreach (ExplorerListViewItem item in this.MySelectedItems)
+                    foreach (int index in SelectedIndices)
                     {
+                        ExplorerListViewItem item = (ExplorerListViewItem)Items[index];
                         if (item.ShellItemType == ShellItemType.File)
                         {
                             count++;
@@ -1065,8 +1066,9 @@ namespace WindowForms
                     items = new FileListViewItem[count];
                     int pos = 0;
                     // Add items thats are files to the array
-                    foreach (ExplorerListViewItem item in MySelectedItems)
+                    foreach (int index in SelectedIndices)
                     {
+                        ExplorerListViewItem item = (ExplorerListViewItem)Items[index];
                         if (item.ShellItemType == ShellItemType.File)
                         {
                             items[pos] = (FileListViewItem)item;
@@ -1139,7 +1141,8 @@ namespace WindowForms
             }
             // Must exist before SetListViewItems, which clears it.
             arrCacheItems = new SortedList();
-            foreach (BaseFileSystem.IBaseFolderItem item in folderItems)
+            // A listing given up in the retry dialog leaves folderItems null: nothing to search.
+            foreach (BaseFileSystem.IBaseFolderItem item in folderItems ?? new BaseFileSystem.BaseFolderItems())
             {
                 if (item.Name == folder.Title)
                 {
