@@ -97,10 +97,11 @@ namespace S3Transfer.Tests
         }
 
         /// <summary>
-        /// The key shrinks to two and a half segments once the download is listed, so the third
-        /// segment comes back short and the download stops with two segments recorded under temp. Delete
-        /// in the recovery dialog removes that folder; a second such download, with the key whole
-        /// again, is finished by the retry chosen in the dialog.
+        /// With no temp folder the recovery dialog lists nothing. Then the key shrinks to two and
+        /// a half segments once the download is listed, so the third segment comes back short and
+        /// the download stops with two segments recorded under temp. Delete in the recovery dialog
+        /// removes that folder; a second such download, with the key whole again, is finished by
+        /// the retry chosen in the dialog.
         /// </summary>
         [Fact]
         public void SplitDownloadBrokenMidwayIsFinishedByTheRetry()
@@ -112,6 +113,18 @@ namespace S3Transfer.Tests
             OptionsSpace.Options.SplitSize = 1000;
             try
             {
+                // With no temp folder yet, as before any split download, the dialog lists none.
+                string temp = Path.Combine(Directory.GetCurrentDirectory(), "temp");
+                if (Directory.Exists(temp))
+                    Directory.Delete(temp, true);
+                int listed = -1;
+                Driver.Handler(w, "retryDownloadToolStripMenuItem_Click", f =>
+                {
+                    listed = Driver.Find<ListView>(f, "chooseView").Items.Count;
+                    Driver.Find<Button>(f, "Cancel").PerformClick();
+                });
+                Assert.Equal(0, listed);
+
                 Driver.Local(w, target);
                 Action interrupted = () =>
                 {

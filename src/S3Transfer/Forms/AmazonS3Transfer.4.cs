@@ -568,9 +568,8 @@ namespace S3Transfer.Forms
             string tempFile;
             string progressFile;
             RC4Space.ReadersDigest rd = new RC4Space.ReadersDigest();
-            // This throws if the temp folder does not exist, because it runs before the dialog and
-            // outside the try block.
-            string[] dirs = System.IO.Directory.GetDirectories(tempFolder);
+            // No temp folder yet (no split download has run) lists no downloads.
+            string[] dirs = Directory.Exists(tempFolder) ? System.IO.Directory.GetDirectories(tempFolder) : new string[0];
             DlgChooseRecoveryRangeDownloads dcr = new DlgChooseRecoveryRangeDownloads();
             dcr.SetList(dirs);
             if (dcr.ShowDialog() == DialogResult.OK)
