@@ -684,10 +684,11 @@ namespace S3Transfer.Forms
         }
         private void ReadConfigFiles()
         {
+            XmlTextReader reader = null;
             try
             {
                 // Read Content-Type settings
-                XmlTextReader reader = new XmlTextReader("contenttype.xml");
+                reader = new XmlTextReader("contenttype.xml");
                 // A null resolver keeps the reader from fetching external DTDs or entities.
                 reader.XmlResolver = null;
                 ReadState nType = reader.ReadState;
@@ -695,8 +696,8 @@ namespace S3Transfer.Forms
                 string type = "";
                 string node="";
                 // Text is matched to the most recent element name. Each <extension> close then
-                // adds the last name and value pair seen, so a missing child repeats the previous
-                // value.
+                // sets the last name and value pair seen (a repeated name keeps its last value),
+                // so a missing child repeats the previous value.
                 while (reader.Read())
                 {
                     // Read each node - extension and content-type
@@ -713,13 +714,14 @@ namespace S3Transfer.Forms
                             break;
                         case XmlNodeType.EndElement:
                             if (reader.Name == "extension")
-                                Util.Ut.ContentTypes.Add(extension, type);
+                                Util.Ut.ContentTypes[extension] = type;
                             break;
                         case XmlNodeType.Attribute:
                             break;
                     }
                 }
                 // Read Already compressed Content-Type List
+                reader.Close();
                 reader = new XmlTextReader("alreadycompressed.xml");
                 reader.XmlResolver = null;
                 nType = reader.ReadState;
@@ -738,13 +740,14 @@ namespace S3Transfer.Forms
                             break;
                         case XmlNodeType.EndElement:
                             if (reader.Name == "extension")
-                                Util.Ut.AlreadyCompressedTypes.Add(ext, "ok");
+                                Util.Ut.AlreadyCompressedTypes[ext] = "ok";
                             break;
                         case XmlNodeType.Attribute:
                             break;
                     }
                 }
                 // Read Bad Folders to test for and warn the user
+                reader.Close();
                 reader = new XmlTextReader("badfolders.xml");
                 reader.XmlResolver = null;
                 nType = reader.ReadState;
@@ -770,6 +773,7 @@ namespace S3Transfer.Forms
                     }
                 }
                 // Read Folder markers usually empty files used to bring back empty folders
+                reader.Close();
                 reader = new XmlTextReader("foldermarkers.xml");
                 reader.XmlResolver = null;
                 nType = reader.ReadState;
@@ -797,7 +801,12 @@ namespace S3Transfer.Forms
             }
             catch (Exception e)
             {
-                string x = e.Message;
+                MessageBox.Show(e.Message, "Config File Failure", MessageBoxButtons.OK);
+            }
+            finally
+            {
+                if (reader != null)
+                    reader.Close();
             }
             return;
         }
