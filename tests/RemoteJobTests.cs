@@ -173,7 +173,7 @@ namespace S3Transfer.Tests
         }
 
         [Fact]
-        public void BatchRecordedWithAnUploadAndADownloadRunsEachWhereItWasRecorded()
+        public void BatchRecordedWithACopyAnUploadAndADownloadRunsEachWhereItWasRecorded()
         {
             string bucket = Driver.Bucket(w, "bat");
             w.Put(bucket + "/remote1/r.txt", "r");
@@ -187,6 +187,14 @@ namespace S3Transfer.Tests
             Driver.Handler(w, "batchBtn_Click", Driver.Ok);
             try
             {
+                // The first step copies inside S3, a step that signals its end as the others do.
+                Driver.Select(w, remote, "remote1");
+                Driver.Handler(w, "copyBtn_Click", f =>
+                {
+                    ((DlgSourceDestination)f).DestinationBucket = bucket;
+                    ((DlgSourceDestination)f).DestinationFolder = "copied";
+                    Driver.Ok(f);
+                });
                 Driver.Select(w, Driver.Local(w, parent), "up");
                 Driver.Handler(w, "LocalToRemote_Click", Driver.Ok);
                 Driver.Local(w, Path.Combine(parent, "down"));
@@ -202,9 +210,9 @@ namespace S3Transfer.Tests
                                 .Select(i => i.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text).ToArray()).ToArray();
                         f.Close();
                     });
-                    return steps.Length == 2;
+                    return steps.Length == 3;
                 }, "batch not listed", 30);
-                Assert.Equal(new[] { BatchSpace.Batch.LocalToRemote, BatchSpace.Batch.RemoteToLocal }, steps.Select(s => s[1]));
+                Assert.Equal(new[] { BatchSpace.Batch.Copy, BatchSpace.Batch.LocalToRemote, BatchSpace.Batch.RemoteToLocal }, steps.Select(s => s[1]));
 
                 // The run starts each step's transfer itself, wherever the panes are.
                 Driver.Handler(w, "batchBtn_Click", Driver.Ok);
@@ -213,6 +221,7 @@ namespace S3Transfer.Tests
                 Driver.WaitFor(() => Driver.Head(w, bucket + "/up/u.txt") == HttpStatusCode.OK, "upload missing");
                 Driver.WaitFor(() => !Util.Ut.BatchRunning, "batch still running");
                 Assert.True(File.Exists(Path.Combine(parent, "down", "remote1", "r.txt")), "download not in its folder");
+                Assert.Equal(HttpStatusCode.OK, Driver.Head(w, bucket + "/copied/remote1/r.txt"));
             }
             finally
             {

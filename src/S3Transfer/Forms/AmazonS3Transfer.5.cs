@@ -487,13 +487,14 @@ namespace S3Transfer.Forms
 					tc.QueueMC.Produce(ccm);
 					break;
 				}
-				// For these remote-to-remote entries batchAutoEvent is passed without the null
-				// check or Reset done in the other cases. They rely on an earlier entry having
-				// created it.
 				case Operations.OpCopy :
 				case Operations.OpMove :
 				case Operations.OpSynch :
 				{
+					if(batchAutoEvent == null)
+						batchAutoEvent = new AutoResetEvent(false);
+					batchAutoEvent.Reset();
+
 					// Start Progress Form
 
 					ArrayList al = new System.Collections.ArrayList();
@@ -602,7 +603,6 @@ namespace S3Transfer.Forms
 				MessageBox.Show("No batch name, or wrong name, or no entries",
 					"Batch Fail",
 					MessageBoxButtons.OK);
-				Ut.BatchRunning = false;
 				return;
 			}
 
