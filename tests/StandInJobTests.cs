@@ -91,6 +91,13 @@ namespace S3Transfer.Tests
             string dir = Driver.Folder("job", "a.txt", "b.txt");
             FileSystemListView pane = Driver.Remote(w, bucket + "/");
             DataObject data = new DataObject(DataFormats.FileDrop, new[] { Path.Combine(dir, "a.txt"), Path.Combine(dir, "b.txt") });
+            // Over the pane, files may be dropped; text, holding no files, may not.
+            foreach (DataObject over in new[] { data, new DataObject(DataFormats.Text, "some text") })
+            {
+                DragEventArgs e = new DragEventArgs(over, 0, 0, 0, DragDropEffects.Copy, DragDropEffects.None);
+                w.Raise(pane, "OnDragOver", e);
+                Assert.Equal(over == data ? DragDropEffects.Copy : DragDropEffects.None, e.Effect);
+            }
 
             w.Raise(pane, "OnDragDrop", new DragEventArgs(data, 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy));
             Driver.WaitFor(() => Driver.Head(w, bucket + "/a.txt") == HttpStatusCode.OK

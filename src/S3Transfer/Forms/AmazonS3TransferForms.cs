@@ -526,13 +526,14 @@ namespace S3Transfer.Forms
 		private void s3RemoteFileListView_DragOver(
 			object sender, System.Windows.Forms.DragEventArgs e)
 		{
-			// File-drop data arriving while this view's own drag is active (dataObj set) gets
-			// None, so items cannot be dropped back onto their source.
+			// Data without a file list (text, say) from elsewhere gets None, as it has nothing to
+			// upload. File-drop data arriving while this view's own drag is active (dataObj set)
+			// gets None, so items cannot be dropped back onto their source.
 			if ((!e.Data.GetDataPresent(
 				System.Windows.Forms.DataFormats.FileDrop)) &&
 				(dataObj == null))
 			{
-				e.Effect = System.Windows.Forms.DragDropEffects.Copy;
+				e.Effect = System.Windows.Forms.DragDropEffects.None;
 				return;
 			}
 
