@@ -714,7 +714,7 @@ namespace S3Transfer.Forms
 					rfold = new S3Folder(new BucketAndKeyName(
 						dir2));
 					
-					localFileSystem.Invoke(ltestAddItem, new object[] { rfold, 
+					s3RemoteFileSystem.Invoke(rtestAddItem, new object[] { rfold, 
 						null, null });
 
 					ArrayList arr3 = localFileSystem.MySelectedItems;
