@@ -71,6 +71,7 @@ namespace S3Transfer.Tests
                 Options.CryptoStreamEncryptionType = Options.intRij;
                 Options.TimeInUTC = true;
                 Options.Repeats = 5;
+                Options.RepeatTimeout = 2500;
                 Options.TheTimeouts.ResponseTimeout = 1234;
                 Options.UploadTimeouts.ReadWriteTimeout = 4321;
                 Options.S3PropertiesGlobal.Location = "EU";
@@ -100,6 +101,7 @@ namespace S3Transfer.Tests
                 Options.CryptoPassIV[Options.intRij].CryptoStreamKeyPassword = "";
                 Options.TimeInUTC = false;
                 Options.Repeats = 0;
+                Options.RepeatTimeout = 0;
                 Options.TheTimeouts.ResponseTimeout = 0;
                 Options.UploadTimeouts.ReadWriteTimeout = 0;
                 Options.S3PropertiesGlobal.Location = "US";
@@ -116,6 +118,7 @@ namespace S3Transfer.Tests
             Assert.Equal("rij password", Options.CryptoPassIV[Options.intRij].CryptoStreamKeyPassword);
             Assert.True(Options.TimeInUTC);
             Assert.Equal(5, Options.Repeats);
+            Assert.Equal(2500, Options.RepeatTimeout);
             Assert.Equal(1234, Options.TheTimeouts.ResponseTimeout);
             Assert.Equal(4321, Options.UploadTimeouts.ReadWriteTimeout);
             Assert.Equal("EU", Options.S3PropertiesGlobal.Location);

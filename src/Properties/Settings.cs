@@ -89,6 +89,8 @@ namespace S3Transfer.Properties
         public bool Md5HashCheckFile { get { return (bool)this["Md5HashCheckFile"]; } set { this["Md5HashCheckFile"] = value; } }
         [UserScopedSetting, DefaultSettingValue("3")]
         public int Repeats { get { return (int)this["Repeats"]; } set { this["Repeats"] = value; } }
+        [UserScopedSetting, DefaultSettingValue("1000")]
+        public int RepeatTimeout { get { return (int)this["RepeatTimeout"]; } set { this["RepeatTimeout"] = value; } }
         [UserScopedSetting, DefaultSettingValue("65536")]
         public int DownloadBufferSize { get { return (int)this["DownloadBufferSize"]; } set { this["DownloadBufferSize"] = value; } }
         [UserScopedSetting, DefaultSettingValue("65536")]

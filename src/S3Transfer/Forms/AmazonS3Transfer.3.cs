@@ -119,6 +119,7 @@ namespace S3Transfer.Forms
                 Options.S3PropertiesGlobal.Location = String.IsNullOrEmpty(Properties.Settings.Default.Location) ? "US" : Properties.Settings.Default.Location;
                 Options.Md5HashFileCheck = Properties.Settings.Default.Md5HashCheckFile;
                 Options.Repeats = Properties.Settings.Default.Repeats;
+                Options.RepeatTimeout = Properties.Settings.Default.RepeatTimeout;
                 Options.DownloadBufferSize = Properties.Settings.Default.DownloadBufferSize;
                 Options.UploadBufferSize = Properties.Settings.Default.UploadBufferSize;
                 Options.SplitSize = Properties.Settings.Default.SplitSize;
@@ -250,6 +251,7 @@ namespace S3Transfer.Forms
                 Properties.Settings.Default.Location = Options.S3PropertiesGlobal.Location;
                 Properties.Settings.Default.Md5HashCheckFile = Options.Md5HashFileCheck;
                 Properties.Settings.Default.Repeats = Options.Repeats;
+                Properties.Settings.Default.RepeatTimeout = Options.RepeatTimeout;
                 Properties.Settings.Default.DownloadBufferSize = Options.DownloadBufferSize;
                 Properties.Settings.Default.UploadBufferSize = Options.UploadBufferSize;
                 Properties.Settings.Default.SplitSize = Options.SplitSize;
