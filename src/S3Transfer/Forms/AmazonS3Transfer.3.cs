@@ -20,7 +20,7 @@ namespace S3Transfer.Forms
         private void LoadOptions()
         {
             // Any exception here ends loading at the failing line. Options assigned after that
-            // point keep whatever values they held before, and the error is not reported.
+            // point keep whatever values they held before, and the error is shown.
             try
             {
                 // These six values must match those in SaveOptions exactly. Otherwise values saved
@@ -160,9 +160,9 @@ namespace S3Transfer.Forms
                 Options.DeleteBatchSize = Properties.Settings.Default.DeleteBatchSize;
                 Options.PipeToNSE = Properties.Settings.Default.PipeToNSE;
             }
-            catch
+            catch (Exception ex)
             {
-
+                MessageBox.Show(ex.Message, "Options Load Failure", MessageBoxButtons.OK);
             }
         }
 
