@@ -104,14 +104,14 @@ namespace S3Transfer.Forms
             try
             {
                 s3RemoteFileSystem.Initialize();
-                // Controls are unlocked only if remote initialisation succeeds. On failure the
-                // exception is swallowed and the controls stay as they were, while the local view
-                // still works.
+                // Controls are locked only if remote initialisation succeeds, until its first
+                // listing is in. On failure the exception is shown and the controls stay as they
+                // were, while the local view still works.
                 LockControls(false);
             }
             catch(Exception ex)
             {
-                string mys = ex.Message;
+                MessageBox.Show(ex.Message, "Remote Initialise Failure", MessageBoxButtons.OK);
             }
             localFileSystem.ColumnHeaderName.Text = "Local Disk Name";
             s3RemoteFileSystem.ColumnHeaderName.Text = "Remote S3 Name";
