@@ -768,6 +768,11 @@ namespace S3Transfer.Forms
 
         private void LocalMkDir(String newLocalDir)
         {
+            if (!Util.Ut.CheckLegalChars(newLocalDir))
+            {
+                Info("Illegal Name");
+                return;
+            }
             string curDir = localFileSystem.ParentFolderItem.Path;
             // The folder is created only when the current local item is a real file-system folder.
             // The view is refreshed in either case.
