@@ -104,14 +104,14 @@ namespace S3Transfer.Forms
             try
             {
                 s3RemoteFileSystem.Initialize();
-                // Controls are unlocked only if remote initialisation succeeds. On failure the
-                // exception is swallowed and the controls stay as they were, while the local view
-                // still works.
+                // Controls are locked only if remote initialisation succeeds, until its first
+                // listing is in. On failure the exception is shown and the controls stay as they
+                // were, while the local view still works.
                 LockControls(false);
             }
             catch(Exception ex)
             {
-                string mys = ex.Message;
+                MessageBox.Show(ex.Message, "Remote Initialise Failure", MessageBoxButtons.OK);
             }
             localFileSystem.ColumnHeaderName.Text = "Local Disk Name";
             s3RemoteFileSystem.ColumnHeaderName.Text = "Remote S3 Name";
@@ -470,9 +470,9 @@ namespace S3Transfer.Forms
                 return;
             }
 
-            // Special shell folders have paths starting with "::". They are not real disk paths,
-            // so the user must confirm before going on.
-            if (curDir == parentOfParentOfFolder || curDir.StartsWith("::"))
+            // Special shell folders have paths starting with "::"; InitOpWithCheck has already
+            // had the user confirm those, so only the root folder is asked about here.
+            if (curDir == parentOfParentOfFolder)
                 if (MessageBox.Show(
                     "Copying directly to the root folder or a special folder is discouraged, but maybe it is "
                     + "perfectly sensible. "
@@ -768,6 +768,11 @@ namespace S3Transfer.Forms
 
         private void LocalMkDir(String newLocalDir)
         {
+            if (!Util.Ut.CheckLegalChars(newLocalDir))
+            {
+                Info("Illegal Name");
+                return;
+            }
             string curDir = localFileSystem.ParentFolderItem.Path;
             // The folder is created only when the current local item is a real file-system folder.
             // The view is refreshed in either case.

@@ -568,9 +568,8 @@ namespace S3Transfer.Forms
             string tempFile;
             string progressFile;
             RC4Space.ReadersDigest rd = new RC4Space.ReadersDigest();
-            // This throws if the temp folder does not exist, because it runs before the dialog and
-            // outside the try block.
-            string[] dirs = System.IO.Directory.GetDirectories(tempFolder);
+            // No temp folder yet (no split download has run) lists no downloads.
+            string[] dirs = Directory.Exists(tempFolder) ? System.IO.Directory.GetDirectories(tempFolder) : new string[0];
             DlgChooseRecoveryRangeDownloads dcr = new DlgChooseRecoveryRangeDownloads();
             dcr.SetList(dirs);
             if (dcr.ShowDialog() == DialogResult.OK)
@@ -685,10 +684,11 @@ namespace S3Transfer.Forms
         }
         private void ReadConfigFiles()
         {
+            XmlTextReader reader = null;
             try
             {
                 // Read Content-Type settings
-                XmlTextReader reader = new XmlTextReader("contenttype.xml");
+                reader = new XmlTextReader("contenttype.xml");
                 // A null resolver keeps the reader from fetching external DTDs or entities.
                 reader.XmlResolver = null;
                 ReadState nType = reader.ReadState;
@@ -696,8 +696,8 @@ namespace S3Transfer.Forms
                 string type = "";
                 string node="";
                 // Text is matched to the most recent element name. Each <extension> close then
-                // adds the last name and value pair seen, so a missing child repeats the previous
-                // value.
+                // sets the last name and value pair seen (a repeated name keeps its last value),
+                // so a missing child repeats the previous value.
                 while (reader.Read())
                 {
                     // Read each node - extension and content-type
@@ -714,13 +714,14 @@ namespace S3Transfer.Forms
                             break;
                         case XmlNodeType.EndElement:
                             if (reader.Name == "extension")
-                                Util.Ut.ContentTypes.Add(extension, type);
+                                Util.Ut.ContentTypes[extension] = type;
                             break;
                         case XmlNodeType.Attribute:
                             break;
                     }
                 }
                 // Read Already compressed Content-Type List
+                reader.Close();
                 reader = new XmlTextReader("alreadycompressed.xml");
                 reader.XmlResolver = null;
                 nType = reader.ReadState;
@@ -739,13 +740,14 @@ namespace S3Transfer.Forms
                             break;
                         case XmlNodeType.EndElement:
                             if (reader.Name == "extension")
-                                Util.Ut.AlreadyCompressedTypes.Add(ext, "ok");
+                                Util.Ut.AlreadyCompressedTypes[ext] = "ok";
                             break;
                         case XmlNodeType.Attribute:
                             break;
                     }
                 }
                 // Read Bad Folders to test for and warn the user
+                reader.Close();
                 reader = new XmlTextReader("badfolders.xml");
                 reader.XmlResolver = null;
                 nType = reader.ReadState;
@@ -771,6 +773,7 @@ namespace S3Transfer.Forms
                     }
                 }
                 // Read Folder markers usually empty files used to bring back empty folders
+                reader.Close();
                 reader = new XmlTextReader("foldermarkers.xml");
                 reader.XmlResolver = null;
                 nType = reader.ReadState;
@@ -798,7 +801,12 @@ namespace S3Transfer.Forms
             }
             catch (Exception e)
             {
-                string x = e.Message;
+                MessageBox.Show(e.Message, "Config File Failure", MessageBoxButtons.OK);
+            }
+            finally
+            {
+                if (reader != null)
+                    reader.Close();
             }
             return;
         }
