@@ -470,9 +470,9 @@ namespace S3Transfer.Forms
                 return;
             }
 
-            // Special shell folders have paths starting with "::"; InitOpWithCheck has already
-            // had the user confirm those, so only the root folder is asked about here.
-            if (curDir == parentOfParentOfFolder)
+            // Special shell folders have paths starting with "::". They are not real disk paths,
+            // so the user must confirm before going on.
+            if (curDir == parentOfParentOfFolder || curDir.StartsWith("::"))
                 if (MessageBox.Show(
                     "Copying directly to the root folder or a special folder is discouraged, but maybe it is "
                     + "perfectly sensible. "

@@ -603,6 +603,7 @@ namespace S3Transfer.Forms
 				MessageBox.Show("No batch name, or wrong name, or no entries",
 					"Batch Fail",
 					MessageBoxButtons.OK);
+				Ut.BatchRunning = false;
 				return;
 			}
 
