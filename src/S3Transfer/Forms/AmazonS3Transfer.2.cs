@@ -789,11 +789,6 @@ namespace S3Transfer.Forms
             if (!InitOpWithCheck())
                 return;
             String newLocalDir = LocalMkDirTextBox.Text;
-            if (!Util.Ut.CheckLegalChars(newLocalDir))
-            {
-                Info("Illegal Name");
-                return;
-            }
             LocalMkDir(newLocalDir);
         }
 
