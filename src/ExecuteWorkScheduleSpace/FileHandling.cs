@@ -890,7 +890,7 @@ namespace ExecuteWorkScheduleSpace
                             // A change is applied only when its key already exists, so a change to
                             // a missing key is ignored.
                             if (newMetaData.ContainsKey(meta))
-                                newMetaData[meta] = (string)metaChg[meta];
+                                newMetaData[meta] = metaChg[meta];
                         }
 
 
@@ -1113,7 +1113,7 @@ namespace ExecuteWorkScheduleSpace
                 {
                     foreach (CommonPrefixEntry p in resp.CommonPrefixEntries)
                     {
-                        DelList.Add((string)p.Prefix);
+                        DelList.Add(p.Prefix);
                     }
                 }
 

@@ -443,7 +443,7 @@ namespace ThreadMessagesSpace
         /// new, and it is built with level 0 because the base copy leaves level unset.
         /// </summary>
         public CentralCommMsg(CentralCommMsg oth)
-            : base((ProcMsg)oth)
+            : base(oth)
         {
             cmType = oth.cmType;
             ctx = oth.ctx;
