@@ -950,8 +950,7 @@ namespace ExecuteWorkScheduleSpace
                 {
                     conn = new AWSAuthConnection(EWS);
                     conn.Init();
-                    SortedList xx = conn.GetMetadata(Ut.EncodeBucketName(order.Buck.BucketName), Ut.EncodeName(order.Buck.KeyName));
-                    return xx;
+                    return conn.GetMetadata(Ut.EncodeBucketName(order.Buck.BucketName), Ut.EncodeName(order.Buck.KeyName));
                 }
                 catch (Exception ex)
                 {

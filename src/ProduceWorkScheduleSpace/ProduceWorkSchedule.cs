@@ -1084,7 +1084,6 @@ namespace ProduceWorkScheduleSpace
 
                     ThreeStateTreeNode tn1 = NewTreeNode(srcItem.Name, srcItem.Path);
                     int cnt = 0;
-                    string destFolder1 = PathBuilder.FormFolder(destFolder, srcItem.Name);
 
                     CheckAbort();
                     RecDeleteFillOutWorkOrder(tn1, op, items, PathBuilder.FormFolder(destFolder, srcItem.Name), ref cnt);
@@ -1185,7 +1184,6 @@ namespace ProduceWorkScheduleSpace
 
                     ThreeStateTreeNode tn1 = NewTreeNode(srcItem.Name, srcItem.Path);
                     int cnt1 = 0;
-                    string destFolder1 = PathBuilder.FormFolder(destFolder, srcItem.Name);
 
                     CheckAbort();
                     RecFillOutWorkOrder(tn1, op, items, PathBuilder.FormFolder(destFolder, srcItem.Name), ref cnt1);
@@ -1757,8 +1755,6 @@ namespace ProduceWorkScheduleSpace
         private void NewRealsSynchOp()
         {
             SortedList<String, BFIContainer> dirOutput = new SortedList<String, BFIContainer>();
-
-            SortedList<String, BFIContainer> dirOutput1 = new SortedList<String, BFIContainer>();
 
             ThreeStateTreeNode tNRoot = NewTreeNode("synch-root", "/");
 
