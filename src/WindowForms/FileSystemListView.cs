@@ -461,7 +461,7 @@ namespace WindowForms
                         try
                         {
                             VirtualListSize = 0;
-                            folderItems = (BaseFileSystem.IBaseFolderItems)_items;
+                            folderItems = _items;
                             ClearItems();
                             arrCacheItems.Clear();
                         }
@@ -774,7 +774,6 @@ namespace WindowForms
                     arrCacheItems[e.ItemIndex] = e.Item;
                     if (!string.IsNullOrEmpty(keep))
                     {
-                        string test = e.Item.Text;
                         if (e.Item.Text == keep)
                         {
                             keep = "";
