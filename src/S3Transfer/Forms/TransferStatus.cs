@@ -1247,7 +1247,7 @@ namespace S3Transfer.Forms
     private void SimulateCheck(ListViewItem item, bool check)
     {
       if (transferTreeView.Nodes.Count == 0) return;
-      string s = (string)item.Text;
+      string s = item.Text;
       ThreeStateTreeNode ft =  transferTreeView.Nodes[0] as  ThreeStateTreeNode;
       if (ft != null)
       {
@@ -1330,7 +1330,7 @@ namespace S3Transfer.Forms
     private void SimulateIndeterminate(ListViewItem item)
     {
       if (transferTreeView.Nodes.Count == 0) return;
-      string s = (string)item.Text;
+      string s = item.Text;
       ThreeStateTreeNode ft = transferTreeView.Nodes[0] as ThreeStateTreeNode;
       if (ft != null)
       {
