@@ -68,7 +68,6 @@ namespace S3Transfer.Forms
       string fileName = "";
       string token = "";
       ArrayList splits = new ArrayList();
-      string junk1 = System.IO.Directory.GetCurrentDirectory();
       string junk2 = "";
       string folderOk = "Ok";
       string fileOk = "Ok";
@@ -105,7 +104,6 @@ namespace S3Transfer.Forms
         {
           folderOk = "Not Ok";
         }
-        string jnk1 = PathBuilder.FormFileFromPath( junk2, fileName, PathBuilder.WindowSlash );
         foreach ( com.amazon.s3.splitCell cell in splits )
         {
           if ( cell.done == 0 )
