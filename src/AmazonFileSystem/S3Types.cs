@@ -3,7 +3,7 @@ namespace AmazonFileSystem
     /// <summary>
     /// How a bucket stores files. The first two values index S3TypePersist.StringS3Type.
     /// ZipMode is the settings' name for BackUpMode: a stored Mode of 0 reads back as ZipMode
-    /// (AmazonS3Transfer.3.cs) and is written back as 0. XS buckets get a name unique to the
+    /// (AmazonS3Transfer.Options.cs) and is written back as 0. XS buckets get a name unique to the
     /// account when created (FileHandling.cs).
     /// </summary>
     public enum S3Type
