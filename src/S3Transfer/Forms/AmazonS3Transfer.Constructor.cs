@@ -15,8 +15,6 @@ namespace S3Transfer.Forms
     /// </summary>
     public partial class AmazonS3Transfer : Form, IAST
     {
-        const int WM_SETCURSOR = 0x20;
-
         internal static ThreadCentral tc;
         internal Thread centralThread;
         TransferStatus tranny;

@@ -191,7 +191,7 @@ namespace S3Transfer.Forms
             this.rangeButton.Image = ((System.Drawing.Image)(resources.GetObject("rangeButton.Image")));
             this.rangeButton.Location = new System.Drawing.Point(0, 436);
             this.rangeButton.Name = "rangeButton";
-            this.rangeButton.Size = new System.Drawing.Size(55, WM_SETCURSOR);
+            this.rangeButton.Size = new System.Drawing.Size(55, 32);
             this.rangeButton.TabIndex = 7;
             this.sissleToolTip.SetToolTip(this.rangeButton, "\"Download a Large File in Smaller Segments and Rebuild on PC\"");
             this.rangeButton.UseVisualStyleBackColor = true;
@@ -255,7 +255,7 @@ namespace S3Transfer.Forms
             this.downloadButton.Image = global::S3Transfer.Properties.Resources.goprevious1;
             this.downloadButton.Location = new System.Drawing.Point(0, 136);
             this.downloadButton.Name = "downloadButton";
-            this.downloadButton.Size = new System.Drawing.Size(55, WM_SETCURSOR);
+            this.downloadButton.Size = new System.Drawing.Size(55, 32);
             this.downloadButton.TabIndex = 1;
             this.sissleToolTip.SetToolTip(this.downloadButton, "Transfer Remote S3 Folders and Files to Local  PC");
             this.downloadButton.UseVisualStyleBackColor = true;
@@ -268,7 +268,7 @@ namespace S3Transfer.Forms
             this.uploadButton.Image = global::S3Transfer.Properties.Resources.gonext;
             this.uploadButton.Location = new System.Drawing.Point(0, 92);
             this.uploadButton.Name = "uploadButton";
-            this.uploadButton.Size = new System.Drawing.Size(55, WM_SETCURSOR);
+            this.uploadButton.Size = new System.Drawing.Size(55, 32);
             this.uploadButton.TabIndex = 0;
             this.sissleToolTip.SetToolTip(this.uploadButton, "Transfer Local Folders andFiles To Amazon S3");
             this.uploadButton.UseVisualStyleBackColor = true;
