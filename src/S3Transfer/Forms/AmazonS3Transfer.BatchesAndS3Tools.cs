@@ -297,13 +297,13 @@ namespace S3Transfer.Forms
 
 			List<Batch> batch = null;
 			string k = batchName.Text;
-			// Despite its name, badBatch true means the batch is usable. It is cleared for an
-			// empty name, a missing key (the indexer throws) or a batch with no entries.
-			bool badBatch = true;
+			// batchOk is cleared for an empty name, a missing key (the indexer throws) or a batch
+			// with no entries.
+			bool batchOk = true;
 
 			if (string.IsNullOrEmpty(k))
 			{
-				badBatch = false;
+				batchOk = false;
 			}
 			else
 			{
@@ -312,17 +312,17 @@ namespace S3Transfer.Forms
 					batch = Ut.Batches.BatchArr[k];
 
 					if (batch.Count == 0)
-						badBatch = false;
+						batchOk = false;
 
 				}
 				catch (Exception noBatch)
 				{
 					string mess = noBatch.Message;
-					badBatch = false;
+					batchOk = false;
 				}
 			}
 
-			if (!badBatch)
+			if (!batchOk)
 			{
 				MessageBox.Show("No batch name, or wrong name, or no entries",
 					"Batch Fail",
@@ -579,7 +579,7 @@ namespace S3Transfer.Forms
 
 			List<Batch> batch = null;
 			string k = batchName.Text;
-			bool badBatch = true;
+			bool batchOk = true;
 
 			if (!string.IsNullOrEmpty(k))
 			{
@@ -588,17 +588,17 @@ namespace S3Transfer.Forms
 					batch = Ut.Batches.BatchArr[k];
 
 					if (batch.Count == 0)
-						badBatch = false;
+						batchOk = false;
 
 				}
 				catch (Exception noBatch)
 				{
 					string mess = noBatch.Message;
-					badBatch = false;
+					batchOk = false;
 				}
 			}
 
-			if (!badBatch)
+			if (!batchOk)
 			{
 				MessageBox.Show("No batch name, or wrong name, or no entries",
 					"Batch Fail",
