@@ -898,7 +898,6 @@ namespace S3Transfer.Forms
 			}
 
 			BaseFileSystem.IBaseFolderItem fi = (BaseFileSystem.IBaseFolderItem) alSel[0];
-			string tp = ((BaseFileSystem.IBaseFolderItem) alSel[0]).Name;
 
 			DlgSourceDestination dsds = new DlgSourceDestination(type);
 

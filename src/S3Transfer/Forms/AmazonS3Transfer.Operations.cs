@@ -214,7 +214,6 @@ namespace S3Transfer.Forms
                 return;
             }
             String curDir = localFileSystem.CurrentDir;
-            String remoteItemPath = ((BaseFileSystem.IBaseFolderItem)lcl[0]).Path;
             String windowsDirectory = System.Environment.SystemDirectory;
             String parentOfFile = AmazonFileSystem.PathBuilder.ParentOfFile(windowsDirectory);
 
@@ -778,7 +777,6 @@ namespace S3Transfer.Forms
             // The view is refreshed in either case.
             if (localFileSystem.ParentFolderItem.IsFolder && localFileSystem.ParentFolderItem.IsFileSystem)
             {
-                Shell32FileSystem.ShellFolderItem fgd = new Shell32FileSystem.ShellFolderItem();
                 Util.Ut.MkDir(curDir, newLocalDir, Util.Ut.MyMinValue());
             }
             localFileSystem.RefreshView();
