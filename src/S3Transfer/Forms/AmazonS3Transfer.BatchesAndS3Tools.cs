@@ -129,10 +129,10 @@ namespace S3Transfer.Forms
 
 				foreach (string key in Ut.DBBucketInfo.Keys)
 				{
-					DBBucketClass dbbc = (DBBucketClass) Ut.DBBucketInfo[key];
+					DBBucketClass dbbc = Ut.DBBucketInfo[key];
 					if (Ut.BucketInfoExists(key))
 					{
-						BucketClass bc = (BucketClass) Ut.BucketInfo[key];
+						BucketClass bc = Ut.BucketInfo[key];
 						bc.DBStatus = dbbc.DBStatus;
 					}
 				}
