@@ -236,10 +236,10 @@ namespace S3Transfer.Forms
             }
 
             string locDir =((BaseFileSystem.IBaseFolderItem)lcl[0]).Name;
-            string ext = ((BaseFileSystem.IBaseFolderItem)rmt[0]).Name;
+            string remDir = ((BaseFileSystem.IBaseFolderItem)rmt[0]).Name;
 
             // Differing folder names are allowed, but the user must confirm them.
-            if (locDir != ext)
+            if (locDir != remDir)
                 if (MessageBox.Show(
                     "Synchronising normally has both folders having the same name. \n"
                     + "Just a check ! Do you wish to Continue ?",
