@@ -214,7 +214,6 @@ namespace S3Transfer.Forms
                 return;
             }
             String curDir = localFileSystem.CurrentDir;
-            String remoteItemPath = ((BaseFileSystem.IBaseFolderItem)lcl[0]).Path;
             String windowsDirectory = System.Environment.SystemDirectory;
             String parentOfFile = AmazonFileSystem.PathBuilder.ParentOfFile(windowsDirectory);
 
@@ -237,10 +236,10 @@ namespace S3Transfer.Forms
             }
 
             string locDir =((BaseFileSystem.IBaseFolderItem)lcl[0]).Name;
-            string ext = ((BaseFileSystem.IBaseFolderItem)rmt[0]).Name;
+            string remDir = ((BaseFileSystem.IBaseFolderItem)rmt[0]).Name;
 
             // Differing folder names are allowed, but the user must confirm them.
-            if (locDir != ext)
+            if (locDir != remDir)
                 if (MessageBox.Show(
                     "Synchronising normally has both folders having the same name. \n"
                     + "Just a check ! Do you wish to Continue ?",
@@ -778,7 +777,6 @@ namespace S3Transfer.Forms
             // The view is refreshed in either case.
             if (localFileSystem.ParentFolderItem.IsFolder && localFileSystem.ParentFolderItem.IsFileSystem)
             {
-                Shell32FileSystem.ShellFolderItem fgd = new Shell32FileSystem.ShellFolderItem();
                 Util.Ut.MkDir(curDir, newLocalDir, Util.Ut.MyMinValue());
             }
             localFileSystem.RefreshView();

@@ -129,10 +129,10 @@ namespace S3Transfer.Forms
 
 				foreach (string key in Ut.DBBucketInfo.Keys)
 				{
-					DBBucketClass dbbc = (DBBucketClass) Ut.DBBucketInfo[key];
+					DBBucketClass dbbc = Ut.DBBucketInfo[key];
 					if (Ut.BucketInfoExists(key))
 					{
-						BucketClass bc = (BucketClass) Ut.BucketInfo[key];
+						BucketClass bc = Ut.BucketInfo[key];
 						bc.DBStatus = dbbc.DBStatus;
 					}
 				}
@@ -297,13 +297,13 @@ namespace S3Transfer.Forms
 
 			List<Batch> batch = null;
 			string k = batchName.Text;
-			// Despite its name, badBatch true means the batch is usable. It is cleared for an
-			// empty name, a missing key (the indexer throws) or a batch with no entries.
-			bool badBatch = true;
+			// batchOk is cleared for an empty name, a missing key (the indexer throws) or a batch
+			// with no entries.
+			bool batchOk = true;
 
 			if (string.IsNullOrEmpty(k))
 			{
-				badBatch = false;
+				batchOk = false;
 			}
 			else
 			{
@@ -312,17 +312,17 @@ namespace S3Transfer.Forms
 					batch = Ut.Batches.BatchArr[k];
 
 					if (batch.Count == 0)
-						badBatch = false;
+						batchOk = false;
 
 				}
 				catch (Exception noBatch)
 				{
 					string mess = noBatch.Message;
-					badBatch = false;
+					batchOk = false;
 				}
 			}
 
-			if (!badBatch)
+			if (!batchOk)
 			{
 				MessageBox.Show("No batch name, or wrong name, or no entries",
 					"Batch Fail",
@@ -579,7 +579,7 @@ namespace S3Transfer.Forms
 
 			List<Batch> batch = null;
 			string k = batchName.Text;
-			bool badBatch = true;
+			bool batchOk = true;
 
 			if (!string.IsNullOrEmpty(k))
 			{
@@ -588,17 +588,17 @@ namespace S3Transfer.Forms
 					batch = Ut.Batches.BatchArr[k];
 
 					if (batch.Count == 0)
-						badBatch = false;
+						batchOk = false;
 
 				}
 				catch (Exception noBatch)
 				{
 					string mess = noBatch.Message;
-					badBatch = false;
+					batchOk = false;
 				}
 			}
 
-			if (!badBatch)
+			if (!batchOk)
 			{
 				MessageBox.Show("No batch name, or wrong name, or no entries",
 					"Batch Fail",
@@ -898,7 +898,6 @@ namespace S3Transfer.Forms
 			}
 
 			BaseFileSystem.IBaseFolderItem fi = (BaseFileSystem.IBaseFolderItem) alSel[0];
-			string tp = ((BaseFileSystem.IBaseFolderItem) alSel[0]).Name;
 
 			DlgSourceDestination dsds = new DlgSourceDestination(type);
 
