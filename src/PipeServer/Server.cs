@@ -214,8 +214,8 @@ if (i==0)
                 clients.Add(c);
             }
             
-            Thread читать = new Thread(new ParameterizedThreadStart(Read));
-            читать.Start(c);
+            Thread readThread = new Thread(new ParameterizedThreadStart(Read));
+            readThread.Start(c);
         }
         }
         catch(Exception e)
