@@ -639,19 +639,19 @@ message+="\x00";
 
                 case Command.cmdReadAcl:
                 {
-                    string s101 = myPipevar.Vs3[0].Name;
-                    IBaseFolderItems items009x = new AmazonFileSystem.S3Folder(myPipevar.Vs3[0].CurrDir).Items();
-                    BaseFileSystem.IBaseFolderItem               item009x   = null;
-                    foreach (IBaseFolderItem item001 in items009x)
+                    string aclName = myPipevar.Vs3[0].Name;
+                    IBaseFolderItems foldItems = new AmazonFileSystem.S3Folder(myPipevar.Vs3[0].CurrDir).Items();
+                    BaseFileSystem.IBaseFolderItem aclItem = null;
+                    foreach (IBaseFolderItem item in foldItems)
                     {
-                        if (item001.Name == PathBuilder.GetLastName(s101))
+                        if (item.Name == PathBuilder.GetLastName(aclName))
                         {
-                            item009x = item001; break;
+                            aclItem = item; break;
                         }
                     }
-                    if (item009x != null)
+                    if (aclItem != null)
                     {
-                        AST.ReadACL(item009x.Path);
+                        AST.ReadACL(aclItem.Path);
                     }
                     break;
                 }
@@ -766,16 +766,16 @@ message+="\x00";
 
                 if (first)
                 {
-                    BaseFileSystem.IBaseFolder folder99 = null;
+                    BaseFileSystem.IBaseFolder folder = null;
                     if (bS3)
                     {
-                        folder99 = new S3Folder(PathBuilder.ParentOfFolder(comxx.Name));
+                        folder = new S3Folder(PathBuilder.ParentOfFolder(comxx.Name));
                     }
                     else
                     {
-                        folder99 = new ShellFolder(PathBuilder.ParentOfFolder(comxx.Name));
+                        folder = new ShellFolder(PathBuilder.ParentOfFolder(comxx.Name));
                     }
-                    foldItems = folder99.Items();
+                    foldItems = folder.Items();
 
                     first = false;
                 }
