@@ -183,7 +183,7 @@ public class Client
         {
         while (running)
         {
-            clientHandle = CreateNamedPipe(pipeName, (uint) (FILE_FLAG_OVERLAPPED | DUPLEX), PIPE_TYPE_MESSAGE, (uint)255, (uint)BUFFER_SIZE, (uint)BUFFER_SIZE, (uint)PIPE_WAIT, IntPtr.Zero);
+            clientHandle = CreateNamedPipe(pipeName, FILE_FLAG_OVERLAPPED | DUPLEX, PIPE_TYPE_MESSAGE, 255, BUFFER_SIZE, BUFFER_SIZE, PIPE_WAIT, IntPtr.Zero);
             dbg.bugBool(new StackTrace(true).GetFrame(0).GetFileLineNumber(), 3434, (int)MAX_CHARS, 7, "ListenForClients pipe: IsClosed: ",  clientHandle.IsClosed);
             dbg.bugBool(new StackTrace(true).GetFrame(0).GetFileLineNumber(), 3434, (int)MAX_CHARS, 7, "ListenForClients pipe: IsInvalid: ",  clientHandle.IsInvalid);
             if (clientHandle.IsInvalid) return;
