@@ -821,13 +821,11 @@ message+="\x00";
             byte[] bs = ms.GetBuffer();
 
             UnicodeEncoding enc = new UnicodeEncoding();
-            string st = enc.GetString(bs, 0, (int)ms.Length);
-            return st;
+            return enc.GetString(bs, 0, (int)ms.Length);
         }
 
         void LocalNewFolder(string curdir)
         {
-            string s = "";
             try
             {
                 bool WinFormView = false;
@@ -838,13 +836,11 @@ message+="\x00";
                 else
                 {
                     AST.LocalNewFolderViewText(curdir);
-                    s = s + "second";
                     AST.LocalFileSystem.NewFolderView(curdir,  FileSystemListView.FileSystem.Shell);
                 }
             }
-            catch (System.Exception e)
+            catch (System.Exception)
             {
-                string ss = e.Message;
             }
 
         }
@@ -871,11 +867,7 @@ message+="\x00";
 
         string InvRemoteTreeFolderName()
         {
-            string sElse = "";
-
-            sElse = AST.RemoteTreeFolderDialog();
-
-            return sElse;
+            return AST.RemoteTreeFolderDialog();
         }
 
 private delegate SimpleDialogue DlgNewFolderName();
