@@ -6,7 +6,7 @@ using System.Text;
 using System.Threading;
 using ThreadMessagesSpace;
 using BaseFileSystem;
-using SQLiteException = Mono.Data.Sqlite.SqliteException;
+using Mono.Data.Sqlite;
 using AmazonFileSystem;
 
 namespace DBFileSystem
@@ -665,7 +665,7 @@ namespace DBFileSystem
                    
                     DBMessageReciever.queueDB.ProduceAndWait(ccm0, ccm0.procAre);
                     ArrayList arrayOfDBFileItems = (ArrayList)ccm0.output;
-                    // A null output throws NullReferenceException here, which the SQLiteException
+                    // A null output throws NullReferenceException here, which the SqliteException
                     // handler does not catch.
                     if (arrayOfDBFileItems.Count > 0)
                     {
@@ -673,7 +673,7 @@ namespace DBFileSystem
                     }
 
                 }
-                catch (SQLiteException e)
+                catch (SqliteException e)
                 {
                     // Shows the error, then rethrows so callers still see the failure.
                     System.Windows.Forms.MessageBox.Show("Items::DataBase failure", e.Message,
