@@ -428,8 +428,7 @@ namespace DBFileSystem
 
                
 
-                DateTime dt = Util.Ut.MyMinValue();
-                dt = Util.Ut.DateParse(dbI.time); 
+                DateTime dt = Util.Ut.DateParse(dbI.time); 
                     
                 int pid = Int32.Parse(dbI.parentId);
                 long isz = Int64.Parse(dbI.size);
@@ -458,7 +457,7 @@ namespace DBFileSystem
         {
             IEnumerator ienum = DBItems.GetEnumerator();
             ienum.Reset();
-            return (IEnumerator)new DBFolderItemsArrayIterator(ienum);
+            return new DBFolderItemsArrayIterator(ienum);
             
         }
         /// <summary>
@@ -491,8 +490,7 @@ namespace DBFileSystem
         {
             get
             {
-                DBFolderItem dbItem = (DBFolderItem)ienum.Current;
-                return dbItem;
+                return (DBFolderItem)ienum.Current;
             }
         }
         
@@ -543,8 +541,7 @@ namespace DBFileSystem
             }
             else
             {
-                string vd = vdir.ToString();
-                folderName = new BucketAndKeyName(vd);
+                folderName = new BucketAndKeyName(vdir.ToString());
             }
         }
 
