@@ -107,7 +107,7 @@ namespace AmazonFileSystem
         {
             string bucket = folderName.BucketName;
             string marker = "";
-            AWSAuthConnection conn = new AWSAuthConnection((ExecuteWorkSchedule)null);
+            AWSAuthConnection conn = new AWSAuthConnection(null);
             conn.Init();
             while (true)
             {
@@ -148,7 +148,7 @@ namespace AmazonFileSystem
             int repeatCount = Options.Repeats;
             while (true)
             {
-                AWSAuthConnection conn = new AWSAuthConnection((ExecuteWorkSchedule)null);
+                AWSAuthConnection conn = new AWSAuthConnection(null);
                 try
                 {
                     conn.Init();
