@@ -332,8 +332,8 @@ namespace Util
             {
                 foreach (CommonPrefixEntry p in resp.CommonPrefixEntries)
                 {
-                    if (String.CompareOrdinal((string)p.Prefix, marker) > 0)
-                        marker = (string)p.Prefix;
+                    if (String.CompareOrdinal(p.Prefix, marker) > 0)
+                        marker = p.Prefix;
                 }
             }
         }
