@@ -104,8 +104,7 @@ namespace Debugging
       // cbData is the byte length of s1, its NUL included, within the marshalled buffer (which
       // adds one more NUL). For "ab" plus the NUL it is 3.
       cds.cbData = temp.Length;
-      int result1 = 0;
-      SendMessage(windowHandle, WM_COPYDATA, result1, ref cds);
+      SendMessage(windowHandle, WM_COPYDATA, 0, ref cds);
     }
 
     /// <summary>
