@@ -6,7 +6,7 @@ using System.Text;
 using System.Threading;
 using ThreadMessagesSpace;
 using BaseFileSystem;
-using SQLiteException = Mono.Data.Sqlite.SqliteException;
+using Mono.Data.Sqlite;
 using AmazonFileSystem;
 
 namespace DBFileSystem
@@ -428,8 +428,7 @@ namespace DBFileSystem
 
                
 
-                DateTime dt = Util.Ut.MyMinValue();
-                dt = Util.Ut.DateParse(dbI.time); 
+                DateTime dt = Util.Ut.DateParse(dbI.time); 
                     
                 int pid = Int32.Parse(dbI.parentId);
                 long isz = Int64.Parse(dbI.size);
@@ -458,7 +457,7 @@ namespace DBFileSystem
         {
             IEnumerator ienum = DBItems.GetEnumerator();
             ienum.Reset();
-            return (IEnumerator)new DBFolderItemsArrayIterator(ienum);
+            return new DBFolderItemsArrayIterator(ienum);
             
         }
         /// <summary>
@@ -491,8 +490,7 @@ namespace DBFileSystem
         {
             get
             {
-                DBFolderItem dbItem = (DBFolderItem)ienum.Current;
-                return dbItem;
+                return (DBFolderItem)ienum.Current;
             }
         }
         
@@ -543,8 +541,7 @@ namespace DBFileSystem
             }
             else
             {
-                string vd = vdir.ToString();
-                folderName = new BucketAndKeyName(vd);
+                folderName = new BucketAndKeyName(vdir.ToString());
             }
         }
 
@@ -665,7 +662,7 @@ namespace DBFileSystem
                    
                     DBMessageReciever.queueDB.ProduceAndWait(ccm0, ccm0.procAre);
                     ArrayList arrayOfDBFileItems = (ArrayList)ccm0.output;
-                    // A null output throws NullReferenceException here, which the SQLiteException
+                    // A null output throws NullReferenceException here, which the SqliteException
                     // handler does not catch.
                     if (arrayOfDBFileItems.Count > 0)
                     {
@@ -673,7 +670,7 @@ namespace DBFileSystem
                     }
 
                 }
-                catch (SQLiteException e)
+                catch (SqliteException e)
                 {
                     // Shows the error, then rethrows so callers still see the failure.
                     System.Windows.Forms.MessageBox.Show("Items::DataBase failure", e.Message,

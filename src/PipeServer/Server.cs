@@ -183,7 +183,7 @@ public class Client
         {
         while (running)
         {
-            clientHandle = CreateNamedPipe(pipeName, (uint) (FILE_FLAG_OVERLAPPED | DUPLEX), PIPE_TYPE_MESSAGE, (uint)255, (uint)BUFFER_SIZE, (uint)BUFFER_SIZE, (uint)PIPE_WAIT, IntPtr.Zero);
+            clientHandle = CreateNamedPipe(pipeName, FILE_FLAG_OVERLAPPED | DUPLEX, PIPE_TYPE_MESSAGE, 255, BUFFER_SIZE, BUFFER_SIZE, PIPE_WAIT, IntPtr.Zero);
             dbg.bugBool(new StackTrace(true).GetFrame(0).GetFileLineNumber(), 3434, (int)MAX_CHARS, 7, "ListenForClients pipe: IsClosed: ",  clientHandle.IsClosed);
             dbg.bugBool(new StackTrace(true).GetFrame(0).GetFileLineNumber(), 3434, (int)MAX_CHARS, 7, "ListenForClients pipe: IsInvalid: ",  clientHandle.IsInvalid);
             if (clientHandle.IsInvalid) return;
@@ -214,8 +214,8 @@ if (i==0)
                 clients.Add(c);
             }
             
-            Thread читать = new Thread(new ParameterizedThreadStart(Read));
-            читать.Start(c);
+            Thread readThread = new Thread(new ParameterizedThreadStart(Read));
+            readThread.Start(c);
         }
         }
         catch(Exception e)
@@ -639,19 +639,19 @@ message+="\x00";
 
                 case Command.cmdReadAcl:
                 {
-                    string s101 = myPipevar.Vs3[0].Name;
-                    IBaseFolderItems items009x = new AmazonFileSystem.S3Folder(myPipevar.Vs3[0].CurrDir).Items();
-                    BaseFileSystem.IBaseFolderItem               item009x   = null;
-                    foreach (IBaseFolderItem item001 in items009x)
+                    string aclName = myPipevar.Vs3[0].Name;
+                    IBaseFolderItems foldItems = new AmazonFileSystem.S3Folder(myPipevar.Vs3[0].CurrDir).Items();
+                    BaseFileSystem.IBaseFolderItem aclItem = null;
+                    foreach (IBaseFolderItem item in foldItems)
                     {
-                        if (item001.Name == PathBuilder.GetLastName(s101))
+                        if (item.Name == PathBuilder.GetLastName(aclName))
                         {
-                            item009x = item001; break;
+                            aclItem = item; break;
                         }
                     }
-                    if (item009x != null)
+                    if (aclItem != null)
                     {
-                        AST.ReadACL(item009x.Path);
+                        AST.ReadACL(aclItem.Path);
                     }
                     break;
                 }
@@ -766,16 +766,16 @@ message+="\x00";
 
                 if (first)
                 {
-                    BaseFileSystem.IBaseFolder folder99 = null;
+                    BaseFileSystem.IBaseFolder folder = null;
                     if (bS3)
                     {
-                        folder99 = new S3Folder(PathBuilder.ParentOfFolder(comxx.Name));
+                        folder = new S3Folder(PathBuilder.ParentOfFolder(comxx.Name));
                     }
                     else
                     {
-                        folder99 = new ShellFolder(PathBuilder.ParentOfFolder(comxx.Name));
+                        folder = new ShellFolder(PathBuilder.ParentOfFolder(comxx.Name));
                     }
-                    foldItems = folder99.Items();
+                    foldItems = folder.Items();
 
                     first = false;
                 }
@@ -821,13 +821,11 @@ message+="\x00";
             byte[] bs = ms.GetBuffer();
 
             UnicodeEncoding enc = new UnicodeEncoding();
-            string st = enc.GetString(bs, 0, (int)ms.Length);
-            return st;
+            return enc.GetString(bs, 0, (int)ms.Length);
         }
 
         void LocalNewFolder(string curdir)
         {
-            string s = "";
             try
             {
                 bool WinFormView = false;
@@ -838,13 +836,11 @@ message+="\x00";
                 else
                 {
                     AST.LocalNewFolderViewText(curdir);
-                    s = s + "second";
                     AST.LocalFileSystem.NewFolderView(curdir,  FileSystemListView.FileSystem.Shell);
                 }
             }
-            catch (System.Exception e)
+            catch (System.Exception)
             {
-                string ss = e.Message;
             }
 
         }
@@ -871,11 +867,7 @@ message+="\x00";
 
         string InvRemoteTreeFolderName()
         {
-            string sElse = "";
-
-            sElse = AST.RemoteTreeFolderDialog();
-
-            return sElse;
+            return AST.RemoteTreeFolderDialog();
         }
 
 private delegate SimpleDialogue DlgNewFolderName();
