@@ -3,6 +3,7 @@ using System.Collections;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
@@ -265,6 +266,43 @@ namespace S3Transfer.Tests
             for (int i = 0; i < 60; i++)
                 w.Put(bucket + "/f" + i + ".txt", "x");
             OpenFromTheEnd(Driver.Remote(w, bucket + "/"), "dir");
+        }
+
+        /// <summary>
+        /// A listing that fails for good, with S3 out of reach, is reported as a failed operation
+        /// and leaves the window unlocked.
+        /// </summary>
+        [Fact]
+        public void RemoteListingOutOfReachIsReportedAndUnlocksTheWindow()
+        {
+            FileSystemListView pane = w.Pane("s3RemoteFileSystem");
+            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            Properties.Settings.Default.S3Port = ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            try
+            {
+                w.On(() => pane.NewFolderView("gone" + Guid.NewGuid().ToString("N").Substring(0, 12) + "/", FileSystemListView.FileSystem.S3));
+                bool reported = false;
+                for (int i = 0; i < 600; i++)
+                {
+                    Thread.Sleep(100);
+                    Form box = w.On(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == "Remote Operation failed"));
+                    if (box == null && reported)
+                        break;
+                    if (box != null)
+                    {
+                        reported = true;
+                        box.BeginInvoke(new MethodInvoker(box.Close));
+                    }
+                }
+                Assert.True(reported, "no failure reported");
+            }
+            finally
+            {
+                Properties.Settings.Default.S3Port = w.Port;
+            }
+            w.WaitIdle(pane);
         }
     }
 }

@@ -32,9 +32,10 @@ namespace ExecuteWorkScheduleSpace
 
         /// <summary>
         /// Passed to S3Folder.ItemsS3 so listing failures go through the same retry and reporting
-        /// path as the transfer operations.
+        /// path as the transfer operations. The constructor binds it to this instance, so a
+        /// failure is reported with this order and executor.
         /// </summary>
-        public S3Folder.ExceptHandler eHandler = new S3Folder.ExceptHandler(staticCatchTransferFile);
+        public S3Folder.ExceptHandler eHandler;
 
 
         private string reportKey = "";
@@ -54,6 +55,7 @@ namespace ExecuteWorkScheduleSpace
         public FileHandling(ExecuteWorkSchedule _eWS)
         {
             EWS = _eWS;
+            eHandler = new S3Folder.ExceptHandler(CatchListing);
         }
 
         /// <summary>
@@ -1460,10 +1462,15 @@ namespace ExecuteWorkScheduleSpace
             staticCatchTransferFile(ex, ref RepeatCount, LogRequest, preamble, true, order, EWS);
         }
 
+        // eHandler: ItemsS3 knows only the request log, so this adds the listing's order and executor.
+        private void CatchListing(Exception ex, ref int RepeatCount, EHandlerParams ehp, ExecuteWorkSchedule ews)
+        {
+            ehp.order = order;
+            staticCatchTransferFile(ex, ref RepeatCount, ehp, EWS);
+        }
+
         /// <summary>
-        /// This overload matches the S3Folder.ExceptHandler delegate used by eHandler. It is static
-        /// because the folder code invokes it without this instance, so the order and executor come
-        /// in through the parameters.
+        /// A listing's failure, with the order and executor that CatchListing hands in.
         /// </summary>
         private static void staticCatchTransferFile(Exception ex, ref int RepeatCount, EHandlerParams ehp, ExecuteWorkSchedule ews)
         {
