@@ -282,21 +282,12 @@ namespace S3Transfer.Tests
             free.Stop();
             try
             {
+                string told = null;
+                Action stop = Driver.Answer(w, f => { told = f.Text; Driver.Ok(f); });
                 w.On(() => pane.NewFolderView("gone" + Guid.NewGuid().ToString("N").Substring(0, 12) + "/", FileSystemListView.FileSystem.S3));
-                bool reported = false;
-                for (int i = 0; i < 600; i++)
-                {
-                    Thread.Sleep(100);
-                    Form box = w.On(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == "Remote Operation failed"));
-                    if (box == null && reported)
-                        break;
-                    if (box != null)
-                    {
-                        reported = true;
-                        box.BeginInvoke(new MethodInvoker(box.Close));
-                    }
-                }
-                Assert.True(reported, "no failure reported");
+                Driver.WaitFor(() => told != null, "no failure reported");
+                stop();
+                Assert.Equal("Remote Operation failed", told);
             }
             finally
             {
